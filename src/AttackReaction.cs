@@ -1,0 +1,38 @@
+using UnityEngine;
+
+[System.Serializable]
+public sealed class AttackReaction : GeneratorReaction
+{
+	public int targetHexID = -1;
+	public string attackName = string.Empty;
+	
+	public static AttackReaction Create()
+	{
+		return ScriptableObject.CreateInstance<AttackReaction>();
+	}
+	
+	/// <summary>
+	/// Has the generator's unit request an attack on the unit standing on targetHexID.
+	/// </summary>
+	protected override void Trigger(TriggerEvent evt)
+	{
+		Quest q = evt.quest;
+		UnitData unitData = q.unitData;
+		GeneratorData generatorData = q.generatorData;
+
+		EventManager eventManager = EventManager.Instance;
+		
+		UnitGenerator unitGenerator = generatorData.GetGeneratorByID(generatorID) as UnitGenerator;
+		if(unitGenerator != null)
+		{
+			int unitID = unitGenerator.unitID;
+			Unit attackerUnit = unitData.GetUnitByID(unitID);
+			if(attackerUnit != null)
+			{
+				// Expects a unit on targetHexID; with none, the .id access throws.
+				int targetUnitID = unitData.FindUnitByHexID(targetHexID).id;
+				eventManager.SendEvent(new UnitAttackRequest(0, q.id, unitID, targetUnitID));
+			}
+		}
+	}
+}

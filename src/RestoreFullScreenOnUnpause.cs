@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Turns full screen back on when focus returns, then removes itself so it runs once.
+/// </summary>
+public class RestoreFullScreenOnUnpause : MonoBehaviour {
+
+    void OnApplicationFocus(bool paused)
+    {
+        if (!paused)
+        {
+            TelneRenSettings.ToggleFullScreen(true);
+            Destroy(this);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using UnityEngine;
+
+public class ShowArrowIndicator : MonoBehaviour {
+
+	HUD hud;
+	
+	void Awake(){
+		hud = FindObjectOfType(typeof(HUD)) as HUD;
+	}
+	
+	/// <summary>
+	/// The text argument is passed straight to the HUD to pick the portrait.
+	/// </summary>
+	void ShowArrow(string t){
+		hud.ShowPortraitIndicator(t);
+	}
+	
+	/// <summary>
+	/// Hides all of the portrait indicators at once.
+	/// </summary>
+	void HideArrows(){
+		hud.HidePortraitIndicators();
+	}
+}

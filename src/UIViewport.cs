@@ -1,0 +1,43 @@
+using UnityEngine;
+
+[RequireComponent(typeof(Camera))]
+[ExecuteInEditMode]
+[AddComponentMenu("NGUI/UI/Viewport Camera")]
+public class UIViewport : MonoBehaviour
+{
+	public Camera sourceCamera;
+	public Transform topLeft;
+	public Transform bottomRight;
+	public float fullSize = 1.0f;
+
+	Camera mCam;
+
+	void Start ()
+	{
+		mCam = camera;
+
+		if (sourceCamera == null)
+			sourceCamera = Camera.main;
+	}
+
+	void LateUpdate ()
+	{
+		if (topLeft != null && bottomRight != null)
+		{
+			Vector3 tl = sourceCamera.WorldToScreenPoint(topLeft.position);
+			Vector3 br = sourceCamera.WorldToScreenPoint(bottomRight.position);
+
+			// Viewport rect as 0..1 screen fractions with y growing upward. E.g. tl=(100,500),
+			// br=(300,200) on 1000x1000 gives (0.1, 0.2, 0.2, 0.3).
+			Rect rect = new Rect(tl.x / Screen.width, br.y / Screen.height,
+				(br.x - tl.x) / Screen.width, (tl.y - br.y) / Screen.height);
+
+			// Scaling by the height fraction keeps world units per screen pixel the same as a
+			// full-screen camera of fullSize.
+			float size = fullSize * rect.height;
+
+			if (rect != mCam.rect) mCam.rect = rect;
+			if (mCam.orthographicSize != size) mCam.orthographicSize = size;
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using LitJson;
+using UnityEngine;
+
+[Serializable]
+public sealed class UnitFinishAnimationCondition : GeneratorCondition
+{
+	public string anim;
+
+	public UnitFinishAnimationCondition()
+	{
+	}
+
+	public static UnitFinishAnimationCondition Create()
+	{
+		return ScriptableObject.CreateInstance<UnitFinishAnimationCondition>();
+	}
+
+	[JsonIgnore]
+	public override Type EventType
+	{
+		get { return typeof(UnitFinishAnimationTriggerEvent); }
+	}
+
+	public override bool CanTrigger(TriggerEvent evt)
+	{
+		var uat = evt as UnitFinishAnimationTriggerEvent;
+		// The animation name must match exactly and is case-sensitive. Any other event type fails.
+		return uat != null && uat.anim == anim && base.CanTrigger(evt);
+	}
+}
