@@ -50,10 +50,10 @@ public sealed class AssetUnit
     }
 
     [JsonIgnore(JsonIgnoreWhen.Serializing | JsonIgnoreWhen.Deserializing)]
-    private TelneRen.Backend.VO.Unit cachedProperties;
+    private Unit cachedProperties;
 
     [JsonIgnore(JsonIgnoreWhen.Serializing | JsonIgnoreWhen.Deserializing)]
-    public TelneRen.Backend.VO.Unit properties
+    public Unit properties
     {
         get
         {

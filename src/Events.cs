@@ -16,6 +16,37 @@ public struct CreateQuestEvent
 	}
 }
 
+public struct DestroyQuestEvent {
+}
+
+/// <summary>
+/// Quest end and HUD display, as the client sees them.
+/// </summary>
+public struct QuestSuccessEvent {
+}
+
+public struct QuestFailedEvent {
+}
+
+public struct ShowHUDEvent {
+}
+
+/// <summary>
+/// Each Block is matched by one Unblock: engine updates pause, or the action queue holds, while
+/// any block is open.
+/// </summary>
+public struct BlockEngineUpdateEvent {
+}
+
+public struct UnblockEngineUpdateEvent {
+}
+
+public struct BlockActionFinishEvent {
+}
+
+public struct UnblockActionFinishEvent {
+}
+
 public struct ActionStartEvent {
 	public int unitID;
 

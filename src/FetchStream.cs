@@ -12,7 +12,7 @@ public class FetchStream : MonoBehaviour
 	private IEnumerator Start()
 	{
 		/// Prefetch policy
-		Security.PrefetchSocketPolicy("www.streamhost.example", 843);
+		UnityEngine.Security.PrefetchSocketPolicy("www.streamhost.example", 843);
 		
 		var r = new HTTP.Request("GET", url);
 		r.Send();

@@ -279,7 +279,7 @@ public class GameHexRenderer : MonoBehaviour, IEnumerable<HexEntity>
         var player = quest.playerData.GetPlayerByID(unit.playerID);
         // The target marker is shown only when the selected unit belongs to a human player and a
         // target is set, with -1 meaning no target.
-        if (quest.targetHexID != -1 && player.type == PlayerType.Human)
+        if (quest.targetHexID != -1 && player.type == Player.Type.Human)
         {
             var hex = FindHexByID(quest.targetHexID);
             hex.SetIndicator(HexIndicator.IndicatorType.Target);
@@ -338,8 +338,8 @@ public class GameHexRenderer : MonoBehaviour, IEnumerable<HexEntity>
         // An AudioSource is added on first use and reused for later sounds on the same hex.
         if (source == null) { source = hex.gameObject.AddComponent<AudioSource>(); }
         AudioDefaults.SetAudioSourceDefault(source, AudioDefaults.SoundEffectDefault.Game);
-        batch.Append(new TelneRenAction.PlaySoundAction(source, evt.soundName, evt.waitFinish));
-        batch.Append(new TelneRenAction.ActionFunction(() =>
+        batch.Append(new Action(source, evt.soundName, evt.waitFinish));
+        batch.Append(new Action.ActionFunction(() =>
         {
             evtMgr.SendEvent(new UnblockActionFinishEvent());
         }));

@@ -36,13 +36,13 @@ public class GeneratorOperation : Operation {
         switch( this.type) {
         case OperationType.Add:
             op = GeneratorOperation.RemoveGenerator( this.generator );
-            scenario.generatorData.RemoveGeneratorByID( this.generator.id, keepImmortal:false );
+            scenario.generatorData.RemoveGeneratorByID( this.generator.id, disconnect:false );
             break;
         case OperationType.Remove:
             op = GeneratorOperation.AddGenerator( this.generator );
             // The stored clone itself goes into the scenario; the returned operation holds its own
             // clone.
-            scenario.generatorData.AddGenerator( this.generator, keepImmortal:false );
+            scenario.generatorData.AddGenerator( this.generator, connect:false );
             break;
         default:
             op = null;

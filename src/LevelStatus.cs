@@ -22,5 +22,6 @@ using UnityEngine;
 		C,
 		D,
 		E,
-		F
+		F,
+		None = NoTest
 	}

@@ -10,6 +10,17 @@ public struct CreateMapEvent
 	}
 }
 
+public struct DestroyMapEvent
+{
+}
+
+/// <summary>
+/// Sent before the map is saved, so the editor can write scene state back into the map data.
+/// </summary>
+public struct PreSaveMapEvent
+{
+}
+
 public struct UpdateHexesEvent
 {
 	/// <summary>

@@ -5,6 +5,14 @@ using LitJson;
 
 public class MusicPlayer : MonoBehaviour
 {
+  /// <summary>
+  /// Positions in the music catalog list, which SwitchMusic indexes directly (0 is silence).
+  /// </summary>
+  public enum MusicIndex {
+    mapScreenLoop = 2,
+    victoryLoop = 3
+  }
+
   [SerializeField]
   private TextAsset musicCatalog = null;
   [SerializeField]

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+public struct LoginRequest
+{
+}
+
 public struct LoginResponse
 {		
 	public int userID;

@@ -484,6 +484,10 @@ public struct CreateScenarioEvent
 	}
 }
 
+public struct DestroyScenarioEvent
+{
+}
+
 public struct AddUnitEvent
 {
 	public Unit unit;

@@ -21,6 +21,11 @@ public sealed class SpecialAbility {
 		Decoy
 	}
 
+	/// <summary>
+	/// Slots of a unit's first and second ability (Unit.HasSpecialAbility(int)).
+	/// </summary>
+	public const int JUMP = 0, DASH = 1;
+
 	public Type type;
 
 	/// <summary>

@@ -93,6 +93,9 @@ public static class TelneRenAsset
     JsonMapper.RegisterFactory<EndTurnReaction>(EndTurnReaction.Create);
     JsonMapper.RegisterFactory<ForceSpecialAbilityReaction>(ForceSpecialAbilityReaction.Create);
     JsonMapper.RegisterFactory<RewardXPReaction>(RewardXPReaction.Create);
+    JsonMapper.RegisterFactory<AttackReaction>(AttackReaction.Create);
+    JsonMapper.RegisterFactory<WaitReaction>(WaitReaction.Create);
+    JsonMapper.RegisterFactory<WormWebReaction>(WormWebReaction.Create);
   }
 
   private static void Refresh()

@@ -10,7 +10,8 @@ public class TelneRenMain : MonoBehaviour
 	{
 		NoEdit,
 		EditMap,
-		EditScenario
+		EditScenario,
+		Play = NoEdit
 	}
 	
 	private const string DefaultMapTextureName = "hex_map_newsize01";

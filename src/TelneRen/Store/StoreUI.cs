@@ -169,7 +169,7 @@ namespace TelneRen.Store
             yield return null;
         }
 
-        private void UpdateCatalogItemAvailability(Action callback)
+        private void UpdateCatalogItemAvailability(System.Action callback)
         {
             StartCoroutine(ActivateProgressWindow(true));
             // The lambda's catalog parameter is the backend reply, distinct from this.catalog.

@@ -1,0 +1,4 @@
+// Imported by LevelSelectUI.cs; no type of src is declared in it.
+namespace TelneRen.UI
+{
+}
