@@ -10,9 +10,8 @@ namespace UnityEngine
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-		public Vector3 size { get { return extents * 2f; } set { extents = value * 0.5f; } }
-		public Vector3 min { get { return center - extents; } set { SetMinMax(value, max); } }
-		public Vector3 max { get { return center + extents; } set { SetMinMax(min, value); } }
+		public Vector3 min { get { return center - extents; } }
+		public Vector3 max { get { return center + extents; } }
 
 		public void SetMinMax(Vector3 min, Vector3 max)
 		{
@@ -28,25 +27,17 @@ namespace UnityEngine
 			Encapsulate(bounds.center + bounds.extents);
 		}
 
-		public bool Contains(Vector3 p)
-		{
-			Vector3 lo = min, hi = max;
-			return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
-		}
-
-		public bool Intersects(Bounds b)
-		{
-			Vector3 lo = min, hi = max, blo = b.min, bhi = b.max;
-			return lo.x <= bhi.x && hi.x >= blo.x && lo.y <= bhi.y && hi.y >= blo.y && lo.z <= bhi.z && hi.z >= blo.z;
-		}
-
 		/// <summary>The world box around this local box carried through an affine matrix.</summary>
 		internal Bounds Transformed(Matrix4x4 m)
 		{
-			Vector3 c = m.MultiplyPoint3x4(center), e = Vector3.zero;
-			for (int i = 0; i < 3; i++)
-				e[i] = Math.Abs(m[i, 0]) * extents.x + Math.Abs(m[i, 1]) * extents.y + Math.Abs(m[i, 2]) * extents.z;
-			return new Bounds { center = c, extents = e };
+			Vector3 x = extents;
+			return new Bounds
+			{
+				center = m.MultiplyPoint3x4(center),
+				extents = new Vector3(Math.Abs(m.m00) * x.x + Math.Abs(m.m01) * x.y + Math.Abs(m.m02) * x.z,
+					Math.Abs(m.m10) * x.x + Math.Abs(m.m11) * x.y + Math.Abs(m.m12) * x.z,
+					Math.Abs(m.m20) * x.x + Math.Abs(m.m21) * x.y + Math.Abs(m.m22) * x.z)
+			};
 		}
 
 		public override string ToString() { return "Center: " + center + ", Extents: " + extents; }

@@ -139,13 +139,5 @@ namespace UnityEngine
 				return inv;
 			}
 		}
-
-		public override string ToString()
-		{
-			string s = "";
-			for (int i = 0; i < 4; i++)
-				s += string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n", this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
-			return s;
-		}
 	}
 }
