@@ -83,11 +83,22 @@ namespace TelneRen.Backend {
 						}
 					}
 
+					// TELNEREN_BACKEND="host:port" points the client at a backend on this machine
+					// (README, "Backend stand-in"); the hosts in DataServiceConfig stay as written.
+					var local = System.Environment.GetEnvironmentVariable("TELNEREN_BACKEND");
+					if (!string.IsNullOrEmpty(local)) {
+						enviro = DataServiceConfig.Environment.Development;
+					}
+
 					// Created on first access and kept for the rest of the session, so any token
 					// saved under "auth_token" is read once, here.
 					instance = new DataService(new DataServiceConfig(enviro) { 
 					                                               SecurityToken = PlayerPrefs.GetString("auth_token")
 					});
+					if (!string.IsNullOrEmpty(local)) {
+						instance.config.Host = local.Substring(0, local.LastIndexOf(':'));
+						instance.config.Port = int.Parse(local.Substring(local.LastIndexOf(':') + 1));
+					}
 				}
 
 				return instance;
@@ -549,10 +560,10 @@ namespace TelneRen.Backend {
 		/// The port used for REST calls; CrossdomainPort is the port the socket policy is fetched
 		/// from.
 		/// </summary>
-		public int Port { get; private set; }
+		public int Port { get; internal set; }
 		public int CrossdomainPort { get; private set; }
 		public string Protocol { get; private set; }
-		public string Host { get; private set; }
+		public string Host { get; internal set; }
 		public Environment Enviro { get; private set; }
 		public string SecurityToken { get; set; }
 
