@@ -44,9 +44,8 @@ public class BatchOperation : Operation {
         BatchOperation op = CreateBatchOperation();
         // Children are applied last to first.
         for (int i = operations.Count - 1; i >= 0; i--) {
-            Operation _ = operations[i];
-            op.Add( _.Clone() );
-            _.ApplyToMap( map );
+            // Each child's reverse is kept, so applying the returned batch redoes what this undid.
+            op.Add( operations[i].ApplyToMap( map ) );
         }
         return op;
     }

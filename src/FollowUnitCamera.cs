@@ -301,7 +301,7 @@ public class FollowUnitCamera : MonoBehaviour
 		UnitEntity target = gur.FindUnitEntityByID(evt.targetID);
 
 
-		if (playerData.GetPlayerByID(target.Unit.playerID).type == Player.Type.Human) {
+		if (target && playerData.GetPlayerByID(target.Unit.playerID).type == Player.Type.Human) {
 			if(inOverride)
 				prevUnit = target;
 			else
@@ -317,7 +317,7 @@ public class FollowUnitCamera : MonoBehaviour
 		GameUnitRenderer gur = transform.parent.GetComponent<GameUnitRenderer>();
 		UnitEntity actionUnit = gur.FindUnitEntityByID(evt.unitID);	
 
-		if (playerData.GetPlayerByID(actionUnit.Unit.playerID).type != Player.Type.Human) {
+		if (actionUnit && playerData.GetPlayerByID(actionUnit.Unit.playerID).type != Player.Type.Human) {
 			// When an AI unit moves, the camera follows the human unit nearest to it.
 			UnitEntity closestUnit = gur.FindClosestUnitEntity(actionUnit.gameObject.transform.position, Player.Type.Human); 
 			if(closestUnit)

@@ -39,10 +39,10 @@ public class GeneratorOperation : Operation {
             scenario.generatorData.RemoveGeneratorByID( this.generator.id, disconnect:false );
             break;
         case OperationType.Remove:
-            op = GeneratorOperation.AddGenerator( this.generator );
             // The stored clone itself goes into the scenario; the returned operation holds its own
-            // clone.
+            // clone, taken after AddGenerator gave it a new id.
             scenario.generatorData.AddGenerator( this.generator, connect:false );
+            op = GeneratorOperation.AddGenerator( this.generator );
             break;
         default:
             op = null;

@@ -109,6 +109,7 @@ public static class TelneRenAsset
       Debug.LogError("Cannot save a null map");
       return;
     }
+    EventManager.Instance.SendEvent(new PreSaveMapEvent());
     string fullPath = GetMapPath(map.name);
     try
     {
@@ -192,6 +193,7 @@ public static class TelneRenAsset
     {
       // If this write throws, the dialog and metadata are skipped too, because they share this try
       // block.
+      Directory.CreateDirectory(Path.GetDirectoryName(fullPath));
       using (StreamWriter outfile = new StreamWriter(fullPath))
       {
         var jsonWriter = new JsonWriter(outfile);
@@ -213,10 +215,11 @@ public static class TelneRenAsset
         SaveDialog(scenario.dialog);
       }
 
-      // Metadata is not restamped and is saved under its own mapName and scenarioName. Those must
-      // already match the scenario for LoadScenario to find it.
+      // Metadata is restamped the same way, so LoadScenario finds it under the scenario's names.
       if (scenario.metadata != null)
       {
+        scenario.metadata.mapName = scenario.mapName;
+        scenario.metadata.scenarioName = scenario.name;
         SaveScenarioMetadata(scenario.metadata);
       }
     }

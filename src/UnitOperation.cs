@@ -58,7 +58,8 @@ public class UnitOperation : Operation {
             case OperationType.Remove:
                 reverseOp = AddUnit(unit);
 
-                scenario.unitData.AddUnit(unit);
+                // Re-added under its own id, which the reverse operation and references to the unit hold.
+                scenario.unitData.AddUnit(unit, unit.id);
 
                 EventManager.Instance.SendEvent(new AddUnitEvent(unit));
                 break;
