@@ -109,8 +109,13 @@ static class Program
 			TelneRenAsset.SaveMap(main.Map);
 			break;
 		case "save-scenario":
+			// The inspector names the scenario and its metadata, which is saved under its own names.
 			if (a.Length > 1)
+			{
 				main.scenario.name = a[1];
+				main.scenario.metadata.mapName = main.scenario.mapName;
+				main.scenario.metadata.scenarioName = a[1];
+			}
 			TelneRenAsset.SaveScenario(main.Scenario);
 			break;
 		default:

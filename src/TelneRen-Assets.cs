@@ -215,11 +215,10 @@ public static class TelneRenAsset
         SaveDialog(scenario.dialog);
       }
 
-      // Metadata is restamped the same way, so LoadScenario finds it under the scenario's names.
+      // Metadata is not restamped and is saved under its own mapName and scenarioName. Those must
+      // already match the scenario for LoadScenario to find it.
       if (scenario.metadata != null)
       {
-        scenario.metadata.mapName = scenario.mapName;
-        scenario.metadata.scenarioName = scenario.name;
         SaveScenarioMetadata(scenario.metadata);
       }
     }

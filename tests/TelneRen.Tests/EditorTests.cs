@@ -150,6 +150,9 @@ namespace TelneRen.Tests
 			DialogLanguage en = sc.dialog.languages["en"];
 			en.sequenceKeys.Add("intro");
 			en.sequenceValues.Add(new DialogSequenceWrapper(new DialogSequence { new DialogNode { unitID = 0, name = "Ann", dialog = "Hello" } }));
+			// the metadata as the inspector edits it: saved under its own names
+			sc.metadata.mapName = "EdMap";
+			sc.metadata.scenarioName = "Skirmish";
 			sc.metadata.title = "Skirmish";
 			sc.metadata.objectives.Add("Hold the hill");
 			return sc;
@@ -200,7 +203,7 @@ namespace TelneRen.Tests
 			Assert.Equal(new[] { "go" }, react.connections);
 			Assert.Equal("Hello", loaded.dialog.languages["en"]["intro"].Single().dialog);
 			Assert.Equal(new[] { "Hold the hill" }, loaded.metadata.objectives);
-			// the metadata is saved under the scenario's names, so the game can start it
+			// the metadata is found under the scenario's names, so the game can start it
 			TelneRenMain.SetNextLevel("EdMap", "Skirmish");
 			Assert.Equal("Skirmish", TelneRenMain.CurrentLevel.title);
 
