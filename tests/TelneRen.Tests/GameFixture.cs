@@ -58,9 +58,9 @@ namespace TelneRen.Tests
 		}
 
 		/// <summary>Starts the level and runs frames until the human's first turn has begun.</summary>
-		public void Start(string map = "Level 1-1", string scenario = "Story Mode")
+		public void Start(string map = "Level 1-1", string scenario = "Story Mode", GameMode mode = GameMode.Story)
 		{
-			TelneRenMain.gameMode = GameMode.Story;
+			TelneRenMain.gameMode = mode;
 			TelneRenMain.SetNextLevel(map, scenario);
 			TelneRenMain main = TelneRenMain.Instance;
 			EngineHost.Frames(5);
