@@ -536,11 +536,11 @@ public class LocalServer
                     quest.MoveTowards(unitID, hexID);
                     eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, hexID, new List<int> { unit.hexID, hexID }, null, null, true));
 
-                    quest.unitData.UnitEnterMech(unitID, findUnit.id);
                     // One action point is charged only if MoveTowards actually moved the pilot.
                     // The mech then inherits the pilot's remaining points.
                     if (oldHexID != unit.hexID)
                         unit.actionPoints -= 1;
+                    quest.unitData.UnitEnterMech(unitID, findUnit.id);
 
                     findUnit.actionPoints = unit.actionPoints;
 
@@ -1242,9 +1242,9 @@ public class LocalServer
         else
         {
             // Reached only when the last hex of the path had a generator, so the move was already
-            // sent hex by hex. The cost is judged from the index of that last hex, so it uses a
-            // different rule from the remainder branch above.
-            int apDeduction = (sentCount - 1 > range) ? 2 : 1;
+            // sent hex by hex. The index of that last hex is the number of steps taken, so the cost
+            // follows the same rule as the remainder branch above.
+            int apDeduction = (sentCount > range) ? 2 : 1;
             unit.actionPoints -= apDeduction;
         }
     }

@@ -34,10 +34,10 @@ public sealed class TurnStartCondition : GeneratorCondition
 
 	public override bool CanTrigger(TriggerEvent evt)
 	{
-		// This counts every turn-start check and passes on multiples of interval while fewer than
-		// times have passed. With interval 2 and times 3, counts 2 and 4 pass.
+		// This counts every turn-start check and passes on multiples of interval until times have
+		// passed. With interval 2 and times 3, counts 2, 4 and 6 pass; the last one triggers it.
 		counter++;
-		return (counter/interval < times && counter%interval == 0) && base.CanTrigger(evt);
+		return (counter/interval <= times && counter%interval == 0) && base.CanTrigger(evt);
 	}
 
 	public override void Trigger(TriggerEvent evt)
