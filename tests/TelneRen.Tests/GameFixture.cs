@@ -114,6 +114,16 @@ namespace TelneRen.Tests
 		public Unit Server(int unitID) { return ServerQuest.unitData.GetUnitByID(unitID); }
 		public Unit Client(int unitID) { return ClientQuest.unitData.GetUnitByID(unitID); }
 
+		/// <summary>The unit stands on the hex with the health, on the server and the client alike.</summary>
+		public void AssertUnit(int unitID, int hexID, int health)
+		{
+			foreach (Unit u in new[] { Server(unitID), Client(unitID) })
+			{
+				Xunit.Assert.Equal(hexID, u.hexID);
+				Xunit.Assert.Equal(health, u.health);
+			}
+		}
+
 		static string RepoRoot([CallerFilePath] string file = "")
 		{
 			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));

@@ -17,15 +17,6 @@ namespace TelneRen.Tests
 			game.Dispose();
 		}
 
-		void AssertUnit(int unitID, int hexID, int health)
-		{
-			foreach (Unit u in new[] { game.Server(unitID), game.Client(unitID) })
-			{
-				Assert.Equal(hexID, u.hexID);
-				Assert.Equal(health, u.health);
-			}
-		}
-
 		/// <summary>Turn 1: Blaze and Sigma walk up to the bugs with both their action points; the turn then
 		/// passes to the AI, whose two bugs close in and hit Blaze (2 + 3).</summary>
 		void PlayFirstTurn()
@@ -47,7 +38,7 @@ namespace TelneRen.Tests
 			Assert.Equal(5, game.ServerQuest.unitData.units.Count);
 			Assert.NotSame(game.ServerQuest, game.ClientQuest);
 			Assert.Equal(new[] { "Squad", "Bugs" }, game.ClientQuest.playerData.players.ConvertAll(p => p.name));
-			AssertUnit(Leader, 54, 8);
+			game.AssertUnit(Leader, 54, 8);
 			Assert.True(game.Server(Omega).hibernate);
 			// the human's turn: first unit selected with its action points, move targets shown, HUD asked for
 			Assert.Equal(0, game.ActivePlayer.id);
@@ -64,15 +55,15 @@ namespace TelneRen.Tests
 		{
 			game.Start();
 			game.Click(27);
-			AssertUnit(Blaze, 27, 10);
+			game.AssertUnit(Blaze, 27, 10);
 			Assert.Equal(1, game.Server(Blaze).actionPoints);
 			Assert.Equal(1, game.Client(Blaze).actionPoints);
 			// Sigma's hex is out of Blaze's reach, so the click selects Sigma, and the next click moves her
 			game.Click(2);
 			Assert.Equal(Sigma, game.ActiveUnit.id);
 			game.Click(19);
-			AssertUnit(Sigma, 19, 8);
-			AssertUnit(Blaze, 27, 10);
+			game.AssertUnit(Sigma, 19, 8);
+			game.AssertUnit(Blaze, 27, 10);
 		}
 
 		[Fact]
@@ -85,13 +76,13 @@ namespace TelneRen.Tests
 			Assert.Null(game.Client(Grub));
 			Assert.Equal(1, LevelStatistics.XpFromEnemies); // BugSmA01
 			game.Click(44);
-			AssertUnit(Leader, 44, 4);
+			game.AssertUnit(Leader, 44, 4);
 			Assert.Equal(0, game.Server(Blaze).actionPoints);
 			// with Blaze spent, Sigma is selected; her range-2 attack reaches the leader from 28
 			Assert.Equal(Sigma, game.ActiveUnit.id);
 			game.Click(44);
-			AssertUnit(Leader, 44, 2);
-			AssertUnit(Sigma, 28, 8);
+			game.AssertUnit(Leader, 44, 2);
+			game.AssertUnit(Sigma, 28, 8);
 		}
 
 		[Fact]
@@ -109,9 +100,9 @@ namespace TelneRen.Tests
 			// the AI turn ran on the server (pursuit, then attack) and the client replayed it
 			Assert.IsType<AttackState>(game.AIState(Grub));
 			Assert.IsType<AttackState>(game.AIState(Leader));
-			AssertUnit(Grub, 37, 4);
-			AssertUnit(Leader, 44, 8);
-			AssertUnit(Blaze, 36, 5);
+			game.AssertUnit(Grub, 37, 4);
+			game.AssertUnit(Leader, 44, 8);
+			game.AssertUnit(Blaze, 36, 5);
 			Assert.Equal(2, LevelStatistics.TurnsTaken);
 			Assert.Equal(2, game.Count<StartTurnEvent>());
 			Assert.Equal(0, game.ActivePlayer.id);
@@ -158,7 +149,7 @@ namespace TelneRen.Tests
 			foreach (int hex in new[] { 35, 36, 20, 28, 20, 28 })
 				game.Click(hex);
 			Assert.Null(game.Client(Blaze));
-			AssertUnit(Sigma, 28, 3);
+			game.AssertUnit(Sigma, 28, 3);
 			game.Click(20);
 			game.Click(28);
 
@@ -178,15 +169,15 @@ namespace TelneRen.Tests
 			// a rock, a hex beyond move and bonus range, an enemy out of attack range: nothing happens
 			foreach (int hex in new[] { 21, 63, 45 })
 				game.Click(hex);
-			AssertUnit(Blaze, 9, 10);
-			AssertUnit(Grub, 45, 4);
+			game.AssertUnit(Blaze, 9, 10);
+			game.AssertUnit(Grub, 45, 4);
 			Assert.Equal(2, game.Server(Blaze).actionPoints);
 			Assert.DoesNotContain(21, game.ClientQuest.canMoveHexIDs);
 			Assert.DoesNotContain(21, game.ClientQuest.canExtraMoveHexIDs);
 			// four steps is past Blaze's move range of 3: the bonus ring costs both action points
 			Assert.Contains(36, game.ClientQuest.canExtraMoveHexIDs);
 			game.Click(36);
-			AssertUnit(Blaze, 36, 10);
+			game.AssertUnit(Blaze, 36, 10);
 			Assert.Equal(0, game.Server(Blaze).actionPoints);
 			Assert.Equal(Sigma, game.ActiveUnit.id);
 		}
@@ -201,10 +192,10 @@ namespace TelneRen.Tests
 			Assert.Empty(game.ClientQuest.canExtraMoveHexIDs);
 			Assert.Contains(36, game.ClientQuest.canMoveHexIDs);
 			game.Click(63);
-			AssertUnit(Blaze, 27, 10);
+			game.AssertUnit(Blaze, 27, 10);
 			Assert.Equal(1, game.Server(Blaze).actionPoints);
 			game.Click(36);
-			AssertUnit(Blaze, 36, 10);
+			game.AssertUnit(Blaze, 36, 10);
 			Assert.Equal(0, game.Server(Blaze).actionPoints);
 		}
 	}

@@ -22,15 +22,6 @@ namespace TelneRen.Tests
 			game.Dispose();
 		}
 
-		void AssertUnit(int unitID, int hexID, int health)
-		{
-			foreach (Unit u in new[] { game.Server(unitID), game.Client(unitID) })
-			{
-				Assert.Equal(hexID, u.hexID);
-				Assert.Equal(health, u.health);
-			}
-		}
-
 		static T Cond<T>(Generator to, T condition, string conn) where T : GeneratorCondition
 		{
 			condition.connections.Add(conn);
@@ -165,7 +156,7 @@ namespace TelneRen.Tests
 			Assert.DoesNotContain(25, game.ClientQuest.canMoveHexIDs);
 			game.Click(25);
 
-			AssertUnit(Blaze, 17, 10);
+			game.AssertUnit(Blaze, 17, 10);
 			Assert.Equal(1, game.Server(Blaze).actionPoints);
 			Assert.Equal(1 << 1, game.ServerQuest.Medals);
 			Assert.True(LevelStatistics.HasMedal(1));
@@ -200,7 +191,7 @@ namespace TelneRen.Tests
 				Assert.True(q.unitData.GetUnitByID(Omega).hibernate);
 				Assert.Equal(1, q.hexData.GetDistance(q.unitData.GetUnitByID(Blaze).hexID, 11));
 			}
-			AssertUnit(Omega, 11, 15);
+			game.AssertUnit(Omega, 11, 15);
 			Assert.Equal(Blaze, game.ActiveUnit.id);
 			Assert.Equal(1, game.Server(Blaze).actionPoints);
 		}
@@ -217,7 +208,7 @@ namespace TelneRen.Tests
 			// Blaze steps off and Sigma on: the enter condition has no auto reset, so nothing fires again
 			game.Click(19);
 			game.Click(27);
-			AssertUnit(Sigma, 27, 8);
+			game.AssertUnit(Sigma, 27, 8);
 			Assert.Equal(1, game.Count<DialogEvent>());
 		}
 
@@ -270,7 +261,7 @@ namespace TelneRen.Tests
 
 			// turn 1: the frenzied leader closes in on Blaze (17) with two moves of 2
 			EndTurn();
-			AssertUnit(Leader, 27, 8);
+			game.AssertUnit(Leader, 27, 8);
 			// turn 2: Sigma steps up beside it; it charges instead of moving or striking
 			game.Click(19);
 			EndTurn();
@@ -282,8 +273,8 @@ namespace TelneRen.Tests
 			UnitAttackResponse blast = (UnitAttackResponse)game.Seen[1];
 			Assert.Equal("BlastAttack", blast.attackName);
 			Assert.Equal(Leader, blast.unitID);
-			AssertUnit(Sigma, 19, 5);
-			AssertUnit(Leader, 27, 8);
+			game.AssertUnit(Sigma, 19, 5);
+			game.AssertUnit(Leader, 27, 8);
 		}
 
 		[Fact]
@@ -353,7 +344,7 @@ namespace TelneRen.Tests
 			// hex 36 (generator) is four steps away, past Blaze's move range of 3
 			Assert.Contains(36, game.ClientQuest.canExtraMoveHexIDs);
 			game.Click(36);
-			AssertUnit(Blaze, 36, 10);
+			game.AssertUnit(Blaze, 36, 10);
 			Assert.Equal(0, game.Server(Blaze).actionPoints);
 			Assert.Equal(Sigma, game.ActiveUnit.id);
 		}
@@ -391,14 +382,14 @@ namespace TelneRen.Tests
 			game.Click(19);
 			int leaderHex = game.Server(Leader).hexID;
 			LongShot(leaderHex);
-			AssertUnit(Leader, leaderHex, 3);
+			game.AssertUnit(Leader, leaderHex, 3);
 			Assert.Equal(0, game.Server(Sigma).GetSpecialAbility(0).charges);
 			Assert.Equal(0, game.Client(Sigma).GetSpecialAbility(0).charges);
 			Assert.Equal(1, game.Server(Sigma).actionPoints);
 
 			// no charge left: the button arms nothing and the click is Sigma's plain attack (2)
 			LongShot(leaderHex);
-			AssertUnit(Leader, leaderHex, 1);
+			game.AssertUnit(Leader, leaderHex, 1);
 			EventManager.Instance.SendEvent(new SpecialAbilityRequest(0, game.ClientQuest.id, Sigma, Leader, 0));
 			EngineHost.Frames(5);
 			Assert.Equal(1, game.Server(Leader).health);
