@@ -52,7 +52,7 @@ namespace UnityEngine
 
 	public enum RuntimePlatform { WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum ThreadPriority { Low = 0, BelowNormal = 1, High = 4 }
 
 	public static class Security
 	{

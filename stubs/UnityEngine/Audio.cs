@@ -2,11 +2,11 @@
 // clip for the clip's length (looping until stopped) so that code waiting on isPlaying goes on.
 namespace UnityEngine
 {
-	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+	public enum AudioRolloffMode { Linear = 1 }
 
 	public class AudioClip : Object
 	{
-		public float length { get; internal set; }
+		public float length { get; }
 	}
 
 	public class AudioListener : Behaviour
@@ -36,7 +36,7 @@ namespace UnityEngine
 			{
 				if (start < 0f || clip == null)
 					return false;
-				return AnimationState.Within(start, loop ? float.PositiveInfinity : start + clip.length / System.Math.Max(System.Math.Abs(pitch), 1E-06f));
+				return Time.Within(start, loop ? float.PositiveInfinity : start + clip.length / System.Math.Max(System.Math.Abs(pitch), 1E-06f));
 			}
 		}
 

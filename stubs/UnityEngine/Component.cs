@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): Component, Behaviour and MonoBehaviour. Script
 // callbacks (Awake, OnEnable, Start, Update, ...) are found by name and called by reflection, as
 // Unity does; coroutines and Invoke are run by the player loop in EngineHost.
-using System;
 using System.Collections;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -38,8 +38,14 @@ namespace UnityEngine
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
 
 		public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return go.GetComponent(type); }
-		public Component GetComponent(string type) { return go.GetComponent(type); }
+		/// <summary>By class name (simple or full), as Unity's string overload.</summary>
+		public Component GetComponent(string type)
+		{
+			foreach (Component c in go.components)
+				if (c.GetType().Name == type || c.GetType().FullName == type)
+					return c;
+			return null;
+		}
 		public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(false); }
@@ -54,12 +60,10 @@ namespace UnityEngine
 
 		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
-			go.SendMessageUpwards(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			go.BroadcastMessage(methodName, value, options);
+			List<GameObject> all = new List<GameObject>();
+			for (Transform t = transform; t != null; t = t.parent)
+				all.Add(t.gameObject);
+			GameObject.Deliver(all, methodName, value, options);
 		}
 
 		internal override void DestroyNow()
@@ -146,8 +150,6 @@ namespace UnityEngine
 			return EngineHost.StartCoroutine(this, routine);
 		}
 
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
 		/// <summary>Calls the named method (with the value if it takes one) and runs what it returns.</summary>
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
@@ -159,15 +161,9 @@ namespace UnityEngine
 
 		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		public void Invoke(string methodName, float time)
 		{
-			EngineHost.invokes.Add(new EngineHost.PendingInvoke { target = this, method = methodName, due = Time.time + time, rate = repeatRate });
+			EngineHost.invokes.Add(new EngineHost.PendingInvoke { target = this, method = methodName, due = Time.time + time });
 		}
-
-		public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => i.target == this); }
-
-		public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.target == this && i.method == methodName); }
 	}
 }

@@ -23,7 +23,6 @@ namespace UnityEngine
 			internal MonoBehaviour target;
 			internal string method;
 			internal double due;
-			internal float rate;
 		}
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -70,13 +69,8 @@ namespace UnityEngine
 			{
 				if (inv.due > time + 1e-6 || !invokes.Contains(inv))
 					continue;
-				if (inv.rate > 0f)
-					inv.due += inv.rate;
-				else
-					invokes.Remove(inv);
-				if (inv.target.destroyed)
-					invokes.Remove(inv);
-				else if (!TryCall(inv.target, inv.method, null, false, out object r))
+				invokes.Remove(inv);
+				if (!inv.target.destroyed && !TryCall(inv.target, inv.method, null, false, out object r))
 					Debug.LogError("Trying to Invoke method: " + inv.target.GetType().Name + "." + inv.method + " couldn't be called.");
 			}
 			foreach (MonoBehaviour mb in Behaviours())

@@ -4,7 +4,7 @@ namespace UnityEngine
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
 	[System.Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+	public enum HideFlags { HideInInspector = 2, DontSave = 4, HideAndDontSave = 13 }
 
 	public enum Space { World = 0, Self = 1 }
 }

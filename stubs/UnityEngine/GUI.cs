@@ -6,12 +6,13 @@ namespace UnityEngine
 
 	public class GUISkin : ScriptableObject
 	{
-		public GUIStyle textField { get; set; } = new GUIStyle();
+		public GUIStyle textField { get; } = new GUIStyle();
 	}
 
 	public static class GUI
 	{
-		public static bool changed { get; set; }
+		/// <summary>No control is edited without a user.</summary>
+		public static bool changed { get { return false; } }
 
 		public static void SetNextControlName(string name) { }
 		/// <summary>No control has keyboard focus without a user.</summary>

@@ -49,7 +49,7 @@ namespace UnityEngine
 
 		public bool activeSelf { get { return activeFlag; } }
 
-		public bool activeInHierarchy
+		internal bool activeInHierarchy
 		{
 			get
 			{
@@ -87,7 +87,7 @@ namespace UnityEngine
 			if (componentType == typeof(Transform))
 				return transform;
 			foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type need in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+				foreach (Type need in new[] { req.m_Type0, req.m_Type1 })
 					if (need != null && !need.IsAbstract && GetComponent(need) == null)
 						AddComponent(need);
 			Component c = Attach(componentType);
@@ -114,15 +114,6 @@ namespace UnityEngine
 		}
 
 		public T GetComponent<T>() where T : Component { return (T)GetComponent(typeof(T)); }
-
-		/// <summary>By class name (simple or full), as Unity's string overload.</summary>
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in components)
-				if (c.GetType().Name == type || c.GetType().FullName == type)
-					return c;
-			return null;
-		}
 
 		public T[] GetComponents<T>() where T : Component
 		{
@@ -194,23 +185,7 @@ namespace UnityEngine
 			Deliver(new[] { this }, methodName, value, options);
 		}
 
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			List<GameObject> all = new List<GameObject>();
-			foreach (Transform t in GetComponentsInChildren<Transform>())
-				all.Add(t.gameObject);
-			Deliver(all, methodName, value, options);
-		}
-
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			List<GameObject> all = new List<GameObject>();
-			for (Transform t = transform; t != null; t = t.parent)
-				all.Add(t.gameObject);
-			Deliver(all, methodName, value, options);
-		}
-
-		static void Deliver(IList<GameObject> targets, string methodName, object value, SendMessageOptions options)
+		internal static void Deliver(IList<GameObject> targets, string methodName, object value, SendMessageOptions options)
 		{
 			bool received = false;
 			foreach (GameObject go in targets)

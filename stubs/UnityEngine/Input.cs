@@ -49,12 +49,12 @@ namespace UnityEngine
 	public sealed class Event
 	{
 		public static Event current { get { return null; } }
-		public KeyCode keyCode { get; set; }
+		public KeyCode keyCode { get; }
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Return = 13,
+		Return = 13,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
 		A = 97, D = 100, F = 102, G = 103, H = 104, L = 108, S = 115, W = 119, Z = 122,
 		Keypad8 = 264, Keypad9 = 265, KeypadDivide = 267, KeypadMultiply = 268, KeypadMinus = 269, KeypadPlus = 270, KeypadEnter = 271,

@@ -24,7 +24,7 @@ namespace UnityEngine
 
 	public struct RaycastHit
 	{
-		public Vector3 point { get; set; }
+		public Vector3 point { get; internal set; }
 		public Transform transform { get; internal set; }
 	}
 
@@ -47,6 +47,6 @@ namespace UnityEngine
 
 	public class Collision
 	{
-		public Transform transform { get; internal set; }
+		public Transform transform { get; }
 	}
 }

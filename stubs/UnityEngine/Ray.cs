@@ -7,9 +7,8 @@ namespace UnityEngine
 
 		public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 
-		public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
-		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
-		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
+		public Vector3 origin { get { return m_Origin; } }
+		public Vector3 direction { get { return m_Direction; } }
 		public override string ToString() { return "Origin: " + m_Origin + ", Dir: " + m_Direction; }
 	}
 
@@ -18,9 +17,6 @@ namespace UnityEngine
 	{
 		public Vector3 normal;
 		public float distance;
-
-		public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
-		public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
 
 		public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(normal, point) + distance; }
 	}

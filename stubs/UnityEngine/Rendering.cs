@@ -1,24 +1,23 @@
 // Stand-in for the Unity engine (UnityEngine): renderers, meshes, materials, textures, cameras, lights.
-// Inert holders that keep what is set on them; meshes compute their normals and bounds, cameras do
+// Inert holders that keep what is set on them; meshes compute their bounds, cameras do
 // the real projection maths from their transform, field of view and the screen size.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 	public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
 	public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
 	public enum LightRenderMode { Auto = 0, ForcePixel = 1, ForceVertex = 2 }
 
 	public class Mesh : Object
 	{
-		Vector3[] m_Vertices = new Vector3[0], m_Normals = new Vector3[0];
+		Vector3[] m_Vertices = new Vector3[0];
 		Vector2[] m_Uv = new Vector2[0];
 		int[] m_Triangles = new int[0];
 
 		public Vector3[] vertices { get { return (Vector3[])m_Vertices.Clone(); } set { m_Vertices = Copy(value); } }
-		public Vector3[] normals { get { return (Vector3[])m_Normals.Clone(); } set { m_Normals = Copy(value); } }
 		public Vector2[] uv { get { return (Vector2[])m_Uv.Clone(); } set { m_Uv = Copy(value); } }
 		/// <summary>Setting the triangles recalculates the bounds, as in Unity.</summary>
 		public int[] triangles { get { return (int[])m_Triangles.Clone(); } set { m_Triangles = Copy(value); RecalculateBounds(); } }
@@ -39,27 +38,15 @@ namespace UnityEngine
 			bounds = b;
 		}
 
-		/// <summary>Smooth vertex normals: the normalized sum of the (area weighted) normals of the triangles using each vertex.</summary>
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[m_Vertices.Length];
-			for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
-			{
-				int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
-				Vector3 face = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
-				n[a] += face; n[b] += face; n[c] += face;
-			}
-			for (int i = 0; i < n.Length; i++)
-				n[i] = n[i].normalized;
-			m_Normals = n;
-		}
+		/// <summary>Nothing is lit or drawn, so no normals are kept.</summary>
+		public void RecalculateNormals() { }
 
 		public void Optimize() { }
 
 		/// <summary>Concatenates the meshes, each carried by its transform, into this one (one submesh).</summary>
 		public void CombineMeshes(CombineInstance[] combine)
 		{
-			List<Vector3> v = new List<Vector3>(), n = new List<Vector3>();
+			List<Vector3> v = new List<Vector3>();
 			List<Vector2> uvs = new List<Vector2>();
 			List<int> t = new List<int>();
 			foreach (CombineInstance ci in combine)
@@ -69,14 +56,11 @@ namespace UnityEngine
 				int offset = v.Count;
 				foreach (Vector3 p in ci.mesh.m_Vertices)
 					v.Add(ci.transform.MultiplyPoint3x4(p));
-				foreach (Vector3 p in ci.mesh.m_Normals)
-					n.Add(ci.transform.MultiplyVector(p).normalized);
 				uvs.AddRange(ci.mesh.m_Uv);
 				foreach (int i in ci.mesh.m_Triangles)
 					t.Add(i + offset);
 			}
 			m_Vertices = v.ToArray();
-			m_Normals = n.Count == v.Count ? n.ToArray() : new Vector3[0];
 			m_Uv = uvs.Count == v.Count ? uvs.ToArray() : new Vector2[0];
 			triangles = t.ToArray();
 		}
@@ -102,27 +86,23 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>Placeholders have no pixels.</summary>
 	public class Texture : Object
 	{
-		public int width { get; internal set; }
-		public int height { get; internal set; }
+		public int width { get; }
 	}
 
-	public class Texture2D : Texture
-	{
-		public Texture2D() { }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-	}
+	public class Texture2D : Texture { }
 
-	/// <summary>A movie without frames: plays for its duration (0 by default) until stopped.</summary>
+	/// <summary>A movie without frames (none is decoded, so its duration is 0): plays for its duration until stopped.</summary>
 	public class MovieTexture : Texture
 	{
 		float start = -1f;
 
-		public AudioClip audioClip { get; internal set; }
-		public float duration { get; internal set; }
+		public AudioClip audioClip { get; }
+		public float duration { get; }
 		public bool isReadyToPlay { get { return true; } }
-		public bool isPlaying { get { return start >= 0f && AnimationState.Within(start, start + duration); } }
+		public bool isPlaying { get { return start >= 0f && Time.Within(start, start + duration); } }
 		public void Play() { start = Time.time; }
 		public void Pause() { start = -1f; }
 		public void Stop() { start = -1f; }
@@ -228,7 +208,6 @@ namespace UnityEngine
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
-		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
@@ -246,15 +225,10 @@ namespace UnityEngine
 			get { return Matrix4x4.Scale(new Vector3(1f, 1f, -1f)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse; }
 		}
 
+		/// <summary>Perspective: the game makes no camera orthographic.</summary>
 		public Matrix4x4 projectionMatrix
 		{
-			get
-			{
-				if (!orthographic)
-					return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-				float h = orthographicSize, w = h * aspect, n = nearClipPlane, f = farClipPlane;
-				return new Matrix4x4 { m00 = 1f / w, m11 = 1f / h, m22 = -2f / (f - n), m23 = -(f + n) / (f - n), m33 = 1f };
-			}
+			get { return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane); }
 		}
 
 		/// <summary>Pixel position (origin bottom left) and, in z, the distance in front of the camera.</summary>

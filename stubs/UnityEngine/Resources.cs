@@ -12,9 +12,7 @@ namespace UnityEngine
 {
 	public static class Resources
 	{
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-
-		public static Object Load(string path, Type type)
+		public static Object Load(string path)
 		{
 			string dir = Path.Combine("Assets", "Resources");
 			string[] parts = path.Split('/');
@@ -29,7 +27,7 @@ namespace UnityEngine
 				if (name.Length > last.Length + 1 && name.StartsWith(last + ".", StringComparison.OrdinalIgnoreCase)
 					&& name.IndexOf('.', last.Length + 1) < 0)
 				{
-					Object asset = LoadFile(file, type);
+					Object asset = LoadFile(file, typeof(Object));
 					if (asset != null)
 						return asset;
 				}

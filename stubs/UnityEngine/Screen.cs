@@ -9,7 +9,7 @@ namespace UnityEngine
 		public static int width { get { return current.width; } }
 		public static int height { get { return current.height; } }
 		public static float dpi { get { return 96f; } }
-		public static bool fullScreen { get; set; }
+		public static bool fullScreen { get; private set; }
 		public static Resolution currentResolution { get { return current; } }
 
 		public static Resolution[] resolutions

@@ -9,5 +9,13 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static float realtimeSinceStartup { get { return (float)EngineHost.realtime; } }
 		public static float timeSinceLevelLoad { get { return (float)(EngineHost.time - EngineHost.levelLoadTime); } }
+
+		/// <summary>Whether this frame lies in start..end (with float slack), counting the frame in which
+		/// start falls even when end comes before the next frame (sounds and movies playing).</summary>
+		internal static bool Within(float start, float end)
+		{
+			float t = time;
+			return t >= start - 1E-04f && (t <= end + 1E-04f || t - deltaTime < start - 1E-04f);
+		}
 	}
 }

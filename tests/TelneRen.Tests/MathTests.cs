@@ -79,7 +79,7 @@ namespace TelneRen.Tests
 			Near(new Vector3(Screen.width / 2f, Screen.height / 2f, Mathf.Sqrt(200)), centre);
 			Vector3 p = new Vector3(3, 1, 2), s = cam.WorldToScreenPoint(p);
 			Ray ray = cam.ScreenPointToRay(s);
-			Near(p, ray.GetPoint(Vector3.Distance(ray.origin, p)));
+			Near(p, ray.origin + ray.direction * Vector3.Distance(ray.origin, p));
 
 			Plane[] planes = GeometryUtility.CalculateFrustumPlanes(cam);
 			Assert.True(GeometryUtility.TestPlanesAABB(planes, new Bounds(p, Vector3.one)));

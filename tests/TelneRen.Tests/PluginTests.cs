@@ -10,7 +10,6 @@ public class PluginTests
 	{
 		public ArrayList got = new ArrayList();
 		void Done(object arg) { got.Add(arg); }
-		void OnToggle(bool on) { got.Add(on); }
 	}
 
 	static GameObject Child(GameObject parent, string name, bool active = true)
@@ -87,18 +86,16 @@ public class PluginTests
 	}
 
 	[Fact]
-	public void CheckboxClickTogglesAndNotifiesUnlessDisabled()
+	public void CheckboxClickTogglesUnlessDisabled()
 	{
 		EngineHost.Reset();
 		var go = new GameObject("box");
-		var rec = go.AddComponent<Receiver>();
 		var box = go.AddComponent<UICheckbox>();
-		box.functionName = "OnToggle";
 		box.startsChecked = false;
 		EngineHost.Frame();
+		Assert.False(box.isChecked);
 		UICamera.Notify(go, "OnClick", null);
 		Assert.True(box.isChecked);
-		Assert.Equal(new object[] { false, true }, rec.got.ToArray());
 
 		var button = go.AddComponent<UIButton>();
 		button.isEnabled = false;

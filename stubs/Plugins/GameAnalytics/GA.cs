@@ -50,15 +50,12 @@ namespace GA
 }
 
 /// <summary>
-/// The SDK's send queue; while inactive, events are kept (here: still logged) but not sent.
+/// The SDK's send queue: nothing is sent here, so switching it only logs (events are logged either way).
 /// </summary>
 public static class GA_Queue
 {
-	public static bool Active = true;
-
 	public static void SetActive(bool active)
 	{
-		Active = active;
 		Debug.Log("GA queue " + (active ? "active" : "inactive"));
 	}
 }

@@ -6,7 +6,7 @@ using System.Globalization;
 
 namespace LitJson
 {
-	public enum JsonType { None, Object, Array, String, Int, Long, Double, Boolean }
+	public enum JsonType { Object, Array, String, Int, Long, Double, Boolean }
 
 	public sealed class JsonData
 	{
@@ -17,8 +17,7 @@ namespace LitJson
 		List<JsonData> list;
 		OrderedDictionary<string, JsonData> obj;
 
-		/// <summary>An empty value that becomes an object or array on first use.</summary>
-		public JsonData() { }
+		JsonData() { }
 		public JsonData(bool b) { type = JsonType.Boolean; boolean = b; }
 		public JsonData(string s) { type = JsonType.String; text = s; }
 
@@ -49,34 +48,24 @@ namespace LitJson
 			}
 		}
 
-		public ICollection<string> Keys { get { return AsObject().Keys; } }
-
 		public bool ContainsKey(string key) { return AsObject().ContainsKey(key); }
 
 		public JsonData this[string key]
 		{
 			get { return AsObject()[key]; }
-			set { AsObject()[key] = value; }
-		}
-
-		public JsonData this[int index]
-		{
-			get { return IsObject ? obj.GetAt(index).Value : AsArray()[index]; }
-			set { if (IsObject) obj.SetAt(index, value); else AsArray()[index] = value; }
+			internal set { AsObject()[key] = value; }
 		}
 
 		public void Add(JsonData item) { AsArray().Add(item); }
 
 		OrderedDictionary<string, JsonData> AsObject()
 		{
-			if (type == JsonType.None) { type = JsonType.Object; obj = new OrderedDictionary<string, JsonData>(); }
 			if (obj == null) throw new InvalidOperationException("JsonData is not an object");
 			return obj;
 		}
 
 		List<JsonData> AsArray()
 		{
-			if (type == JsonType.None) { type = JsonType.Array; list = new List<JsonData>(); }
 			if (list == null) throw new InvalidOperationException("JsonData is not an array");
 			return list;
 		}
@@ -111,13 +100,6 @@ namespace LitJson
 		public static explicit operator double(JsonData d) { return double.Parse(Num(d).text, NumberStyles.Float, Inv); }
 		public static explicit operator float(JsonData d) { return float.Parse(Num(d).text, NumberStyles.Float, Inv); }
 		public static explicit operator decimal(JsonData d) { return decimal.Parse(Num(d).text, NumberStyles.Float, Inv); }
-
-		public static explicit operator string(JsonData d)
-		{
-			if (d == null) return null;
-			if (!d.IsString) throw new InvalidCastException("JsonData doesn't hold a string");
-			return d.text;
-		}
 
 		static JsonData Num(JsonData d)
 		{
@@ -163,7 +145,6 @@ namespace LitJson
 					break;
 				case JsonType.String: w.Write(text); break;
 				case JsonType.Boolean: w.Write(boolean); break;
-				case JsonType.None: w.WriteNull(); break;
 				default: w.WriteNumber(text); break;
 			}
 		}

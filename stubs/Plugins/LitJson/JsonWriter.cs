@@ -69,7 +69,6 @@ namespace LitJson
 		}
 
 		public void Write(bool b) { BeforeValue(); writer.Write(b ? "true" : "false"); }
-		public void Write(int n) { WriteNumber(n.ToString(CultureInfo.InvariantCulture)); }
 		public void Write(long n) { WriteNumber(n.ToString(CultureInfo.InvariantCulture)); }
 		public void Write(ulong n) { WriteNumber(n.ToString(CultureInfo.InvariantCulture)); }
 		public void Write(decimal n) { WriteNumber(n.ToString(CultureInfo.InvariantCulture)); }

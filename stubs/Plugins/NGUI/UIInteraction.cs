@@ -20,7 +20,8 @@ public class UIButton : MonoBehaviour
 }
 
 /// <summary>
-/// A button that swaps the target sprite for its normal, hover, pressed and disabled states.
+/// A button that shows its normal sprite on the target while enabled (its hover and pressed sprites
+/// are kept: no pointer hovers or presses here).
 /// </summary>
 public class UIImageButton : MonoBehaviour
 {
@@ -28,7 +29,6 @@ public class UIImageButton : MonoBehaviour
 	public string normalSprite;
 	public string hoverSprite;
 	public string pressedSprite;
-	public string disabledSprite;
 	bool mEnabled = true;
 
 	public bool isEnabled
@@ -47,13 +47,7 @@ public class UIImageButton : MonoBehaviour
 	void UpdateImage()
 	{
 		if (target == null) target = GetComponentInChildren<UISprite>();
-		string name = mEnabled ? normalSprite : disabledSprite;
-		if (target != null && !string.IsNullOrEmpty(name)) target.spriteName = name;
-	}
-
-	void OnHover(bool isOver)
-	{
-		if (mEnabled && target != null) target.spriteName = isOver ? hoverSprite : normalSprite;
+		if (mEnabled && target != null && !string.IsNullOrEmpty(normalSprite)) target.spriteName = normalSprite;
 	}
 }
 
@@ -74,85 +68,50 @@ public class UIButtonMessage : MonoBehaviour
 }
 
 /// <summary>
-/// A checkbox (or radio button, with radioButtonRoot). Start applies startsChecked; every change
-/// after that sends functionName(isChecked) to eventReceiver (its own object by default).
+/// A checkbox: Start applies startsChecked (set before Start, isChecked sets startsChecked too);
+/// a click toggles it.
 /// </summary>
 public class UICheckbox : MonoBehaviour
 {
-	public UISprite checkSprite;
-	public GameObject eventReceiver;
-	public string functionName = "OnActivate";
 	public bool startsChecked = true;
-	public Transform radioButtonRoot;
-	public bool optionCanBeNone;
 	bool mChecked = true;
 	bool mStarted;
 
 	public bool isChecked
 	{
 		get { return mChecked; }
-		set { if (radioButtonRoot == null || value || optionCanBeNone || !mStarted) Set(value); }
+		set { if (!mStarted) startsChecked = value; mChecked = value; }
 	}
 
 	void Start()
 	{
-		if (eventReceiver == null) eventReceiver = gameObject;
-		mChecked = !startsChecked;
+		mChecked = startsChecked;
 		mStarted = true;
-		Set(startsChecked);
 	}
 
 	void OnClick() { if (enabled) isChecked = !isChecked; }
-
-	void Set(bool state)
-	{
-		if (!mStarted)
-		{
-			mChecked = startsChecked = state;
-			if (checkSprite != null) checkSprite.alpha = state ? 1f : 0f;
-			return;
-		}
-		if (mChecked == state) return;
-		if (radioButtonRoot != null && state)
-			foreach (UICheckbox cb in radioButtonRoot.GetComponentsInChildren<UICheckbox>(true))
-				if (cb != this && cb.radioButtonRoot == radioButtonRoot) cb.Set(false);
-		mChecked = state;
-		if (checkSprite != null) TweenAlpha.Begin(checkSprite.gameObject, 0.15f, state ? 1f : 0f);
-		if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
-			eventReceiver.SendMessage(functionName, mChecked, SendMessageOptions.DontRequireReceiver);
-	}
 }
 
 /// <summary>
-/// A horizontal slider: sliderValue (0..1) scales the foreground's width.
+/// A slider: sliderValue (0..1) and the foreground widget that shows it (nothing is drawn).
 /// </summary>
 public class UISlider : MonoBehaviour
 {
 	public Transform foreground;
 	float mValue = 1f;
-	Transform mScaled;
-	Vector3 mFullSize;
 
 	public float sliderValue
 	{
 		get { return mValue; }
-		set
-		{
-			mValue = Mathf.Clamp01(value);
-			if (foreground == null) return;
-			if (mScaled != foreground) { mScaled = foreground; mFullSize = foreground.localScale; }
-			foreground.localScale = new Vector3(mFullSize.x * mValue, mFullSize.y, mFullSize.z);
-		}
+		set { mValue = Mathf.Clamp01(value); }
 	}
 }
 
 /// <summary>
-/// A drop-down list: its items and the selected one.
+/// A drop-down list (the game only keeps a reference to one).
 /// </summary>
 public class UIPopupList : MonoBehaviour
 {
-	public List<string> items = new List<string>();
-	public string selection;
 }
 
 /// <summary>

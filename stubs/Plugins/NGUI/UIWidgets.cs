@@ -52,12 +52,11 @@ public class UILabel : UIWidget
 /// </summary>
 public class UISprite : UIWidget
 {
-	public enum Type { Simple, Sliced, Tiled, Filled }
+	public enum Type { Simple, Sliced, Tiled }
 
-	public UIAtlas atlas;
 	public string spriteName;
 
-	public virtual Type type { get { return Type.Simple; } set { } }
+	public virtual Type type { get { return Type.Simple; } }
 }
 
 /// <summary>

@@ -10,7 +10,8 @@ using UnityEngine;
 /// <summary>One Socket.IO frame.</summary>
 public class SocketIOMessage
 {
-	public enum FrameType { DISCONNECT, CONNECT, HEARTBEAT, MESSAGE, JSONMESSAGE, EVENT, ACK, ERROR, NOOP }
+	/// <summary>The frame types this client acts on, by their wire numbers.</summary>
+	public enum FrameType { CONNECT = 1, HEARTBEAT = 2, EVENT = 5 }
 
 	public FrameType type;
 	public string id = "", endpoint = "", data;
