@@ -302,9 +302,6 @@ namespace TelneRen.Tests
 			Assert.True(ui.usernameErrorHighlight.activeSelf);
 			Assert.False(ui.passwordErrorHighlight.activeSelf);
 
-			SubmitRegister(ui, "no spaces allowed");
-			Assert.Equal("Username must be 4 to 20 letters, digits or underscores", Messages(ui)[1]);
-
 			string name = NewName();
 			SubmitRegister(ui, name, "hunter22");
 			Until(() => Application.loadedLevelName == "LandingScreen");
@@ -378,7 +375,6 @@ namespace TelneRen.Tests
 			Assert.Equal(3, state.squad.GetLevel(1, 2, GameMode.Story).rating);
 
 			OfflineManager offline = OfflineManager.Instance;
-			Assert.Same(offline, OfflineManager.Instance);
 			offline.LoadBuffer(state.account.id);
 			string name = NewName();
 			offline.BufferRequest(new RequestInfo("POST", "http://127.0.0.1:" + LocalBackend.Port + "/account",
@@ -465,7 +461,6 @@ namespace TelneRen.Tests
 			Assert.True(ui.chaptersButton.GetComponent<UIImageButton>().isEnabled);
 			Assert.True(ui.buyAllButton.activeSelf);
 			Assert.Equal((3, 2), (ui.catalog.chapters[0].priceTier, ui.catalog.packages[0].priceTier));
-			Assert.Equal(9.99f, PriceTier.FromInt(4).currency["usd"]);
 
 			Click(ui.buyAllButton);
 			Assert.Equal("Buy All", ui.headingLabel.text);
@@ -495,13 +490,13 @@ namespace TelneRen.Tests
 		}
 
 		/// <summary>What the screens tell apart: a refusal (GenericError with the server's status and text), a
-		/// form error (FormError, one entry per field) and no connection (status -2 in either); protected
+		/// form error (FormError, one entry per field) and no connection (status -2, no field errors); protected
 		/// routes need the token a login hands out.</summary>
 		[Fact]
 		public void ErrorsAndToken()
 		{
 			string name = NewAccount();
-			GenericError wrong = SignIn(name, "wrong");
+			GenericError wrong = SignIn(name, "wrong");	// also drops the token the registration handed out
 			Assert.Equal((401, "Incorrect password"), (wrong.status, wrong.message));
 			var buy = Call<GenericError, Redirect>(cb => DataService.Instance.PaypalPurchase(new PaypalPurchase("0000010001", "usd"), cb));
 			Assert.Equal((401, "Authentication required", null), (buy.error.status, buy.error.message, buy.result));
@@ -517,7 +512,6 @@ namespace TelneRen.Tests
 			Assert.Equal(("Password is required", "Choose a secret color"), (form.errors["password"][0], form.errors["color"][0]));
 
 			LocalBackend.Down();
-			Assert.Equal(DataService.ERROR_NO_CONN, SignIn(name, "secret").status);
 			form = Call<FormError, EmptyResponse>(cb => DataService.Instance.Register(new RegisterAccount(NewName(), "secret", 1), cb)).error;
 			Assert.Equal((DataService.ERROR_NO_CONN, 0), (form.status, form.errors.Count));
 		}

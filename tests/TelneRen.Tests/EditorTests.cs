@@ -121,7 +121,8 @@ namespace TelneRen.Tests
 			Assert.Equal(0, Edit.childCount);
 			Assert.Null(main.map);
 		}
-			/// <summary>A scenario on a saved 6x5 map: two players, two units, a hex generator whose
+
+		/// <summary>A scenario on a saved 6x5 map: two players, two units, a hex generator whose
 		/// EnterHexCondition fires a DialogReaction, the dialog it names, and metadata.</summary>
 		Scenario BuildScenario()
 		{

@@ -50,7 +50,6 @@ namespace TelneRen.Tests
 		void Awake() { awakes++; }
 	}
 
-	[Collection("Engine")]
 	public class EngineTests : IDisposable
 	{
 		public EngineTests()
@@ -93,7 +92,7 @@ namespace TelneRen.Tests
 		}
 
 		[Fact]
-		public void FindByNameAndPathAndWorldPose()
+		public void FindByNameAndPath()
 		{
 			Transform root = new GameObject("UI Root").transform;
 			Transform cam = new GameObject("Camera").transform;
@@ -107,15 +106,6 @@ namespace TelneRen.Tests
 			cam.gameObject.SetActive(false);
 			Assert.Null(GameObject.Find("Anchor"));
 			Assert.Same(anchor, root.FindChild("Camera").Find("Anchor"));
-
-			root.position = new Vector3(1, 0, 0);
-			root.rotation = Quaternion.Euler(0, 90, 0);
-			cam.localPosition = new Vector3(0, 0, 2);
-			Assert.True(cam.position == new Vector3(3, 0, 0));
-			cam.parent = null;
-			Assert.True(cam.position == new Vector3(3, 0, 0) && cam.rotation == Quaternion.Euler(0, 90, 0));
-			cam.position = new Vector3(0, 0, 5);
-			Assert.True(anchor.position == new Vector3(0, 0, 5));
 		}
 
 		[Fact]

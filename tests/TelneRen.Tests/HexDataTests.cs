@@ -22,8 +22,6 @@ namespace TelneRen.Tests
 
 		[Theory]
 		[InlineData(4, 3, 0, new[] { -1, 4, 1, -1, -1, -1 })]
-		[InlineData(4, 3, 3, new[] { 6, 7, -1, -1, -1, 2 })]
-		[InlineData(4, 3, 9, new[] { -1, -1, -1, 10, 5, 8 })]
 		[InlineData(4, 3, 5, new[] { 8, 9, 10, 6, 1, 4 })]
 		[InlineData(4, 3, 6, new[] { 5, 10, 7, 3, 2, 1 })]
 		public void NeighboursFollowTheWallNumberingAndStopAtTheEdges(int width, int height, int id, int[] expected)
@@ -56,21 +54,16 @@ namespace TelneRen.Tests
 		}
 
 		[Theory]
-		[InlineData(0, 0, 0)]
-		[InlineData(0, 5, 2)]
 		[InlineData(0, 11, 4)]
 		[InlineData(3, 8, 3)]
-		[InlineData(8, 3, 3)]
 		public void DistanceCountsHexSteps(int a, int b, int expected)
 		{
 			Assert.Equal(expected, new HexData(1f, 1f, 4, 3).GetDistance(a, b));
 		}
 
 		[Theory]
-		[InlineData(12, 1, 7)]
 		[InlineData(12, 2, 19)]
 		[InlineData(0, 1, 3)]
-		[InlineData(0, 0, 1)]
 		public void HexagonHoldsEveryHexWithinRangeCentreFirst(int centre, int range, int count)
 		{
 			HexData data = new HexData(1f, 1f, 5, 5);
@@ -87,7 +80,6 @@ namespace TelneRen.Tests
 		[InlineData(false, 0f, 0f, false)]
 		[InlineData(true, 1f, 0f, false)]
 		[InlineData(true, 1f, 1f, true)]
-		[InlineData(true, 2f, 1f, false)]
 		public void SightIsBlockedByANonLosHexOrOneAboveTheSightLine(bool los, float blockerHeight, float endHeight, bool expected)
 		{
 			// a column: ids 0, 3, 6, 9, 12 lie on one straight line

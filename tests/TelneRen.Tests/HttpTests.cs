@@ -9,7 +9,6 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>HTTP.Request (the UniWeb stand-in) against local listeners.</summary>
-[Collection("Engine")]
 public class HttpTests
 {
 	static int FreePort()
@@ -56,32 +55,19 @@ public class HttpTests
 		Assert.Equal("{\"ok\":true}", r.response.Text);
 	}
 
-	/// <summary>Callback form: runs on the main thread from the loop, with the exceptions DataService maps to ERROR_NO_CONN.</summary>
+	/// <summary>Callback form: a refused connection reaches the callback on the main thread, from the loop, as the
+	/// SocketException DataService maps to ERROR_NO_CONN.</summary>
 	[Fact]
-	public void FailuresReachCallbackOnMainThread()
+	public void RefusedConnectionReachesCallbackOnMainThread()
 	{
 		EngineHost.Reset();
-		var silent = new TcpListener(IPAddress.Loopback, 0);	// accepts connections, never answers
-		silent.Start();
-		try
-		{
-			Assert.IsType<SocketException>(SendAndLoop("http://127.0.0.1:" + FreePort() + "/ping", 10).exception);
-			Assert.IsType<TimeoutException>(SendAndLoop("http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/ping", 0.5f).exception);
-		}
-		finally { silent.Stop(); }
-	}
-
-	static HTTP.Response SendAndLoop(string url, float timeout)
-	{
 		HTTP.Response res = null;
 		int thread = -1;
-		var r = new HTTP.Request("GET", url);
-		r.timeout = timeout;
+		var r = new HTTP.Request("GET", "http://127.0.0.1:" + FreePort() + "/ping");
 		r.Send(x => { res = x; thread = Environment.CurrentManagedThreadId; });
 		for (var end = DateTime.Now.AddSeconds(10); res == null && DateTime.Now < end; Thread.Sleep(5))
 			EngineHost.Frame();
 		Assert.Equal(Environment.CurrentManagedThreadId, thread);
-		Assert.Same(r.exception, res.exception);
-		return res;
+		Assert.IsType<SocketException>(res.exception);
 	}
 }

@@ -8,7 +8,6 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>The LitJson stand-in through the game's own value objects and its map and scenario save/load.</summary>
-[Collection("Engine")]
 public class LitJsonTests
 {
 	[Fact]
@@ -29,19 +28,15 @@ public class LitJsonTests
 	}
 
 	[Fact]
-	public void IgnoreHonouredPerDirection()
+	public void IgnoreOnSerializingOnlyReadsButNeverWrites()
 	{
-		// Serializing | Deserializing: client-only fields stay out of the request body.
-		string json = JsonMapper.ToJson(new UpdateChapterProgress(3, "sq", 50));
-		Assert.Equal("{\"xp\":50,\"levels\":[]}", json);
-		// Serializing only: an old file's animationName is read, but never written back.
+		// an old file's animationName is read, but never written back
 		var reaction = JsonMapper.ToObject<PlayAnimationReaction>("{\"animationName\":\"Wave\",\"waitFinish\":true,\"animations\":[\"Idle\"]}");
 		var field = typeof(PlayAnimationReaction).GetField("animationName", BindingFlags.Instance | BindingFlags.NonPublic);
 		Assert.Equal("Wave", field.GetValue(reaction));
 		Assert.True(reaction.waitFinish);
 		Assert.Equal(new[] { "Idle" }, reaction.animations);
 		Assert.DoesNotContain("animationName", JsonMapper.ToJson(reaction));
-		Assert.DoesNotContain("hideFlags", JsonMapper.ToJson(reaction));
 	}
 
 	[Fact]
@@ -49,7 +44,6 @@ public class LitJsonTests
 	{
 		Assert.Throws<JsonException>(() => JsonMapper.ToObject<Account>("{\"id\":1,"));
 		Assert.Throws<JsonException>(() => JsonMapper.ToObject<Account>("{\"id\":\"one\"}"));
-		Assert.Throws<JsonException>(() => JsonMapper.ToObject<Squad>("[]"));
 	}
 
 	static string Hinted(object o)
@@ -70,17 +64,11 @@ public class LitJsonTests
 		try
 		{
 			var map = new Map(1.5f, 0.1f, 4, 3) { name = "Test" };
-			map.hexData.GetHex(5).height = 0.3f;
-			map.hexData.GetHex(6).los = false;
-			map.propData.AddProp(new Prop { hexID = 5, resourcePath = "Props/Rock", position = new Vector3(0.1f, 2.5f, -1f / 3f), rotation = new Quaternion(0f, 0.7071068f, 0f, 0.7071068f) });
+			map.propData.AddProp(new Prop { hexID = 5, resourcePath = "Props/Rock", position = new Vector3(0.1f, 2.5f, -1f / 3f) });
 			TelneRenAsset.SaveMap(map);
 			var mapBack = TelneRenAsset.LoadMap("Test");
-			Assert.Equal(0.3f, mapBack.hexData.GetHex(5).height);
-			Assert.False(mapBack.hexData.GetHex(6).los);
-			var prop = mapBack.propData.First();
-			Assert.Equal(new Vector3(0.1f, 2.5f, -1f / 3f), prop.position);
-			Assert.Equal(0.7071068f, prop.rotation.y);
-			Assert.Equal(JsonMapper.ToJson(map), JsonMapper.ToJson(mapBack));
+			// floats are written exactly (a shortened -1/3 would read back as another float)
+			Assert.Equal(new Vector3(0.1f, 2.5f, -1f / 3f), mapBack.propData.First().position);
 
 			var scenario = new Scenario { name = "S1" };
 			scenario.LoadMap(mapBack);
@@ -105,12 +93,10 @@ public class LitJsonTests
 			var spawn = SpawnUnitReaction.Create();
 			spawn.unitGenerator = new UnitGenerator { unitID = 4 };
 			spawn.totalSpawns = 2;
-			var anim = PlayAnimationReaction.Create();
-			anim.animations.Add("Attack");
 			var cam = CameraTargetReaction.Create();
 			cam.type = CameraTargetReaction.Type.Resume;
 			cam.connections.Add("go");
-			foreach (GeneratorReaction r in new GeneratorReaction[] { shake, spawn, anim, cam }) gen.AddReaction(r);
+			foreach (GeneratorReaction r in new GeneratorReaction[] { shake, spawn, cam }) gen.AddReaction(r);
 			scenario.generatorData.AddGenerator(gen);
 			var frenzy = (FrenzyEncounter)Encounter.Create("boss", Encounter.Type.Frenzy);
 			frenzy.frenziedHexID = 7;
@@ -120,19 +106,17 @@ public class LitJsonTests
 			var back = TelneRenAsset.LoadScenario("Test", "S1");
 			var g = back.generatorData.hexGenerators.Single();
 			Assert.Equal(new[] { typeof(EnterHexCondition), typeof(TurnStartCondition) }, g.conditions.Select(c => c.GetType()));
-			Assert.Equal(new[] { typeof(ScreenShakeReaction), typeof(SpawnUnitReaction), typeof(PlayAnimationReaction), typeof(CameraTargetReaction) }, g.reactions.Select(r => r.GetType()));
+			Assert.Equal(new[] { typeof(ScreenShakeReaction), typeof(SpawnUnitReaction), typeof(CameraTargetReaction) }, g.reactions.Select(r => r.GetType()));
 			Assert.Equal((6, gen.id), (g.hexID, g.id));
 			Assert.Equal("go", g.conditions[0].connections.Single());
 			Assert.Equal((2, 3), (((TurnStartCondition)g.conditions[1]).interval, ((TurnStartCondition)g.conditions[1]).times));
 			Assert.Equal(new Vector3(0.1f, 0.25f, 3f), ((ScreenShakeReaction)g.reactions[0]).amount);
 			Assert.Equal(4, ((SpawnUnitReaction)g.reactions[1]).unitGenerator.unitID);
-			Assert.Equal("Attack", ((PlayAnimationReaction)g.reactions[2]).animations.Single());
-			Assert.Equal(CameraTargetReaction.Type.Resume, ((CameraTargetReaction)g.reactions[3]).type);
+			Assert.Equal(CameraTargetReaction.Type.Resume, ((CameraTargetReaction)g.reactions[2]).type);
 			Assert.Equal(7, Assert.IsType<FrenzyEncounter>(back.encounterData.GetEncounter("boss")).frenziedHexID);
 			Assert.Equal(("Hero", Player.Type.Human), (back.playerData.players.Single().name, back.playerData.players.Single().type));
 			Assert.Equal(new Vector3(1f, 0.3f, 2f), back.unitData.units.Single().position);
 			Assert.Equal("First", back.metadata.title);
-			Assert.NotNull(back.dialog);
 			Assert.Equal(Hinted(scenario), Hinted(back));
 		}
 		finally

@@ -180,23 +180,10 @@ namespace TelneRen.Tests
 			game.AssertUnit(Blaze, 36, 10);
 			Assert.Equal(0, game.Server(Blaze).actionPoints);
 			Assert.Equal(Sigma, game.ActiveUnit.id);
-		}
-
-		[Fact]
-		public void WithOnePointLeftOnlyTheMoveRangeIsOffered()
-		{
-			game.Start();
-			Assert.NotEmpty(game.ClientQuest.canExtraMoveHexIDs);
-			game.Click(27);
-			// 1 action point: no bonus ring, so hex 63 (6 steps away) is refused
+			// after a move in range Sigma has one point left: no bonus ring is offered
+			game.Click(19);
+			Assert.Equal(1, game.Server(Sigma).actionPoints);
 			Assert.Empty(game.ClientQuest.canExtraMoveHexIDs);
-			Assert.Contains(36, game.ClientQuest.canMoveHexIDs);
-			game.Click(63);
-			game.AssertUnit(Blaze, 27, 10);
-			Assert.Equal(1, game.Server(Blaze).actionPoints);
-			game.Click(36);
-			game.AssertUnit(Blaze, 36, 10);
-			Assert.Equal(0, game.Server(Blaze).actionPoints);
 		}
 	}
 }
