@@ -62,7 +62,8 @@ namespace TelneRen.Tests
 		}
 	}
 
-	/// <summary>Jobs 12-16 through DataService and the screens that call it, against the backend stand-in.
+	/// <summary>Logging in, registering, resetting a password, the landing screen and the store, through
+	/// DataService and the screens that call it, against the backend stand-in.
 	/// The screens' prefabs are missing: each test builds the screen's objects and widgets as the prefab
 	/// would (what the script's fields reference), then drives it through its own handlers and frames.</summary>
 	public class BackendJobTests : IDisposable
@@ -258,12 +259,10 @@ namespace TelneRen.Tests
 			Until(() => button.enabled || Application.loadedLevelName != "");
 		}
 
-		// ---- the jobs ----
-
-		/// <summary>Job 12: a 401 lights the password error and shows the server's message; no connection
+		/// <summary>A 401 lights the password error and shows the server's message; no connection
 		/// (status -2) shows the connection message; a good login loads the landing screen.</summary>
 		[Fact]
-		public void Job12_LogIn()
+		public void LogIn()
 		{
 			string name = NewAccount();
 			LoginUI ui = LoginScreen();
@@ -288,10 +287,10 @@ namespace TelneRen.Tests
 			Until(() => Application.loadedLevelName == "LandingScreen");
 		}
 
-		/// <summary>Job 13: the server's form error names the field (its first message is shown and the
+		/// <summary>The server's form error names the field (its first message is shown and the
 		/// field lit); a good form creates the account and goes on to the landing screen.</summary>
 		[Fact]
-		public void Job13_Register()
+		public void Register()
 		{
 			string taken = NewAccount();
 			RegisterUI ui = RegisterScreen();
@@ -308,10 +307,10 @@ namespace TelneRen.Tests
 			Assert.Null(SignIn(name, "hunter22"));
 		}
 
-		/// <summary>Job 14: the request reaches the server (a known name is accepted, an unknown one is a
+		/// <summary>The request reaches the server (a known name is accepted, an unknown one is a
 		/// 404) and the screen swaps to its success window, clearing the field.</summary>
 		[Fact]
-		public void Job14_ResetPassword()
+		public void ResetPassword()
 		{
 			string name = NewAccount();
 			Assert.Null(Call<GenericError, EmptyResponse>(cb => DataService.Instance.ResetPassword(new PasswordReset(name), cb)).error);
@@ -337,11 +336,11 @@ namespace TelneRen.Tests
 			Assert.True(ui.requestLinkButton.isEnabled);
 		}
 
-		/// <summary>Job 15: the landing screen loads account and squad from PlayerPrefs (no server) and goes on to
+		/// <summary>The landing screen loads account and squad from PlayerPrefs (no server) and goes on to
 		/// level select; the state is cached and read back; OfflineManager keeps a request queued (and saved)
 		/// while the server is away and sends it once it is back, then refreshes the squad.</summary>
 		[Fact]
-		public void Job15_Landing()
+		public void Landing()
 		{
 			LocalBackend.Down();	// account and squad need no server
 			PlayerPrefs.SetInt("xp", 120);
@@ -394,12 +393,12 @@ namespace TelneRen.Tests
 			Assert.Null(SignIn(name, "secret"));
 		}
 
-		/// <summary>Job 16: the store's catalog and price tiers come from Json/catalog and Json/price_tier, with
+		/// <summary>The store's catalog and price tiers come from Json/catalog and Json/price_tier, with
 		/// availability and tiers from purchase/catalog (here a server catalog with no units and the package
 		/// on tier 2); the package is bought through DebugPurchaseFlow as StoreUI wires it, and Stripe and PayPal
 		/// payments, chosen in the payment-method popup, are refused by the server.</summary>
 		[Fact]
-		public void Job16_Store()
+		public void Store()
 		{
 			string serverCatalog = Path.GetFullPath("server-catalog.json");
 			File.WriteAllText(serverCatalog, "{\"chapters\":[{\"id\":\"0000020001\",\"name\":\"Chapter 2\",\"tier\":3}],"

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace TelneRen.Tests
 {
-	/// <summary>The map and scenario editor (jobs 9-11): TelneRenMain in edit mode, the map's and
+	/// <summary>The map and scenario editor: TelneRenMain in edit mode, the map's and
 	/// scenario's undoable operations, TelneRenAsset's save/load round trips, and play-testing.</summary>
 	public class EditorTests : IDisposable
 	{

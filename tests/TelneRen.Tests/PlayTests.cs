@@ -4,7 +4,7 @@ using Xunit;
 
 namespace TelneRen.Tests
 {
-	/// <summary>Playing "Level 1-1" from TelneRenMain as the player does (jobs 1, 2, 3, 5 and 7), on the
+	/// <summary>Playing "Level 1-1" from TelneRenMain as the player does, on the
 	/// level's units: Blaze 0@9 and Sigma 1@2 (human), the hibernating mech Omega 2@11, the grub 3@45
 	/// and the bug leader 4@54 (AI), whose death wins the level.</summary>
 	public class PlayTests : IDisposable

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace TelneRen.Tests
 {
-	/// <summary>Scripted play on "Level 1-1" from TelneRenMain as the player does (jobs 4, 6 and 8): Sigma's long
+	/// <summary>Scripted play on "Level 1-1" from TelneRenMain as the player does: Sigma's long
 	/// shot, the switch on hex 25, the mech Omega, the hex 27 generator with its "intro" dialog, a boss encounter and
 	/// adventure mode. "Level 1-1"/"Scripted" is the story level plus, through the game's own Scenario calls and
 	/// TelneRenAsset.SaveScenario: a generator on hex 36 whose FinishDialogueCondition("intro") wins medal 2, one on
