@@ -29,9 +29,13 @@ public sealed class AttackReaction : GeneratorReaction
 			Unit attackerUnit = unitData.GetUnitByID(unitID);
 			if(attackerUnit != null)
 			{
-				// Expects a unit on targetHexID; with none, the .id access throws.
-				int targetUnitID = unitData.FindUnitByHexID(targetHexID).id;
-				eventManager.SendEvent(new UnitAttackRequest(0, q.id, unitID, targetUnitID));
+				// Expects a unit on targetHexID; with none, no attack is requested.
+				var targetUnit = unitData.FindUnitByHexID(targetHexID);
+				if(targetUnit != null)
+				{
+					int targetUnitID = targetUnit.id;
+					eventManager.SendEvent(new UnitAttackRequest(0, q.id, unitID, targetUnitID));
+				}
 			}
 		}
 	}
