@@ -45,6 +45,33 @@ public sealed class AllowAllAssemblyVersionsDeserializationBinder : Serializatio
 			var executingAssemblyName = Assembly.GetExecutingAssembly ().FullName;
 			returnType = Type.GetType (string.Format ("{0}, {1}", typeName, executingAssemblyName));
 		}
+		if (!IsAllowed (returnType))
+		{
+			throw new SerializationException (string.Format ("Type not permitted: {0}", typeName));
+		}
 		return returnType;
+	}
+
+	private static bool IsAllowed (Type type)
+	{
+		if (type == null)
+			return false;
+		if (type.IsArray)
+			return IsAllowed (type.GetElementType ());
+		if (type.IsPrimitive || type.IsEnum || type == typeof (string) || type == typeof (decimal) || type == typeof (DateTime) || type == typeof (TimeSpan) || type == typeof (Guid))
+			return true;
+		if (type.IsGenericType)
+		{
+			var definition = type.GetGenericTypeDefinition ();
+			if (definition != typeof (Nullable<>) && definition.Namespace != "System.Collections.Generic" && definition.Assembly != Assembly.GetExecutingAssembly ())
+				return false;
+			foreach (var argument in type.GetGenericArguments ())
+			{
+				if (!IsAllowed (argument))
+					return false;
+			}
+			return true;
+		}
+		return type.Assembly == Assembly.GetExecutingAssembly ();
 	}
 }
