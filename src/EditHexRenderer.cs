@@ -203,9 +203,12 @@ public class EditHexRenderer : MonoBehaviour
       var hexID = hexLayer.hexID;
       var show = !layerData.IsHiddenHex(hexID);
 
-      // Throws KeyNotFoundException for a hex that has no mesh, such as an empty one.
-      var meshObj = meshObjects[hexID];
-      meshObj.SetActive(show);
+      // A hex that has no mesh, such as an empty one, is skipped.
+      GameObject meshObj;
+      if (meshObjects.TryGetValue(hexID, out meshObj))
+      {
+        meshObj.SetActive(show);
+      }
     }
   }
 
