@@ -20,7 +20,7 @@ public static class Extension
         if ((Math.Abs(f0 - f1) <= absErr)) {
             // Both limits must hold: the values are within absErr and their bit patterns are at
             // most maxUlps steps apart. For example, 1.0f and the next float above it differ by 1.
-            Int32 intDiff = Math.Abs(BitConverter.ToInt32(BitConverter.GetBytes(f0), 0) - BitConverter.ToInt32(BitConverter.GetBytes(f1), 0));
+            Int64 intDiff = Math.Abs((Int64)BitConverter.ToInt32(BitConverter.GetBytes(f0), 0) - (Int64)BitConverter.ToInt32(BitConverter.GetBytes(f1), 0));
             return intDiff <= maxUlps;
         }
         return false;
@@ -56,7 +56,7 @@ public static class Extension
     {
         while (iterations-- > 0) {
             for (int n = 0; n < list.Count; n++) {
-                int index = UnityEngine.Random.Range(0, list.Count - 1);
+                int index = UnityEngine.Random.Range(0, list.Count);
                 T t = list[index];
                 list[index] = list[n];
                 list[n] = t;
