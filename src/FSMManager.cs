@@ -67,16 +67,16 @@ public class FSMManager {
                                     int distance = quest.hexData.GetDistance(unit.hexID, human.hexID);
                                     bool los = quest.hexData.CheckLineOfSight(unit.hexID, human.hexID);
                                     if(los) {
-                                        // A human replaces the current target if it is closer or
-                                        // has a higher aiPriority, but currentPriority is never
-                                        // raised, so any priority above 0 wins.
-                                        if(targetUnit == null ||
-                                            distance < targetDistance || human.aiPriority > currentPriority) {
+                                        // A human replaces the current target if it has a higher
+                                        // aiPriority, or the same aiPriority and is closer.
+                                        if(targetUnit == null || human.aiPriority > currentPriority ||
+                                            (human.aiPriority == currentPriority && distance < targetDistance)) {
                                             // Hibernating mechs are never chosen.
                                             if(!human.isAMech || (human.isAMech && !human.hibernate)) {
                                                 if(!human.IsSpecialAbilityActive(SpecialAbility.Type.Stealth) || distance <= testRange) {
                                                     targetUnit = human;
                                                     targetDistance = distance;
+                                                    currentPriority = human.aiPriority;
                                                 }
                                             }
                                         }
