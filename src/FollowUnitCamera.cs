@@ -268,7 +268,8 @@ public class FollowUnitCamera : MonoBehaviour
 	private void OnMoveCameraOnUnit (MoveCameraOnUnitEvent evt) // This event is called from QuestPlayer
 	{
 		// Force camera to move onto the current unit
-		cameraTargetObject.transform.position = followUnit.transform.position + screenOffset;
+		if (followUnit != null)
+			cameraTargetObject.transform.position = followUnit.transform.position + screenOffset;
 	}
 	
 	
