@@ -85,9 +85,16 @@ public sealed class ForceSpecialAbilityReaction : GeneratorReaction
 				else
 				{
 					events.SendEvent(new ClickSpecialAbilityEvent(unitID, specialNum, enable));
-					// Assumes a unit stands on targetHexID; with none there this dereferences
-					// null.
-					events.SendEvent(new SpecialAbilityRequest(0, quest.id, unitID, unitData.FindUnitByHexID(targetHexID).id, specialNum));
+					// Fires at the unit on targetHexID, when one stands there.
+					var targetUnit = unitData.FindUnitByHexID(targetHexID);
+					if (targetUnit != null)
+					{
+						events.SendEvent(new SpecialAbilityRequest(0, quest.id, unitID, targetUnit.id, specialNum));
+					}
+					else
+					{
+						Debug.LogWarning("No unit stands on the target hex given!");
+					}
 				}
 			}
 		}
