@@ -74,7 +74,7 @@ public sealed class FrankieBehaviour : MonoBehaviour
 		if (bullRushEffect)
 		{
 			bullRushEffect.Stop(true);
-			Destroy(bullRushEffect, 1);
+			Destroy(bullRushEffect.gameObject, 1);
 			bullRushEffect = null;
 		}
 		
