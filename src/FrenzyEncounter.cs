@@ -79,8 +79,8 @@ public sealed class FrenzyEncounter : Encounter {
                 if(unit.actionPoints >= 2) {
                     state = State.Charging;
                 } else {
-                    // target is set only when moving, so melee hits whoever was last chosen to
-                    // move toward.
+                    // The adjacent human becomes the melee target.
+                    target = u;
                     state = State.MeleeAttack;
                 }
             } else {
