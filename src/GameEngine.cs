@@ -1169,12 +1169,12 @@ public class GameEngine
     }
 
     /// <summary>
-    /// Nothing happens when the unit named in resp.unitID is stealth-locked. Otherwise the target's
+    /// Nothing happens when the unit named in resp.targetID is stealth-locked. Otherwise the target's
     /// stealth is toggled at once, and the display is queued.
     /// </summary>
     private void OnBreakStealthResponse(BreakStealthResponse resp)
     {
-        if(quest.unitData.GetUnitByID(resp.unitID).stealthLock)
+        if(quest.unitData.GetUnitByID(resp.targetID).stealthLock)
         {
             return;
         }
