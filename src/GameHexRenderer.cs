@@ -253,7 +253,13 @@ public class GameHexRenderer : MonoBehaviour, IEnumerable<HexEntity>
     void OnDestroyQuest(DestroyQuestEvent evt)
     {
         quest = null;
-        // Interact effects and the indicator list are left untouched here.
+        // Interact effects and the indicator list are cleared along with the hexes.
+        foreach (var obj in interactObjects.Values)
+        {
+            if (obj != null) { Destroy(obj); }
+        }
+        interactObjects.Clear();
+        hexesWithIndicator.Clear();
         foreach (var hex in hexes.Values)
         {
             Destroy(hex.gameObject);
