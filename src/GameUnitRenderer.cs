@@ -573,8 +573,11 @@ public class GameUnitRenderer : MonoBehaviour
 		foreach (int targetID in evt.targetIDs)
 		{
 			UnitEntity targetEnt = FindUnitEntityByID(targetID);
-			// A target id missing from the map gives null and throws here, before the attacker
-			// check below.
+			// A target id missing from the map gives null and is skipped, so it is not rendered.
+			if (!targetEnt)
+			{
+				continue;
+			}
 			if (targetEnt.animation)
 			{
 				targetEnt.animation.cullingType = AnimationCullingType.AlwaysAnimate;
