@@ -196,7 +196,9 @@ public sealed class GeneratorData {
 		foreach (var condition in new List<GeneratorCondition>(generator.conditions)) {
 			if (evt.GetType() == condition.EventType && condition.CanTrigger(evt)) {
 				if (conn != null) {
-					Trigger(condition, evt, conn);
+					if (condition.connections.Contains(conn)) {
+						Trigger(condition, evt, conn);
+					}
 				} else {
 					foreach (var conn2 in new List<string>(condition.connections)) {
 						Trigger(condition, evt, conn2);
