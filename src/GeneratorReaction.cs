@@ -124,7 +124,7 @@ public class GeneratorReaction : ScriptableObject
 		var rawName = split[0];
 		var toggle = split.Length > 1 ? split[1] : null;
 		
-		var isOurs = false;
+		var isOurs = mutedConnections.Contains(rawName);
 		foreach (var item in connections)
 		{
 			if (item == rawName)
