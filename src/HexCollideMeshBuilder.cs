@@ -48,7 +48,8 @@ public class HexCollideMeshBuilder
         mesh.triangles = t;
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
-        mesh.Optimize();
+        // Not optimized: Optimize may reorder the triangles, and HexCollideMesh maps a hit to its
+        // face by triangle index.
 
         return mesh;
     }
