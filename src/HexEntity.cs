@@ -103,7 +103,10 @@ public sealed class HexEntity : MonoBehaviour{
         // is kept per tile.
         Transform t = transform.FindChild("Indicator");
         if (t != null)
+        {
+            t.parent = null;
             UnityEngine.Object.Destroy(t.gameObject);
+        }
 
         GameObject iObj = (GameObject)UnityEngine.Object.Instantiate(TelneRenCache.Load<GameObject>(prefabName), Vector3.zero, Quaternion.identity);
         iObj.name = "Indicator";
