@@ -70,6 +70,11 @@ public sealed class IntroUI : MonoBehaviour
             yield return null;
         }
 
+        if (isSkipping)
+        {
+            yield break;
+        }
+
         // Hidden so a late click cannot start a second scene change alongside the one below.
         skipButton.SetActive(false);
 
@@ -80,7 +85,10 @@ public sealed class IntroUI : MonoBehaviour
     {
         yield return new WaitForSeconds(5);
 
-        skipButton.SetActive(true);
+        if (!isSkipping)
+        {
+            skipButton.SetActive(true);
+        }
     }
 
     /// <summary>
