@@ -66,10 +66,14 @@ public sealed class LandingScreenUI : MonoBehaviour
     void LoadAccount()
     {
 
-        // The error argument is ignored, so a failed load reaches the squad lookup with whatever
-        // account came back; the first squad is always the one used.
+        // A failed load is logged and goes no further; the first squad is always the one used.
         TelneRen.Backend.DataService.Instance.Account((error, account) =>
         { 
+            if (error != null || account == null)
+            {
+                Debug.Log(error);
+                return;
+            }
             this.state.account = account;
             LoadSquad(state.account.squads[0].id);
 
@@ -108,7 +112,11 @@ public sealed class LandingScreenUI : MonoBehaviour
     {
         TelneRen.Backend.DataService.Instance.Squad(squadID, (error, squad) =>
         {
-
+            if (error != null || squad == null)
+            {
+                Debug.Log(error);
+                return;
+            }
             state.squad = squad;
             PlayGame();
         });
