@@ -72,12 +72,12 @@ public sealed class LightingInstance
 	public LightingInstance Clone()
 	{
 		LightingInstance clone = new LightingInstance(this.name);
-		// The generator is cloned before the lights are added, so each re-added light takes a new
-		// id from the copy rather than keeping its old one.
+		// The generator is cloned along with the lights, so each copied light keeps its old id
+		// and the copy reserves the same ids as the original.
 		clone.idGen = this.idGen.Clone();
 		foreach (MMLight light in this.lights)
 		{
-			clone.AddLight(light.Clone());
+			clone.lights.Add(light.Clone());
 		}
 		return clone;
 	}
