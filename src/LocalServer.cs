@@ -357,7 +357,8 @@ public class LocalServer
                         {
                             activeQuests.Remove(questID);
                             questFSMManagers.Remove(questID);
-                            // The quest ID goes back to the generator only after both dictionaries
+                            activeEncounters.Remove(questID);
+                            // The quest ID goes back to the generator only after the dictionaries
                             // drop it, so a reused ID starts with no stale entries.
                             questIDs.PutID(questID);
                             evtMgr.SendEvent(new QuestFailedResponse(userID, questID));
@@ -435,6 +436,7 @@ public class LocalServer
                     {
                         activeQuests.Remove(questID);
                         questFSMManagers.Remove(questID);
+                        activeEncounters.Remove(questID);
                         questIDs.PutID(questID);
 
                         EventManager eventMgr = EventManager.Instance;
@@ -1155,6 +1157,7 @@ public class LocalServer
                     // costs 2, otherwise 1.
                     int apDeduction = (i >= range) ? 2 : 1;
                     unit.actionPoints -= apDeduction; 
+                    quest.unitData.MoveUnit(unitID, path[i - 1]);
                     eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, path[i - 1], path2, null, speedScale));
                     return;
                 }
@@ -1168,6 +1171,7 @@ public class LocalServer
                     {
                         int apDeduction = (i >= range) ? 2 : 1;
                         unit.actionPoints -= apDeduction;
+                        quest.unitData.MoveUnit(unitID, path[i - 1]);
                         eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, path[i - 1], path2, null, speedScale));
                         return; // Can't pass through
                     }
