@@ -40,7 +40,7 @@ public sealed class MMLight : IComparable<MMLight>
 	{
 		MMLight clone = (MMLight)this.MemberwiseClone();
 		// The platform list is copied so edits to a clone don't change the source light.
-		clone.disableOnPlatforms = new List<RuntimePlatform>(this.disableOnPlatforms);
+		clone.disableOnPlatforms = this.disableOnPlatforms == null ? null : new List<RuntimePlatform>(this.disableOnPlatforms);
 		return clone;
 	}
 	
