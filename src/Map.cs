@@ -497,7 +497,8 @@ public class Map
 		foreach (Hex hex in hexes)
 		{
 			// Density is rounded to a count of props per hex, e.g. 2.6 allows up to 3.
-			if (this.propData.FindPropsByHexID(hex.id).Count < (int)Mathf.Round(density))
+			if (!hex.empty && !this.layerData.IsFrozenHex(hex.id) &&
+				this.propData.FindPropsByHexID(hex.id).Count < (int)Mathf.Round(density))
 			{
 				float size = this.hexData.hexScale;
 				Vector3 pos = new Vector3(UnityEngine.Random.Range(-size, size), 0f, UnityEngine.Random.Range(-size, size));
