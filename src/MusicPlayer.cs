@@ -143,9 +143,13 @@ public class MusicPlayer : MonoBehaviour
             newSource.volume = 0;
             newSource.pitch = newSong.pitch;
             StartCoroutine(FadeIn(newSource, newSong.transitionSpeed));
+            newSource.Play();
+        }
+        else {
+            newSource.Stop();
+            newSource.clip = null;
         }
         StartCoroutine(FadeOut(oldSource, musicList[previousSongID].transitionSpeed));
-        newSource.Play();
         // currentSource names the source that will take the next song; GetCurrentSource returns
         // the other one, which is the one now playing.
         currentSource = (currentSource == 1) ? 2 : 1;
