@@ -78,7 +78,7 @@ public sealed class OnDamageShowEffect : MonoBehaviour
                     // Integer division truncates. For example, health 60 of 100 gives (60-100)/-25
                     // = 1; 49% gives 2; 1% gives 3; full health gives 0.
                     int percentHealth = (int)((endTotal/originalTotal)*100);
-                    damageLevelNew = (percentHealth - 100) / -25;
+                    damageLevelNew = Math.Min((percentHealth - 100) / -25, 3);
                 }
                 else
                 {
