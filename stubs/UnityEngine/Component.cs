@@ -156,8 +156,14 @@ namespace UnityEngine
 			object result;
 			if (!EngineHost.TryCall(this, methodName, value, value != null, out result))
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-			return result is IEnumerator e ? StartCoroutine(e) : null;
+			Coroutine c = result is IEnumerator e ? StartCoroutine(e) : null;
+			if (c != null)
+				c.method = methodName;
+			return c;
 		}
+
+		/// <summary>Stops this behaviour's coroutines that were started by that method name.</summary>
+		public void StopCoroutine(string methodName) { EngineHost.StopCoroutines(this, methodName); }
 
 		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 

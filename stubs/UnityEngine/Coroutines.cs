@@ -10,6 +10,7 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
+		internal string method;
 		internal bool done;
 		internal object wait;
 		internal int waitFrame;

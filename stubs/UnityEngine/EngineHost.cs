@@ -266,10 +266,10 @@ namespace UnityEngine
 					Step(w);
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
+		internal static void StopCoroutines(MonoBehaviour owner, string method = null)
 		{
 			foreach (Coroutine c in coroutines.ToArray())
-				if (ReferenceEquals(c.owner, owner))
+				if (ReferenceEquals(c.owner, owner) && (method == null || c.method == method))
 				{
 					c.done = true;
 					coroutines.Remove(c);
