@@ -32,7 +32,9 @@ public sealed class OnWebAffectWorm : MonoBehaviour {
   }
 
   void OnDeath() {
-    // The call only builds an iterator and never runs it, so nothing in OnUnweb happens here.
-    OnUnweb();
+    // A webbed worm breaks its web as it dies, as OnWebAffectUnit does with its snare.
+    if (headWeb.activeSelf) {
+      StartCoroutine(OnUnweb());
+    }
   }
 }
