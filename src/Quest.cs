@@ -146,7 +146,7 @@ public sealed class Quest {
 
 		// New units beyond oldUnits.Count find no unit to remove and no generator to inherit. They
 		// are placed near the old hexes in round-robin, so 5 new units for 2 old hexes use hex
-		// 0,1,0,1,0. An empty oldUnits makes the modulo divide by zero.
+		// 0,1,0,1,0. An empty oldHexIDs makes the modulo divide by zero.
 		for (int i = 0; i < newUnits.Count; i++) {
 			UnitGenerator generator = null;
 			if (i < oldUnits.Count) {
@@ -156,7 +156,7 @@ public sealed class Quest {
 
 			// FindAvailableHex returns -1 when the hex and all its traversable neighbours are
 			// occupied, and the unit is then skipped.
-			int hexID = FindAvailableHex(oldHexIDs[i % oldUnits.Count]);
+			int hexID = FindAvailableHex((i < oldUnits.Count) ? oldUnits[i].hexID : oldHexIDs[i % oldHexIDs.Count]);
 			if (hexID >= 0) {
 				newUnits[i].playerID = humanPlayerID;
 				Unit createdUnit = CreateUnit(hexID, newUnits[i]);
@@ -172,7 +172,7 @@ public sealed class Quest {
 			foreach (Unit newMech in newMechs) {
 				// This uses the quest id rather than a per-mech index, so every leftover mech
 				// starts its search from the same old hex.
-				int hexID = FindAvailableHex(oldHexIDs[id % oldUnits.Count]);
+				int hexID = FindAvailableHex(oldHexIDs[id % oldHexIDs.Count]);
 				if (hexID >= 0) {
 					newMech.playerID = humanPlayerID;
 					CreateUnit(hexID, newMech);
