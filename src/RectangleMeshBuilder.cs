@@ -49,8 +49,8 @@ public class RectangleMeshBuilder {
     var mesh = new Mesh();
     mesh.name = name;
 
-    mesh.vertices = CreateVertices(size);
-    mesh.uv = CreateUV();
+    mesh.vertices = Duplicate(CreateVertices(size));
+    mesh.uv = Duplicate(CreateUV());
     mesh.triangles = CreateDoubleSidedTriangles();
 
     mesh.RecalculateNormals();
@@ -67,8 +67,8 @@ public class RectangleMeshBuilder {
     var mesh = new Mesh();
     mesh.name = name;
 
-    mesh.vertices = CreateVertices(size);
-    mesh.uv = CreateUV(rect);
+    mesh.vertices = Duplicate(CreateVertices(size));
+    mesh.uv = Duplicate(CreateUV(rect));
     mesh.triangles = CreateDoubleSidedTriangles();
 
     mesh.RecalculateNormals();
@@ -155,16 +155,23 @@ public class RectangleMeshBuilder {
     triangles[5] = 3;
     //// back vertices
     // sets first triangle from top left vertex and moving clock-wise
-    triangles[6] = 0;
+    triangles[6] = 4;
     // The same triangles with reversed winding face -y, so the square renders from both sides. The
-    // duplicated vertices share normals, so lighting only suits one side.
-    triangles[7] = 1;
-    triangles[8] = 2;
+    // duplicated vertices get their own normals, so both sides are lit.
+    triangles[7] = 5;
+    triangles[8] = 6;
     // sets second triangle from bottom right vertex and moving counter clock-wise
-    triangles[9] = 1;
-    triangles[10] = 3;
-    triangles[11] = 2;
+    triangles[9] = 5;
+    triangles[10] = 7;
+    triangles[11] = 6;
     return triangles;
+  }
+
+  private static T[] Duplicate<T>(T[] source) {
+    var result = new T[source.Length * 2];
+    source.CopyTo(result, 0);
+    source.CopyTo(result, source.Length);
+    return result;
   }
 	#endregion
 }
