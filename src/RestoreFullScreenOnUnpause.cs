@@ -7,7 +7,7 @@ public class RestoreFullScreenOnUnpause : MonoBehaviour {
 
     void OnApplicationFocus(bool paused)
     {
-        if (!paused)
+        if (paused)
         {
             TelneRenSettings.ToggleFullScreen(true);
             Destroy(this);
