@@ -93,7 +93,7 @@ namespace TelneRen.Backend {
 					// Created on first access and kept for the rest of the session, so any token
 					// saved under "auth_token" is read once, here.
 					instance = new DataService(new DataServiceConfig(enviro) { 
-					                                               SecurityToken = PlayerPrefs.GetString("auth_token")
+					                                               SecurityToken = PlayerPrefs.HasKey("auth_token") ? PlayerPrefs.GetString("auth_token") : null
 					});
 					if (!string.IsNullOrEmpty(local)) {
 						instance.config.Host = local.Substring(0, local.LastIndexOf(':'));
@@ -452,9 +452,10 @@ namespace TelneRen.Backend {
 					}
 
 	                // Any response may carry a new token, and it replaces the stored one; it is
-	                // kept only in memory and is not written to PlayerPrefs here.
+	                // kept in memory and written to PlayerPrefs under "auth_token".
 	                if (res.headers.Contains("X-Authorization-Token")) {
 	                    config.SecurityToken = res.headers.Get("X-Authorization-Token");
+	                    PlayerPrefs.SetString("auth_token", config.SecurityToken);
 	                }
 
 	                if (res.status >= 400) { // Handle an error with JSON
@@ -474,9 +475,9 @@ namespace TelneRen.Backend {
 
 	                    callback(error, response);
 	                } else if (res.status == 200 || res.status == 204) { // Non-error JSON
-	                    // The body is parsed only for 200 with the exact type "application/json";
-	                    // with a charset suffix, R stays at its default.
-	                    if (res.status == 200 && res.headers.Get("Content-Type") == "application/json") {
+	                    // The body is parsed only for 200 with a type starting with "application/json";
+	                    // a charset suffix is allowed.
+	                    if (res.status == 200 && (res.headers.Get("Content-Type") ?? "").StartsWith("application/json")) {
 	                        response = LitJson.JsonMapper.ToObject<R>(res.Text);
 	                    } else if (typeof(R) == typeof(EmptyResponse)) {
 	                        response = (R)(object)new EmptyResponse();
