@@ -275,7 +275,7 @@ public sealed class TerminaEncounter : Encounter
 		else
 		{
 			eventManager.SendEvent(new SendMessageResponse(0, quest.id, unit.id, "StartFatigued", null, true, "TerminaBehaviour"));
-			state = State.CheckMelee;
+			state = State.Fatigued;
 		}
 		eventManager.SendEvent(new CameraResumeResponse(0, quest.id, 1f, 0f));
 		unit.actionPoints -= unit.actionPointsPerTurn;
