@@ -33,6 +33,7 @@ public class UberEndUI : MonoBehaviour
         string username = TelneRenState.Instance.account.username;
         // Capitalizes the first letter; this throws if the username is empty.
         username = Char.ToUpper(username[0]) + username.Substring(1);
+        userNameLabel.text = username;
 
         continueButton.SetActive(true);
 
