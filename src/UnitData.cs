@@ -75,6 +75,8 @@ public class UnitData {
                 Unit unit = this.units[i];
                 // info
                 int hexID = unit.hexID;
+                // Units off the map (pilots inside mechs) keep hexID -1.
+                if (hexID < 0) continue;
                 // Hex ids are row-major over the old width. E.g. width 10, hex 23 gives x=3, y=2;
                 // with left=1, bottom=0 and new width 12 it becomes 2*12+4 = 28.
                 int x     = (hexID % initialWidth) + left;
@@ -85,6 +87,7 @@ public class UnitData {
                     removeUnits.Add(unit);
                     this.units.RemoveAt(i);
                     this.unitIDUnits.Remove(unitID);
+                    this.playerIDUnits[ unit.playerID ].Remove( unit.memberID );
                     continue;
                 }
                 // update
@@ -107,10 +110,6 @@ public class UnitData {
             this.FindUnitByHexID( unit.hexID ) == null) {
             unitID   = (unitID >= 0) ? unitID : this.NextUniqueID();
             unit.id = unitID;
-            units.Add( unit );
-            this.unitIDUnits.Add( unitID, unit );
-
-            this.UpdateHexFootprint( unit.id, unit.hexID );
 
             // Update SortedList. ( playerID --> SortedList< memberID, Unit > )
             int playerID = unit.playerID;
@@ -131,6 +130,10 @@ public class UnitData {
             }
             // SortedList.Add throws if this member id is already used for the player.
             memberList.Add( unit.memberID, unit );
+            units.Add( unit );
+            this.unitIDUnits.Add( unitID, unit );
+
+            this.UpdateHexFootprint( unit.id, unit.hexID );
             return true;
         } else {
             return false;
@@ -150,8 +153,9 @@ public class UnitData {
         this.BuildDictionary();
         Unit unit = GetUnitByID( unitID );
         if (unit != null) {
-            if (UpdateHexFootprint( unitID, hexID ))
-                unit.hexID = hexID;
+            if (!UpdateHexFootprint( unitID, hexID ))
+                return false;
+            unit.hexID = hexID;
             return true;
         } else {
             return false;
@@ -159,36 +163,38 @@ public class UnitData {
     }
 
     /// <summary>
-    /// The old footprint is released before the new one is checked, so the unit's own former hexes
+    /// The new footprint is checked before the old one is released; hexes the unit already holds
     /// never count as conflicts. hexID -1 only releases.
     /// </summary>
     bool UpdateHexFootprint( int unitID, int hexID ) {
         Unit unit = GetUnitByID(unitID);
         if (unit != null) {
+            // Check new hex
+            List<Hex> toHexes = (hexID >= 0) ? hexData.GetHexesInHexagon( hexID, unit.footprintSize ) : new List<Hex>();
+            foreach( Hex hex in toHexes ) {
+                // A hex already held by this same unit is not a conflict.
+                if (hexIDUnits.ContainsKey( hex.id )) {
+                    if (hexIDUnits[ hex.id ] != unit)
+                        return false;
+                    // else nothing to do
+                } 
+            }
+
             // Release previous hex
             if (unit.hexID >= 0) {
                 List<Hex> fromHexes = hexData.GetHexesInHexagon( unit.hexID, unit.footprintSize );
                 foreach( Hex hex in fromHexes ) {
-                    this.hexIDUnits.Remove( hex.id );
+                    Unit owner;
+                    if (this.hexIDUnits.TryGetValue( hex.id, out owner ) && owner == unit)
+                        this.hexIDUnits.Remove( hex.id );
                 }
             }
 
             // Acquire new hex
-            if (hexID >= 0) {
-                List<Hex> toHexes = hexData.GetHexesInHexagon( hexID, unit.footprintSize );
-                foreach( Hex hex in toHexes ) {
-                    // A hex already held by this same unit is not a conflict.
-                    if (hexIDUnits.ContainsKey( hex.id )) {
-                        if (hexIDUnits[ hex.id ] != unit)
-                            return false;
-                        // else nothing to do
-                    } 
-                }
-                // Written in a second pass so nothing is claimed until every hex has passed the
-                // check.
-                foreach( Hex hex in toHexes ) {
-                    this.hexIDUnits[ hex.id ] = unit;
-                }
+            // Written in a second pass so nothing is claimed until every hex has passed the
+            // check.
+            foreach( Hex hex in toHexes ) {
+                this.hexIDUnits[ hex.id ] = unit;
             }
             return true;
         } else {
@@ -258,8 +264,8 @@ public class UnitData {
             // move to new hex, if possible
             int hexID = unit.hexID;
             if (old.hexID != hexID) {
-                UpdateHexFootprint( unit.id, hexID );
-                old.hexID = hexID;
+                if (UpdateHexFootprint( unit.id, hexID ))
+                    old.hexID = hexID;
             }
 
             // check member
@@ -307,7 +313,7 @@ public class UnitData {
         BuildDictionary();
         foreach (Unit unit in units) {
             if (unit.playerID == playerID) {
-                unit.playerID = -1;
+                UpdateUnitPlayerID( unit.id, -1 );
             }
         }
     }
@@ -448,7 +454,10 @@ public class UnitData {
                 this.nextUniqueID = Math.Max( unit.id, this.nextUniqueID );
             }
         }
-        return ++this.nextUniqueID;
+        do {
+            ++this.nextUniqueID;
+        } while (this.unitIDUnits.ContainsKey( this.nextUniqueID ));
+        return this.nextUniqueID;
     }
 
 }
