@@ -77,7 +77,7 @@ public class WelcomeUI : MonoBehaviour
 		GA.API.Design.NewEvent("welcome:button:login");
 		HideButtons();
 		SetActiveLoadingDisplay(true);
-		StartCoroutine("Login", Login());
+		StartCoroutine("Login");
 	}
 
 	void HideButtons()

@@ -151,7 +151,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the named method (with the value if it takes one) and runs what it returns.</summary>
-		public Coroutine StartCoroutine(string methodName, object value)
+		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
 			object result;
 			if (!EngineHost.TryCall(this, methodName, value, value != null, out result))
