@@ -671,8 +671,8 @@ public sealed class Quest {
 		}
 		em.SendEvent(new UnitAttackResponse(0, id, attackerID, targetID, target.health, attackName)); // id = questID
 
-		// This checks the attacker's stealthLock, not the target's.
-		if (target.IsSpecialAbilityActive(SpecialAbility.Type.Stealth) && !attacker.stealthLock) {
+		// The target's own stealthLock keeps its stealth, as in DamageUnit.
+		if (target.IsSpecialAbilityActive(SpecialAbility.Type.Stealth) && !target.stealthLock) {
 			target.ToggleSpecialAbility(SpecialAbility.Type.Stealth);
 			em.SendEvent(new ToggleStealthResponse(0, id, targetID, false)); // id = questID
 		}
