@@ -296,7 +296,7 @@ public sealed class TerminaEncounter : Encounter
 		while(allHex.Count > 0)
 		{
 			// Random.Next excludes the upper bound.
-			int index = rng.Next(0, allHex.Count-1);
+			int index = rng.Next(0, allHex.Count);
 			Hex interestingHex = allHex[index];
 			allHex.RemoveAt(index);
 			
