@@ -490,7 +490,7 @@ namespace TelneRen.Tests
 
 		/// <summary>What the screens tell apart: a refusal (GenericError with the server's status and text), a
 		/// form error (FormError, one entry per field) and no connection (status -2, no field errors); protected
-		/// routes need the token a login hands out.</summary>
+		/// routes need the token a login hands out, which a restart reads back.</summary>
 		[Fact]
 		public void ErrorsAndToken()
 		{
@@ -503,6 +503,9 @@ namespace TelneRen.Tests
 			buy = Call<GenericError, Redirect>(cb => DataService.Instance.PaypalPurchase(new PaypalPurchase("0000010001", "usd"), cb));
 			Assert.Null(buy.error);
 			Assert.StartsWith("http://127.0.0.1:" + LocalBackend.Port + "/purchase/paypal/checkout?token=EC-", buy.result.redirectUrl);
+			Assert.True(Call<GenericError, AuthStatus>(cb => DataService.Instance.Authenticate(cb)).result.success);
+			// after a restart (a new DataService, as on first use) the stored token still signs in
+			typeof(DataService).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 			Assert.True(Call<GenericError, AuthStatus>(cb => DataService.Instance.Authenticate(cb)).result.success);
 
 			FormError form = Call<FormError, EmptyResponse>(cb => DataService.Instance.Register(new RegisterAccount("no", "", 0), cb)).error;

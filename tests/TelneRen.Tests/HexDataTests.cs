@@ -5,7 +5,8 @@ using Xunit;
 
 namespace TelneRen.Tests
 {
-	/// <summary>The map's hex grid, layers and the level statistics the end screens read.</summary>
+	/// <summary>The map's hex grid, the units' footprints on it, layers and the level statistics the end
+	/// screens read.</summary>
 	public class HexDataTests
 	{
 		// Top corners as HexMeshBuilder lays them out for hexScale 1; wall i runs from corner i to i+1.
@@ -88,6 +89,22 @@ namespace TelneRen.Tests
 			Assert.Equal(expected, data.CheckLineOfSight(0, 12, out between));
 			Assert.Equal(expected, data.CheckLineOfSight(12, 0));
 			Assert.Equal(new[] { 3, 6, 9 }, between.Select(h => h.id));
+		}
+
+		[Fact]
+		public void AMoveWhoseFootprintMeetsAnotherUnitFailsAndKeepsTheUnitWhereItWas()
+		{
+			UnitData units = new UnitData { hexData = new HexData(1f, 1f, 8, 8) };
+			Unit boss = new Unit { hexID = 18, footprintSize = 1 };
+			Unit grub = new Unit { hexID = 20 };
+			Assert.True(units.AddUnit(boss));
+			Assert.True(units.AddUnit(grub));
+			// centred on 19, the boss would cover the grub's hex 20
+			Assert.False(units.MoveUnit(boss.id, 19));
+			Assert.Equal(18, boss.hexID);
+			foreach (Hex hex in units.hexData.GetHexesInHexagon(18, 1))
+				Assert.Same(boss, units.FindUnitByHexID(hex.id));
+			Assert.Same(grub, units.FindUnitByHexID(20));
 		}
 
 		[Fact]

@@ -337,6 +337,22 @@ namespace TelneRen.Tests
 		}
 
 		[Fact]
+		public void AMoveStoppedByAStealthedEnemyEndsOnTheHexBeforeItOnServerAndClient()
+		{
+			Scenario scn = TelneRenAsset.LoadScenario("Level 1-1", "Story Mode");
+			scn.name = scn.metadata.scenarioName = "Ambush";
+			// the grub lies stealthed on Blaze's way to 27 (9, 17, 26, 27), which pathing lets him cross
+			scn.unitData.MoveUnit(Grub, 26);
+			scn.unitData.GetUnitByID(Grub).SpecialAbilities = new List<SpecialAbility> { new SpecialAbility { type = SpecialAbility.Type.Stealth, active = true } };
+			TelneRenAsset.SaveScenario(scn);
+			game.Start("Level 1-1", "Ambush");
+			game.Click(27);
+			game.AssertUnit(Blaze, 17, 10);
+			Assert.Same(game.Server(Blaze), game.ServerQuest.unitData.FindUnitByHexID(17));
+			Assert.Equal(1, game.Server(Blaze).actionPoints);
+		}
+
+		[Fact]
 		public void ABonusMoveEndingOnATriggerHexCostsBothPoints()
 		{
 			SaveScriptedLevel();
