@@ -155,8 +155,8 @@ public class EditHexRenderer : MonoBehaviour
         GameObject mesh = meshObjects[id];
         //
         mesh.transform.position = hexData.GetHexPosition(hex);
-        var hexRenderer = mesh.GetComponent<HexMesh>();
-        hexRenderer.Build(hex, hexData, layerData, hexMat, travMat, losMat);
+        var hexMesh = mesh.GetComponent<HexMesh>();
+        hexMesh.Build(hex, hexData, layerData, hexMat, travMat, losMat);
       }
       else
       {
@@ -186,8 +186,8 @@ public class EditHexRenderer : MonoBehaviour
       else if (collideMeshObjects.ContainsKey(coord)) // rebuild
       {
         var go = collideMeshObjects[coord];
-        var colRenderer = go.GetComponent<HexCollideMesh>();
-        colRenderer.Rebuild(hexData);
+        var collideMesh = go.GetComponent<HexCollideMesh>();
+        collideMesh.Rebuild(hexData);
       }
       else // create
       {
@@ -252,12 +252,11 @@ public class EditHexRenderer : MonoBehaviour
     var hexCols = mapWidth / 10 + (mapWidth % 10 > 0 ? 1 : 0);
     var hexRows = mapHeight / 10 + (mapHeight % 10 > 0 ? 1 : 0);
 
-    // Coord2 takes y then x here, so the outer loop over hexCols supplies the block's x.
-    for (var y = 0; y < hexCols; ++y)
+    for (var x = 0; x < hexCols; ++x)
     {
-      for (var x = 0; x < hexRows; ++x)
+      for (var y = 0; y < hexRows; ++y)
       {
-        var coord = new Coord2(y, x);
+        var coord = new Coord2(x, y);
         if (HasMeshIn(coord))
         {
           CreateCollideMesh(coord);
@@ -290,8 +289,8 @@ public class EditHexRenderer : MonoBehaviour
     // Possibly required for object data and proper mouse picking
     go.transform.position = hexData.GetHexPosition(hex);
     //
-    var renderer = go.AddComponent<HexMesh>();
-    renderer.Build(hex, hexData, layerData, hexMat, travMat, losMat);
+    var hexMesh = go.AddComponent<HexMesh>();
+    hexMesh.Build(hex, hexData, layerData, hexMat, travMat, losMat);
 
     // Add to dictionary
     meshObjects.Add(id, go);
@@ -302,8 +301,8 @@ public class EditHexRenderer : MonoBehaviour
     var go = new GameObject(string.Format("CollideMesh_{0}_{1}", coord.x, coord.y));
     go.transform.parent = transform;
     //
-    var renderer = go.AddComponent<HexCollideMesh>();
-    renderer.Build(coord, hexData);
+    var collideMesh = go.AddComponent<HexCollideMesh>();
+    collideMesh.Build(coord, hexData);
 
     // Add to dictionary
     collideMeshObjects.Add(coord, go);

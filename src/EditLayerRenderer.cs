@@ -105,10 +105,10 @@ public class EditLayerRenderer : MonoBehaviour
       // layer events or map creation.
       if (layerObjects.ContainsKey(id))
       {
-        var hexLayer = layerData.GetHexLayerID(id);
+        var layerID = layerData.GetHexLayerID(id);
 
         // Actually update layer entity
-        UpdateLayerObject(id, hexLayer);
+        UpdateLayerObject(id, layerID);
       }
     }
   }
@@ -118,10 +118,10 @@ public class EditLayerRenderer : MonoBehaviour
     foreach (var hexLayer in evt.hexLayers)
     {
       var hexID = hexLayer.hexID;
-      var id = hexLayer.layerID;
+      var layerID = hexLayer.layerID;
 
       // A layer id of -1 clears the hex, removing its indicator if one exists.
-      if (id == -1)
+      if (layerID == -1)
       {
         if (layerObjects.ContainsKey(hexID))
         {
@@ -133,11 +133,11 @@ public class EditLayerRenderer : MonoBehaviour
       {
         if (layerObjects.ContainsKey(hexID))
         {
-          UpdateLayerObject(hexID, id);
+          UpdateLayerObject(hexID, layerID);
         }
         else
         {
-          CreateLayerObject(hexID, id);
+          CreateLayerObject(hexID, layerID);
         }
       }
     }

@@ -1,9 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-/// <summary>
-/// The class name differs from the file name, EditLightingRenderer.cs.
-/// </summary>
 [ExecuteInEditMode]
 public sealed class EditLightRenderer : MonoBehaviour
 {
@@ -74,9 +71,9 @@ public sealed class EditLightRenderer : MonoBehaviour
       {
         LoadLightmapSettings(defaultLightmapping);
 
-        foreach (var grup in defaultLightmapping.probeGroups)
+        foreach (var probeGroup in defaultLightmapping.probeGroups)
         {
-          AddProbeGroup(grup);
+          AddProbeGroup(probeGroup);
         }
       }
     }
@@ -242,8 +239,8 @@ public sealed class EditLightRenderer : MonoBehaviour
     GameObject probeGroupObj;
     if (probeGroupObjects.TryGetValue(probeGroupID, out probeGroupObj))
     {
-      var lightEntity = probeGroupObj.GetComponent<LightProbeGroupEntity>();
-      lightEntity.UpdateProbeGroup();
+      var probeGroupEntity = probeGroupObj.GetComponent<LightProbeGroupEntity>();
+      probeGroupEntity.UpdateProbeGroup();
     }
   }
 

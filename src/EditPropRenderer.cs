@@ -185,8 +185,8 @@ public class EditPropRenderer : MonoBehaviour
     go.transform.localScale = prop.scale;
 
     // Attach PropEntity Component
-    var prefab = go.AddComponent<PropEntity>();
-    prefab.Prop = prop;
+    var propEntity = go.AddComponent<PropEntity>();
+    propEntity.Prop = prop;
 
     // add to dictionary
     propObjects.Add(prop.id, go);

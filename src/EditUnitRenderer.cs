@@ -109,7 +109,6 @@ public class EditUnitRenderer : UnityEngine.MonoBehaviour
     }
     private void OnPickUnit(PickUnitEvent evt)
     {
-        int id = evt.unitID;
     }
 
     private void AddUnit(Unit unit)

@@ -186,29 +186,27 @@ public sealed class EditWaypointRenderer : UnityEngine.MonoBehaviour
                 {
                     int hexID = unit.PatrolHexIDs[i];
                     
-                    List<string> indicies;
-                    if (!uniqueWaypoints.TryGetValue(hexID, out indicies))
+                    List<string> indices;
+                    if (!uniqueWaypoints.TryGetValue(hexID, out indices))
                     {
-                        indicies = new List<string>();
-                        uniqueWaypoints.Add(hexID, indicies);
+                        indices = new List<string>();
+                        uniqueWaypoints.Add(hexID, indices);
                     }
-                    indicies.Add( (i+1).ToString() );
+                    indices.Add( (i+1).ToString() );
                 }
 
-                List<string> strIndicies;                
                 foreach (int hexID in uniqueWaypoints.Keys)
                 {
                     if (this.waypointObjects.TryGetValue(hexID, out start))
                     {
-                        strIndicies = uniqueWaypoints[hexID];
-                        this.DrawHandle(start, strIndicies.ToArray());
+                        this.DrawHandle(start, uniqueWaypoints[hexID].ToArray());
                     }
                 }
 
             }
         }
     }
-    private void DrawHandle(GameObject wp, string[] indicies)
+    private void DrawHandle(GameObject waypoint, string[] indices)
     {
     }
     private void DrawArrow(Vector3 start, Vector3 end)

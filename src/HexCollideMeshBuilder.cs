@@ -32,20 +32,20 @@ public class HexCollideMeshBuilder
     /// </summary>
     public Mesh CreateCollideMesh(Hex hex, string name = "")
     {
-        Hex[] hexes = new Hex[6];
+        Hex[] neighbours = new Hex[6];
         for (int i = 0; i < 6; i++)
         {
-            hexes[i] = hexData.GetNeighbour(hex, i);
+            neighbours[i] = hexData.GetNeighbour(hex, i);
         }
 
-        int[] t = CreateTriangles(hex, hexes);
+        int[] triangles = CreateTriangles(hex, neighbours);
 
         Mesh mesh = new Mesh();
         Coord2 coord = hexData.GetCoord(hex.id);
         mesh.name = string.Format("{0}_{1}_{2}", name, coord.x, coord.y);
-        mesh.vertices = CreateVertices(hex, hexes);
-        mesh.uv = CreateUV(hex, hexes);
-        mesh.triangles = t;
+        mesh.vertices = CreateVertices(hex, neighbours);
+        mesh.uv = CreateUV(hex, neighbours);
+        mesh.triangles = triangles;
         mesh.RecalculateNormals();
         mesh.RecalculateBounds();
         // Not optimized: Optimize may reorder the triangles, and HexCollideMesh maps a hit to its
@@ -164,7 +164,7 @@ public class HexCollideMeshBuilder
         }
     }
 
-    private int CreateSideFaceTriangles(ref List<int> triangles, Hex top, Hex side, int id)
+    private int CreateSideFaceTriangles(ref List<int> triangles, Hex top, Hex side, int nextVertex)
     {
         if (side != null && !side.empty)
         {
@@ -172,17 +172,17 @@ public class HexCollideMeshBuilder
             {
                 // Two triangles over the four wall vertices. The index order sets which way the
                 // wall faces.
-                triangles.Add(id);
-                triangles.Add(id + 2);
-                triangles.Add(id + 1);
-                triangles.Add(id + 1);
-                triangles.Add(id + 2);
-                triangles.Add(id + 3);
+                triangles.Add(nextVertex);
+                triangles.Add(nextVertex + 2);
+                triangles.Add(nextVertex + 1);
+                triangles.Add(nextVertex + 1);
+                triangles.Add(nextVertex + 2);
+                triangles.Add(nextVertex + 3);
                 // Returns the next free vertex index, unchanged when no wall is added.
-                id += 4;
+                nextVertex += 4;
             }
         }
 
-        return id;
+        return nextVertex;
     }
 }

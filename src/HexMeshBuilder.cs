@@ -30,20 +30,20 @@ public class HexMeshBuilder {
         mesh.name = string.Format("{0}_{1}_{2}", name, coord.x, coord.y);
 
         // neighbours
-        Hex[] hexes = new Hex[6];
+        Hex[] neighbours = new Hex[6];
 
         // Slot i is neighbour direction i. Side face i uses edge corners i and i+1, so the index
         // order must match GetNeighbour.
         for (int i = 0; i < 6; ++i)
-            hexes[i] = hexData.GetNeighbour(hex, i);
+            neighbours[i] = hexData.GetNeighbour(hex, i);
 
         // vertices
 
-        mesh.vertices = CreateVertices(hex, hexes);
+        mesh.vertices = CreateVertices(hex, neighbours);
         // Vertices, UVs and triangles must be built in the same order with the same neighbour
         // tests. Each wall adds 12 + 4k entries to each, where k is the number of loop rows.
-        mesh.uv = CreateUV(hex, hexes);
-        mesh.triangles = CreateTriangles(hex, hexes);
+        mesh.uv = CreateUV(hex, neighbours);
+        mesh.triangles = CreateTriangles(hex, neighbours);
 
         // calculate misc data
         mesh.RecalculateNormals();
@@ -142,15 +142,15 @@ public class HexMeshBuilder {
                 3, 4, 5,
             };
 
-        int id = 6;
+        int nextVertex = 6;
 
         // add bar triangles
-        id = CreateSideFaceTriangles(ref triangles, hex, hexes[0], id);
-        id = CreateSideFaceTriangles(ref triangles, hex, hexes[1], id);
-        id = CreateSideFaceTriangles(ref triangles, hex, hexes[2], id);
-        id = CreateSideFaceTriangles(ref triangles, hex, hexes[3], id);
-        id = CreateSideFaceTriangles(ref triangles, hex, hexes[4], id);
-        id = CreateSideFaceTriangles(ref triangles, hex, hexes[5], id);
+        nextVertex = CreateSideFaceTriangles(ref triangles, hex, hexes[0], nextVertex);
+        nextVertex = CreateSideFaceTriangles(ref triangles, hex, hexes[1], nextVertex);
+        nextVertex = CreateSideFaceTriangles(ref triangles, hex, hexes[2], nextVertex);
+        nextVertex = CreateSideFaceTriangles(ref triangles, hex, hexes[3], nextVertex);
+        nextVertex = CreateSideFaceTriangles(ref triangles, hex, hexes[4], nextVertex);
+        nextVertex = CreateSideFaceTriangles(ref triangles, hex, hexes[5], nextVertex);
 
         return triangles.ToArray();
     }
@@ -265,10 +265,10 @@ public class HexMeshBuilder {
     }
 
     /// <summary>
-    /// Returns the next free vertex index. Each quad here uses four vertices as two triangles: (id,
-    /// id+2, id+1) and (id+1, id+2, id+3).
+    /// Returns the next free vertex index. Each quad here uses four vertices as two triangles: (nextVertex,
+    /// nextVertex+2, nextVertex+1) and (nextVertex+1, nextVertex+2, nextVertex+3).
     /// </summary>
-    private int CreateSideFaceTriangles(ref List<int> triangles, Hex top, Hex side, int id)
+    private int CreateSideFaceTriangles(ref List<int> triangles, Hex top, Hex side, int nextVertex)
     {
         if (side != null && !side.empty)
         {
@@ -277,50 +277,50 @@ public class HexMeshBuilder {
 
             if (hFrom > hTo)
             {
-                triangles.Add(id);
-                triangles.Add(id + 2);
-                triangles.Add(id + 1);
-                triangles.Add(id + 1);
-                triangles.Add(id + 2);
-                triangles.Add(id + 3);
-                id += 4;
+                triangles.Add(nextVertex);
+                triangles.Add(nextVertex + 2);
+                triangles.Add(nextVertex + 1);
+                triangles.Add(nextVertex + 1);
+                triangles.Add(nextVertex + 2);
+                triangles.Add(nextVertex + 3);
+                nextVertex += 4;
 
                 if (hFrom - hTo > hexData.hexStep)
                 {
                     var h = hFrom - hexData.hexStep * 5;
                     while (h > hTo)
                     {
-                        triangles.Add(id);
-                        triangles.Add(id + 2);
-                        triangles.Add(id + 1);
-                        triangles.Add(id + 1);
-                        triangles.Add(id + 2);
-                        triangles.Add(id + 3);
-                        id += 4;
+                        triangles.Add(nextVertex);
+                        triangles.Add(nextVertex + 2);
+                        triangles.Add(nextVertex + 1);
+                        triangles.Add(nextVertex + 1);
+                        triangles.Add(nextVertex + 2);
+                        triangles.Add(nextVertex + 3);
+                        nextVertex += 4;
 
                         h -= hexData.hexStep * 5;
                     }
                 }
 
-                triangles.Add(id);
-                triangles.Add(id + 2);
-                triangles.Add(id + 1);
-                triangles.Add(id + 1);
-                triangles.Add(id + 2);
-                triangles.Add(id + 3);
-                id += 4;
+                triangles.Add(nextVertex);
+                triangles.Add(nextVertex + 2);
+                triangles.Add(nextVertex + 1);
+                triangles.Add(nextVertex + 1);
+                triangles.Add(nextVertex + 2);
+                triangles.Add(nextVertex + 3);
+                nextVertex += 4;
 
-                triangles.Add(id);
-                triangles.Add(id + 2);
-                triangles.Add(id + 1);
-                triangles.Add(id + 1);
-                triangles.Add(id + 2);
-                triangles.Add(id + 3);
-                id += 4;
+                triangles.Add(nextVertex);
+                triangles.Add(nextVertex + 2);
+                triangles.Add(nextVertex + 1);
+                triangles.Add(nextVertex + 1);
+                triangles.Add(nextVertex + 2);
+                triangles.Add(nextVertex + 3);
+                nextVertex += 4;
             }
         }
 
-        return id;
+        return nextVertex;
     }
     #endregion
 }

@@ -12,8 +12,8 @@ public class HexOperation : Operation {
 
     public override Operation Clone() {
         HexOperation op = CreateHexOperation();
-        foreach( Hex _ in this.hexes ) {
-            op.Add( _ );
+        foreach( Hex hex in this.hexes ) {
+            op.Add( hex );
         }
         return op;
     }
@@ -27,8 +27,7 @@ public class HexOperation : Operation {
         HexOperation op = CreateHexOperation();
         foreach( Hex hex in this.hexes) {
             // Read before UpdateHexes so the snapshot holds the values from before the change.
-            Hex _ = map.hexData.GetHex( hex.id );
-            op.Add( _ );
+            op.Add( map.hexData.GetHex( hex.id ) );
         }
         map.UpdateHexes( hexes );
         return op;

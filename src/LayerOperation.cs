@@ -12,8 +12,8 @@ public class LayerOperation : Operation {
 
     public override Operation Clone() {
         LayerOperation op = CreateLayerOperation();
-        foreach( HexLayer _ in this.hexLayers ) {
-            op.Add( _ );
+        foreach( HexLayer hexLayer in this.hexLayers ) {
+            op.Add( hexLayer );
         }
         return op;
     }

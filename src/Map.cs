@@ -201,19 +201,19 @@ public class Map
 					hexOp = HexOperation.CreateHexOperation();
 				}
 				hexOp.Add(hex);
-				float avgHexHeight = 0f;
+				float neighbourHeightSum = 0f;
 				int hexCount = 0;
 				for (int j = 0; j < 6; ++j)
 				{
 					Hex neighbour = this.hexData.GetNeighbour(hex, j);
 					if (neighbour != null && !neighbour.empty)
 					{
-						avgHexHeight += neighbour.height;
+						neighbourHeightSum += neighbour.height;
 						++hexCount;
 					}
 				}
 				// With no filled neighbours the delta is zero, avoiding a divide by zero.
-				float delta = hexCount > 0 ? avgHexHeight / hexCount - hex.height : 0f;
+				float delta = hexCount > 0 ? neighbourHeightSum / hexCount - hex.height : 0f;
 				float oldHeight = this.hexData.GetHexHeight(hex);
 				// Step factor is sqrt(weight*10)/10: weight 0.1 moves 10% of the gap, weight 1
 				// about 32%.
@@ -638,7 +638,7 @@ public class Map
 		else
 		{
 			int i = this.undoList.Count - 1;
-			this.undoList[i] = (Operation)this.undoList[i].Merge(op);
+			this.undoList[i] = this.undoList[i].Merge(op);
 		}
 		foreach (Operation redoOp in this.redoList)
 		{

@@ -226,12 +226,12 @@ public sealed class PropData : IEnumerable<Prop> {
 	/// <summary>
 	/// Matches any resource path containing "Dummy"; a null path would throw.
 	/// </summary>
-	private static Predicate<Prop> ls = (p) => p.resourcePath.Contains("Dummy");
+	private static Predicate<Prop> isDummyProp = (p) => p.resourcePath.Contains("Dummy");
 
 	private void BuildDictionary() {
 		if (this.propIDProps == null || this.hexIDProps == null) {
 			//remove any old dummy props
-			this.props.RemoveAll(ls); //this is much faster than foreach
+			this.props.RemoveAll(isDummyProp); //this is much faster than foreach
 
 			//older versions didn't use the IDGenerator
 			if (this.idGen.Count < this.props.Count) {

@@ -461,7 +461,7 @@ public sealed class Scenario
 		else 
 		{
 			int last = undoList.Count - 1;
-			undoList[ last ] = (Operation)undoList[ last ].Merge( op );
+			undoList[ last ] = undoList[ last ].Merge( op );
 		}
 		
 		foreach ( var o in redoList )

@@ -347,7 +347,7 @@ public static class TelneRenAsset
   {
     Refresh();
 
-    string resourceName = GetDialogResouce(mapName, scenarioName);
+    string resourceName = GetDialogResource(mapName, scenarioName);
 
     DialogRoot dialog = null;
     TextAsset binAsset = TelneRenCache.Load<TextAsset>(resourceName);
@@ -429,10 +429,9 @@ public static class TelneRenAsset
       Debug.LogError("Cannot save null build artifact " + BUILD_FULL_PATH);
       return;
     }
-    string fullPath = BUILD_FULL_PATH;
     try
     {
-      using (StreamWriter outfile = new StreamWriter(fullPath))
+      using (StreamWriter outfile = new StreamWriter(BUILD_FULL_PATH))
       {
         var jsonWriter = new JsonWriter(outfile);
         JsonMapper.ToJson(artifact, jsonWriter);
@@ -525,7 +524,7 @@ public static class TelneRenAsset
     return string.Format(DIALOG_FULL_PATH, mapName, scenarioName);
   }
 
-  private static string GetDialogResouce(string mapName, string scenarioName)
+  private static string GetDialogResource(string mapName, string scenarioName)
   {
     return string.Format(DIALOG_RESOURCE_PATH, mapName, scenarioName);
   }
