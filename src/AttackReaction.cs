@@ -33,8 +33,7 @@ public sealed class AttackReaction : GeneratorReaction
 				var targetUnit = unitData.FindUnitByHexID(targetHexID);
 				if(targetUnit != null)
 				{
-					int targetUnitID = targetUnit.id;
-					eventManager.SendEvent(new UnitAttackRequest(0, q.id, unitID, targetUnitID));
+					eventManager.SendEvent(new UnitAttackRequest(0, q.id, unitID, targetUnit.id));
 				}
 			}
 		}

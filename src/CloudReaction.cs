@@ -42,39 +42,39 @@ public abstract class CloudReaction : GeneratorReaction
 		var genData = quest.generatorData;
 		
 		// Trigger events on all hexes the cloud is still affecting.
-		foreach (var key in clouds.Keys)
+		foreach (var hexID in clouds.Keys)
 		{
-			var value = clouds[key];
-			if (value > 0)
+			var strength = clouds[hexID];
+			if (strength > 0)
 			{
 				// The connection name is per type and per hex, so only reactions wired to this
 				// cloud on this hex respond.
-				genData.TriggerOnHex(key, new SystemTriggerEvent(quest), ConnectionName(key));
+				genData.TriggerOnHex(hexID, new SystemTriggerEvent(quest), ConnectionName(hexID));
 			}
 		}
 		
 		// Reduce the strength of each cloud, and remove them if they no longer exist.
-		var clouds2 = new Dictionary<int, int>();
-		foreach (var key in clouds.Keys)
+		var nextClouds = new Dictionary<int, int>();
+		foreach (var hexID in clouds.Keys)
 		{
 			// We can't change the values in a collection while iterating over it, so we copy the collection to a new one.
-			var val = clouds[key] - 1;
+			var newStrength = clouds[hexID] - 1;
 			// A strength of 0 is kept for one more turn; only negative values are dropped from the
 			// map.
-			if (val >= 0)
+			if (newStrength >= 0)
 			{
-				clouds2[key] = val;
+				nextClouds[hexID] = newStrength;
 			}
 			
 			// Remove the cloud effects
-			if (val <= 0)
+			if (newStrength <= 0)
 			{
-				RemoveCloud(quest.hexData.GetHex(key), quest);
+				RemoveCloud(quest.hexData.GetHex(hexID), quest);
 			}
 		}
 		// The new map replaces the old one only after both loops, so the first loop never sees a
 		// changed collection.
-		clouds = clouds2;
+		clouds = nextClouds;
 		
 		events.SendEvent(new CloudResponse(0, quest.id, type, clouds));
 	}

@@ -16,8 +16,8 @@ public sealed class EndTurnReaction : GeneratorReaction
 	{
 		// Ends the turn of the human player found by FindHumanPlayer, whichever unit fired the
 		// event.
-		var player = evt.quest.playerData.FindHumanPlayer().id;
+		var humanPlayerID = evt.quest.playerData.FindHumanPlayer().id;
 		var quest = evt.quest;
-		EventManager.Instance.SendEvent(new FinishTurnRequest(0, quest.id, player));
+		EventManager.Instance.SendEvent(new FinishTurnRequest(0, quest.id, humanPlayerID));
 	}
 }

@@ -43,7 +43,7 @@ public class FSMState {
         };
     }
 
-    protected void UnreigisterTransition<T>() {
+    protected void UnregisterTransition<T>() {
         fsmStateTransitions.Remove(typeof(T));
     }
 }

@@ -232,11 +232,11 @@ public sealed class FrankieEncounter : Encounter {
 
         if(lastTargetHexID >= 0) {
             EventManager em = EventManager.Instance;
-            Vector2 u = hexData.GetHexLocation(frankie.hexID);
-            Vector2 t = hexData.GetHexLocation(lastTargetHexID);
+            Vector2 frankiePos = hexData.GetHexLocation(frankie.hexID);
+            Vector2 lastTargetPos = hexData.GetHexLocation(lastTargetHexID);
             // Aims moveRange hexes past the current hex in the direction of the last target hex;
             // for example, a range of 20 at hexScale 1 ends 20 units away.
-            Vector2 endPos = u + (t - u).normalized * frankie.moveRange * hexData.hexScale;
+            Vector2 endPos = frankiePos + (lastTargetPos - frankiePos).normalized * frankie.moveRange * hexData.hexScale;
 
             Hex endHex = hexData.FindHex(endPos);
             if(endHex != null) {

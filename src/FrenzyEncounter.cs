@@ -62,17 +62,17 @@ public sealed class FrenzyEncounter : Encounter {
     }
 
     private void FindTarget() {
-        Unit u = null;
+        Unit nearestHuman = null;
         int distance = 0;
         foreach(Unit human in quest.FindUnitsByType(Player.Type.Human)) {
             int d = quest.hexData.GetDistance(unit.hexID, human.hexID);
-            if(u == null || d < distance) {
-                u = human;
+            if(nearestHuman == null || d < distance) {
+                nearestHuman = human;
                 distance = d;
             }
         }
 
-        if(u != null) {
+        if(nearestHuman != null) {
             // Only an adjacent human starts an attack; with two or more points left it charges
             // instead.
             if(distance == 1) {
@@ -80,11 +80,11 @@ public sealed class FrenzyEncounter : Encounter {
                     state = State.Charging;
                 } else {
                     // The adjacent human becomes the melee target.
-                    target = u;
+                    target = nearestHuman;
                     state = State.MeleeAttack;
                 }
             } else {
-                target = u;
+                target = nearestHuman;
                 state = State.Moving;
             }
         }
@@ -121,13 +121,13 @@ public sealed class FrenzyEncounter : Encounter {
     }
 
     private void DoBlastAttack() {
-        Unit u = null;
+        Unit blastTarget = null;
         int distance = 0;
 
         foreach(Unit human in quest.FindUnitsByType(Player.Type.Human)) {
             int d = quest.hexData.GetDistance(unit.hexID, human.hexID);
-            if(u == null || d < distance) {
-                u = human;
+            if(blastTarget == null || d < distance) {
+                blastTarget = human;
                 distance = d;
             }
         }
@@ -135,18 +135,18 @@ public sealed class FrenzyEncounter : Encounter {
         EventManager em = EventManager.Instance;
         em.SendEvent(new SendMessageResponse(0, quest.id, unit.id, "StopCharging", null, true, "FrenzyBehaviour"));
 
-        if(u != null) {
+        if(blastTarget != null) {
             List<Hex> possibilities;
             // A living NPC in the line of fire takes the blast in place of the nearest human.
-            quest.hexData.CheckLineOfSight(unit.hexID, u.hexID, out possibilities);
+            quest.hexData.CheckLineOfSight(unit.hexID, blastTarget.hexID, out possibilities);
             foreach(Hex hex in possibilities) {
                 Unit hit = quest.unitData.FindUnitByHexID(hex.id);
                 if(hit != null && hit.Living && quest.playerData.GetPlayerByID(hit.playerID).type == Player.Type.NPC) {
-                    u = hit;
+                    blastTarget = hit;
                     break;
                 }
             }
-            quest.AttackUnit(unit, u, unit.damage, "BlastAttack");
+            quest.AttackUnit(unit, blastTarget, unit.damage, "BlastAttack");
         }
 
         state = State.Idle;

@@ -200,8 +200,8 @@ public sealed class GeneratorData {
 						Trigger(condition, evt, conn);
 					}
 				} else {
-					foreach (var conn2 in new List<string>(condition.connections)) {
-						Trigger(condition, evt, conn2);
+					foreach (var connection in new List<string>(condition.connections)) {
+						Trigger(condition, evt, connection);
 					}
 				}
 			}

@@ -30,7 +30,7 @@ public class LocalServer
         eventMgr.AddListener<UnitTriggerRequest>(OnUnitTriggerRequest);
         eventMgr.AddListener<UnitAttackRequest>(OnUnitAttackRequest);
 
-        eventMgr.AddListener<SpecialAbilityRequest>(OnSpecialAbiltyRequest);
+        eventMgr.AddListener<SpecialAbilityRequest>(OnSpecialAbilityRequest);
 
         eventMgr.AddListener<StartEncounterRequest>(OnStartEncounterRequest);
         eventMgr.AddListener<QuestSuccessRequest>(OnQuestSuccessRequest);
@@ -60,7 +60,7 @@ public class LocalServer
         eventMgr.RemoveListener<UnitTriggerRequest>(OnUnitTriggerRequest);
         eventMgr.RemoveListener<UnitAttackRequest>(OnUnitAttackRequest);
 
-        eventMgr.RemoveListener<SpecialAbilityRequest>(OnSpecialAbiltyRequest);
+        eventMgr.RemoveListener<SpecialAbilityRequest>(OnSpecialAbilityRequest);
 
         eventMgr.RemoveListener<StartEncounterRequest>(OnStartEncounterRequest);
         eventMgr.RemoveListener<QuestSuccessRequest>(OnQuestSuccessRequest);
@@ -473,7 +473,7 @@ public class LocalServer
                 // Check if hex has interactive trigger generator connected
                 Unit unit = quest.unitData.GetUnitByID(unitID);
                 HexGenerator generator = quest.generatorData.GetGeneratorByHexID(hexID);
-                Unit findUnit = quest.unitData.FindUnitByHexID(hexID);
+                Unit mechOnHex = quest.unitData.FindUnitByHexID(hexID);
 
                 EventManager eventMgr = EventManager.Instance;
                 if (generator != null && generator.Interactive)
@@ -518,7 +518,7 @@ public class LocalServer
                         eventMgr.SendEvent(new FinishActionResponse(userID, questID, unitID, unit.actionPoints));
                     }
                 }
-                else if (findUnit != null && findUnit.isAMech && findUnit.hibernate && !unit.isAMech)
+                else if (mechOnHex != null && mechOnHex.isAMech && mechOnHex.hibernate && !unit.isAMech)
                 {
                     if (unit.IsSpecialAbilityActive(SpecialAbility.Type.Stealth) && !IsStealthOnAndLocked(unit, 0))
                     {
@@ -542,12 +542,12 @@ public class LocalServer
                     // The mech then inherits the pilot's remaining points.
                     if (oldHexID != unit.hexID)
                         unit.actionPoints -= 1;
-                    quest.unitData.UnitEnterMech(unitID, findUnit.id);
+                    quest.unitData.UnitEnterMech(unitID, mechOnHex.id);
 
-                    findUnit.actionPoints = unit.actionPoints;
+                    mechOnHex.actionPoints = unit.actionPoints;
 
-                    eventMgr.SendEvent(new EnterMechResponse(userID, questID, unitID, findUnit.id));
-                    eventMgr.SendEvent(new FinishActionResponse(userID, questID, findUnit.id, findUnit.actionPoints));
+                    eventMgr.SendEvent(new EnterMechResponse(userID, questID, unitID, mechOnHex.id));
+                    eventMgr.SendEvent(new FinishActionResponse(userID, questID, mechOnHex.id, mechOnHex.actionPoints));
                 }
             }
             else
@@ -645,9 +645,9 @@ public class LocalServer
                 EventManager eventMgr = EventManager.Instance;
 
                 int unitID = request.unitID;
-                int targetListID = request.targetID;
+                int targetID = request.targetID;
                 Unit unit = quest.unitData.GetUnitByID(unitID);
-                Unit target = quest.unitData.GetUnitByID(targetListID);
+                Unit target = quest.unitData.GetUnitByID(targetID);
 
                 eventMgr.SendEvent(new StartActionResponse(userID, questID, unitID));
 
@@ -694,7 +694,7 @@ public class LocalServer
         }
     }
 
-    private void OnSpecialAbiltyRequest(SpecialAbilityRequest request)
+    private void OnSpecialAbilityRequest(SpecialAbilityRequest request)
     {
         int userID = request.userID;
 
@@ -707,7 +707,7 @@ public class LocalServer
             {
                 int specialNum = request.specialNum;
                 int unitID = request.unitID;
-                int targetListID = request.targetID;
+                int requestTargetID = request.targetID;
 
                 Unit unit = quest.unitData.GetUnitByID(unitID);
 
@@ -718,7 +718,7 @@ public class LocalServer
                     return;
                 }
 
-                Unit target = quest.unitData.GetUnitByID(targetListID);
+                Unit target = quest.unitData.GetUnitByID(requestTargetID);
                 SpecialAbility special = unit.GetSpecialAbility(specialNum);
 
                 // A positive charge count is used up by one. Zero blocks the ability. A negative
@@ -789,7 +789,7 @@ public class LocalServer
                             else
                             {
                                 if (target.stun == 0)
-                                    eventMgr.SendEvent(new ToggleStunResponse(userID, questID, targetListID, true));
+                                    eventMgr.SendEvent(new ToggleStunResponse(userID, questID, requestTargetID, true));
 
                                 target.stun = 2;
                             }
@@ -818,23 +818,23 @@ public class LocalServer
                     // hexes.Count - 1 is only a capacity hint. The chosen target is added first,
                     // whatever its owner or line of sight.
                     List<int> targetList = new List<int>(hexes.Count - 1);
-                    targetList.Add(targetListID);
+                    targetList.Add(requestTargetID);
 
                     // Collect visible living AI and NPC units in range
                     foreach (Hex hex in hexes)
                     {
                         if (quest.hexData.CheckLineOfSight(unit.hexID, hex.id))
                         {
-                            Unit findUnit = quest.unitData.FindUnitByHexID(hex.id);
+                            Unit unitOnHex = quest.unitData.FindUnitByHexID(hex.id);
                             // The chosen target is excluded here so it is not hit twice. Other
                             // units count only if they are living, in line of sight and owned by
                             // AI or NPC players.
-                            if (findUnit != null && findUnit.id != targetListID && findUnit.Living)
+                            if (unitOnHex != null && unitOnHex.id != requestTargetID && unitOnHex.Living)
                             {
-                                Player player = quest.playerData.GetPlayerByID(findUnit.playerID);
+                                Player player = quest.playerData.GetPlayerByID(unitOnHex.playerID);
                                 if (player.type == Player.Type.AI || player.type == Player.Type.NPC)
                                 {
-                                    targetList.Add(findUnit.id);
+                                    targetList.Add(unitOnHex.id);
                                 }
                             }
                         }
@@ -868,8 +868,8 @@ public class LocalServer
 
                     quest.AttackHex(unit, quest.hexData.GetHex(target.hexID), "Tamper");
 
-                    eventMgr.SendEvent(new ChangeOwnerResponse(userID, questID, targetListID, unit.playerID));
-                    eventMgr.SendEvent(new UnitActionPointUpdateResponse(userID, questID, targetListID, target.actionPoints));
+                    eventMgr.SendEvent(new ChangeOwnerResponse(userID, questID, requestTargetID, unit.playerID));
+                    eventMgr.SendEvent(new UnitActionPointUpdateResponse(userID, questID, requestTargetID, target.actionPoints));
                     eventMgr.SendEvent(new ToggleSpecialAbilityResponse(userID, questID, unitID, specialNum, special.charges, false));
                     eventMgr.SendEvent(new FinishActionResponse(userID, questID, unitID, unit.actionPoints));
                 }
@@ -881,13 +881,13 @@ public class LocalServer
 
                     // special.damage is read as a percentage of max health, capped at the missing
                     // health. For example, 25 on a 40 max-health unit at 35 gives min(5, 10) = 5.
-                    float newHealthPercent = special.damage / 100f;
-                    int newHealth = Math.Min(target.maxHealth - target.health, (int)Math.Round(target.maxHealth * newHealthPercent));
-                    target.health += newHealth;
+                    float healFraction = special.damage / 100f;
+                    int healAmount = Math.Min(target.maxHealth - target.health, (int)Math.Round(target.maxHealth * healFraction));
+                    target.health += healAmount;
 
                     unit.actionPoints -= 1;
 
-                    eventMgr.SendEvent(new HealUnitResponse(userID, questID, targetListID, target.health));
+                    eventMgr.SendEvent(new HealUnitResponse(userID, questID, requestTargetID, target.health));
                     eventMgr.SendEvent(new ToggleSpecialAbilityResponse(userID, questID, unitID, specialNum, special.charges, false));
                     eventMgr.SendEvent(new FinishActionResponse(userID, questID, unitID, unit.actionPoints));
                 }
@@ -897,13 +897,13 @@ public class LocalServer
 
                     quest.AttackHex(unit, quest.hexData.GetHex(target.hexID), "Heal");
 
-                    float newHealthPercent = special.damage / 100f;
-                    int newHealth = Math.Min(target.maxHealth - target.health, (int)Math.Round(target.maxHealth * newHealthPercent));
-                    target.health += newHealth;
+                    float healFraction = special.damage / 100f;
+                    int healAmount = Math.Min(target.maxHealth - target.health, (int)Math.Round(target.maxHealth * healFraction));
+                    target.health += healAmount;
 
                     unit.actionPoints -= 1;
 
-                    eventMgr.SendEvent(new HealUnitResponse(userID, questID, targetListID, target.health));
+                    eventMgr.SendEvent(new HealUnitResponse(userID, questID, requestTargetID, target.health));
                     eventMgr.SendEvent(new ToggleSpecialAbilityResponse(userID, questID, unitID, specialNum, special.charges, false));
                     eventMgr.SendEvent(new FinishActionResponse(userID, questID, unitID, unit.actionPoints));
                 }
@@ -941,7 +941,7 @@ public class LocalServer
                     if (!target.IsDead)
                     {
                         if (target.stun == 0)
-                            eventMgr.SendEvent(new ToggleStunResponse(userID, questID, targetListID, true));
+                            eventMgr.SendEvent(new ToggleStunResponse(userID, questID, requestTargetID, true));
 
                         target.stun = 2;
                     }
@@ -971,30 +971,30 @@ public class LocalServer
                     eventMgr.SendEvent(new StartActionResponse(userID, questID, unitID));
                     quest.AttackUnit(unit, target, special.damage, "BazookaLaunch");
 
-                    float strongestNeighbourDistance = 0f;
+                    float farthestNeighbourDistance = 0f;
                     float distance = quest.hexData.GetAbstractDistance(unit.hexID, target.hexID);
-                    int targetID = -1;
-                    int targetID2 = -1;
+                    int splashTargetID = -1;
+                    int tiedSplashTargetID = -1;
                     foreach (Hex neighbour in quest.hexData.GetNeighbours(target.hexID))
                     {
                         Unit neighbourUnit = quest.unitData.FindUnitByHexID(neighbour.id);
                         if (neighbourUnit != null && neighbourUnit.Living && neighbourUnit.playerID != unit.playerID)
                         {
-                            float nDistance = quest.hexData.GetAbstractDistance(unit.hexID, neighbour.id);
+                            float neighbourDistance = quest.hexData.GetAbstractDistance(unit.hexID, neighbour.id);
                             // Only enemies standing farther from the attacker than the target
                             // count, so the splash lands behind the target. The farthest one is
                             // taken, and a second one is added if it ties on distance.
-                            if (nDistance > distance)
+                            if (neighbourDistance > distance)
                             {
-                                if (nDistance.AlmostEqual(strongestNeighbourDistance))
+                                if (neighbourDistance.AlmostEqual(farthestNeighbourDistance))
                                 {
-                                    targetID2 = neighbourUnit.id;
+                                    tiedSplashTargetID = neighbourUnit.id;
                                 }
-                                else if (nDistance > strongestNeighbourDistance)
+                                else if (neighbourDistance > farthestNeighbourDistance)
                                 {
-                                    targetID = neighbourUnit.id;
-                                    targetID2 = -1;
-                                    strongestNeighbourDistance = nDistance;
+                                    splashTargetID = neighbourUnit.id;
+                                    tiedSplashTargetID = -1;
+                                    farthestNeighbourDistance = neighbourDistance;
                                 }
                             }
                         }
@@ -1002,16 +1002,16 @@ public class LocalServer
 
                     // Splash is half the base damage, using integer division, so 5 gives 2.
                     int splashDamage = special.damage / 2;
-                    if (targetID >= 0)
+                    if (splashTargetID >= 0)
                     {
                         // pushed
-                        Unit targetUnit = quest.unitData.GetUnitByID(targetID);
+                        Unit targetUnit = quest.unitData.GetUnitByID(splashTargetID);
                         if (targetUnit != null)
                             quest.DamageUnit(targetUnit, splashDamage, unitID);
                     }
-                    if (targetID2 >= 0)
+                    if (tiedSplashTargetID >= 0)
                     {
-                        Unit targetUnit2 = quest.unitData.GetUnitByID(targetID2);
+                        Unit targetUnit2 = quest.unitData.GetUnitByID(tiedSplashTargetID);
                         if (targetUnit2 != null)
                             quest.DamageUnit(targetUnit2, splashDamage, unitID);
                     }
@@ -1059,16 +1059,16 @@ public class LocalServer
                     eventMgr.SendEvent(new StartActionResponse(userID, questID, unitID));
                     // For a decoy, the target ID is a hex ID. The decoy's health comes from the
                     // ability's damage value, and the decoy belongs to the caster's player.
-                    quest.AttackHex(unit, quest.hexData.GetHex(targetListID), "DeployDecoy");
+                    quest.AttackHex(unit, quest.hexData.GetHex(requestTargetID), "DeployDecoy");
                     Unit spawnUnit = new Unit();
                     spawnUnit.health = special.damage;
                     spawnUnit.maxHealth = special.damage;
                     spawnUnit.aiPriority = 1;
                     spawnUnit.playerID = unit.playerID;
                     spawnUnit.resourcePath = "Characters/TelneRen/Weapons/Grenades/mm_unit_GrenaderA01Gun02";
-                    Unit createdUnit = quest.CreateUnit(targetListID, spawnUnit);
+                    Unit createdUnit = quest.CreateUnit(requestTargetID, spawnUnit);
                     unit.actionPoints -= 1;
-                    eventMgr.SendEvent(new SpawnUnitResponse(userID, questID, targetListID, targetListID, createdUnit, true, true));
+                    eventMgr.SendEvent(new SpawnUnitResponse(userID, questID, requestTargetID, requestTargetID, createdUnit, true, true));
                     eventMgr.SendEvent(new ToggleSpecialAbilityResponse(userID, questID, unitID, specialNum, special.charges, false));
                     eventMgr.SendEvent(new FinishActionResponse(userID, questID, unitID, unit.actionPoints));
                 }
@@ -1127,7 +1127,7 @@ public class LocalServer
         EventManager eventMgr = EventManager.Instance;
         int playerID = unit.playerID;
 
-        int sentCount = 0;
+        int lastSentIndex = 0;
 
         // A unit with an active stealth ability uses the stealth range in place of its normal move
         // range when the cost of the move is worked out.
@@ -1139,10 +1139,10 @@ public class LocalServer
         }
         else
         {
-            range = (int)unit.moveRange;
+            range = unit.moveRange;
         }
 
-        List<int> path2 = new List<int>(path.Count);
+        List<int> unsentPath = new List<int>(path.Count);
         for (int i = 0; i < path.Count; i++)
         {
             if (i > 0)
@@ -1158,7 +1158,7 @@ public class LocalServer
                     int apDeduction = (i >= range) ? 2 : 1;
                     unit.actionPoints -= apDeduction; 
                     quest.unitData.MoveUnit(unitID, path[i - 1]);
-                    eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, path[i - 1], path2, null, speedScale));
+                    eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, path[i - 1], unsentPath, null, speedScale));
                     return;
                 }
 
@@ -1172,7 +1172,7 @@ public class LocalServer
                         int apDeduction = (i >= range) ? 2 : 1;
                         unit.actionPoints -= apDeduction;
                         quest.unitData.MoveUnit(unitID, path[i - 1]);
-                        eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, path[i - 1], path2, null, speedScale));
+                        eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, path[i - 1], unsentPath, null, speedScale));
                         return; // Can't pass through
                     }
 
@@ -1191,17 +1191,17 @@ public class LocalServer
             if (generator != null)
             {
                 // First, add the position to current movement and send the batch
-                path2.Add(path[i]);
+                unsentPath.Add(path[i]);
                 // Index 0 is the hex the unit already stands on. A generator there only fires its
                 // leave trigger, and no move is sent for it.
                 if (i != 0)
                 {
                     int currHexID = path[i];
                     quest.unitData.MoveUnit(unitID, currHexID);
-                    eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, currHexID, new List<int>(path2), null, speedScale));
+                    eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, currHexID, new List<int>(unsentPath), null, speedScale));
                     // Keeps only the hex just reached, so the next move segment sent to the client
                     // starts where this one ended.
-                    path2.RemoveRange(0, path2.Count - 1);
+                    unsentPath.RemoveRange(0, unsentPath.Count - 1);
                 }
 
                 // Next, trigger the leave and enter hex events
@@ -1220,16 +1220,16 @@ public class LocalServer
 
                 // Records the last index already sent. If this is the final index, the remainder
                 // branch below is skipped and no second move is sent.
-                sentCount = i;
+                lastSentIndex = i;
             } // Otherwise, batch send the remaining path of the move at the end, if any
             else
             {
-                path2.Add(path[i]);
+                unsentPath.Add(path[i]);
             }
         }
 
         // Check if there's a remainder to be sent
-        if (sentCount != path.Count - 1)
+        if (lastSentIndex != path.Count - 1)
         {
             int endHexID = path[path.Count - 1];
             quest.unitData.MoveUnit(unitID, endHexID);
@@ -1240,15 +1240,15 @@ public class LocalServer
             int apDeduction = (path.Count - 1 > range) ? 2 : 1;
             unit.actionPoints -= apDeduction;
 
-            eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, endHexID, new List<int>(path2), null, speedScale));
-            path2.RemoveRange(0, path2.Count - 1); // Leaves the last item remaining
+            eventMgr.SendEvent(new UnitMoveResponse(userID, quest.id, unitID, endHexID, new List<int>(unsentPath), null, speedScale));
+            unsentPath.RemoveRange(0, unsentPath.Count - 1); // Leaves the last item remaining
         }
         else
         {
             // Reached only when the last hex of the path had a generator, so the move was already
             // sent hex by hex. The index of that last hex is the number of steps taken, so the cost
             // follows the same rule as the remainder branch above.
-            int apDeduction = (sentCount > range) ? 2 : 1;
+            int apDeduction = (lastSentIndex > range) ? 2 : 1;
             unit.actionPoints -= apDeduction;
         }
     }

@@ -33,10 +33,10 @@ public static class Pathfinding
 				}
 				// Passing through a unit needs the same player and that player to be human, or a
 				// stealthed unit of any side.
-				bool friendlyHumanUnit = hexUnit.playerID == unit.playerID;
-				friendlyHumanUnit &= quest.playerData.GetPlayerByID(hexUnit.playerID).type == Player.Type.Human;
-				friendlyHumanUnit |= hexUnit.IsSpecialAbilityActive(SpecialAbility.Type.Stealth);
-				if (!friendlyHumanUnit)
+				bool canPassThrough = hexUnit.playerID == unit.playerID;
+				canPassThrough &= quest.playerData.GetPlayerByID(hexUnit.playerID).type == Player.Type.Human;
+				canPassThrough |= hexUnit.IsSpecialAbilityActive(SpecialAbility.Type.Stealth);
+				if (!canPassThrough)
 				{
 					return -1;
 				}

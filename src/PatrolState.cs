@@ -78,13 +78,13 @@ public class PatrolState : FSMState
 		this.quest = quest;
 		
 		Unit unit = quest.unitData.GetUnitByID(UnitID);
-		List<Unit> units = quest.FindUnitsByType(Player.Type.Human);
+		List<Unit> humans = quest.FindUnitsByType(Player.Type.Human);
 		
 		// give up if patrolRange was set and ALL humans are outside that range
 		if (unit.patrolRange >= 0)
 		{
 			int minDistance = int.MaxValue;
-			foreach (Unit human in units)
+			foreach (Unit human in humans)
 			{
 				minDistance = System.Math.Min(minDistance, quest.hexData.GetDistance(human.hexID, unit.hexID));
 			}
@@ -117,12 +117,12 @@ public class PatrolState : FSMState
 		if (path.Count > 1 && unit.CanMove)
 		{
 			// Index 0 is the start, so moveRange steps reach index moveRange. Example: moveRange 3
-			// on a 10-hex path gives canReach 4, the indices 1 to 3.
-			int canReach = System.Math.Min(unit.moveRange + 1, path.Count);
+			// on a 10-hex path gives reachLimit 4, the indices 1 to 3.
+			int reachLimit = System.Math.Min(unit.moveRange + 1, path.Count);
 			Hex prevHex = quest.hexData.GetHex(path[0]);
 			
 			int targetIndex = 1;
-			for (; targetIndex < canReach; targetIndex++)
+			for (; targetIndex < reachLimit; targetIndex++)
 			{
 				Hex hex = quest.hexData.GetHex(path[targetIndex]);
 				// Repeats the blocked tests of PatrolEdgeCost, since the path may cross hexes that
@@ -134,7 +134,7 @@ public class PatrolState : FSMState
 				
 				// The hex before the bumped one, where the unit stops if it meets a stealthed
 				// enemy.
-				int newTarget = path[targetIndex - 1];
+				int stopHexID = path[targetIndex - 1];
 				Unit target = quest.unitData.FindUnitByHexID(hex.id);
 				if (target != null)
 				{
@@ -146,13 +146,13 @@ public class PatrolState : FSMState
 						// without moving and no move event is sent.
 						if (targetIndex > 1)
 						{	
-							if (waypointID == newTarget)
+							if (waypointID == stopHexID)
 							{
 								unit.PatrolTargetReached();
 							}
 				    
-							quest.unitData.MoveUnit(UnitID, newTarget);
-							eventManager.SendEvent(new UnitMoveResponse(0, quest.id, UnitID, newTarget, processedPath));
+							quest.unitData.MoveUnit(UnitID, stopHexID);
+							eventManager.SendEvent(new UnitMoveResponse(0, quest.id, UnitID, stopHexID, processedPath));
 						}
 				
 						eventManager.SendEvent(new BreakStealthResponse(0, quest.id, UnitID, target.id));
@@ -180,21 +180,21 @@ public class PatrolState : FSMState
 			
 			// The last hex entered. Stealthed enemies inside the loop already returned, so this
 			// check guards the same case a second time.
-			int lastTarget = path[targetIndex - 1];
-		    Unit enemy = quest.unitData.FindUnitByHexID(lastTarget);
+			int lastHexID = path[targetIndex - 1];
+		    Unit enemy = quest.unitData.FindUnitByHexID(lastHexID);
 			if (enemy != null && unit.playerID != enemy.playerID && enemy.IsSpecialAbilityActive(SpecialAbility.Type.Stealth))
 			{
 				enemy.ToggleSpecialAbility(SpecialAbility.Type.Stealth);
 			
 				if (targetIndex > 1)
 				{	
-					if (waypointID == lastTarget)
+					if (waypointID == lastHexID)
 					{
 						unit.PatrolTargetReached();
 					}
 		    
-					quest.unitData.MoveUnit(UnitID, lastTarget);
-					eventManager.SendEvent(new UnitMoveResponse(0, quest.id, UnitID, lastTarget, processedPath));
+					quest.unitData.MoveUnit(UnitID, lastHexID);
+					eventManager.SendEvent(new UnitMoveResponse(0, quest.id, UnitID, lastHexID, processedPath));
 				}
 	
 				eventManager.SendEvent(new BreakStealthResponse(0, quest.id, UnitID, enemy.id));
@@ -203,13 +203,13 @@ public class PatrolState : FSMState
 	
 			// Move only to the last hex entered; the next action continues from there toward the
 			// waypoint.
-			if (waypointID == lastTarget)
+			if (waypointID == lastHexID)
 			{
 				unit.PatrolTargetReached();
 			}
 
-			quest.unitData.MoveUnit(UnitID, lastTarget);
-	        eventManager.SendEvent(new UnitMoveResponse(0, quest.id, UnitID, lastTarget, processedPath));
+			quest.unitData.MoveUnit(UnitID, lastHexID);
+	        eventManager.SendEvent(new UnitMoveResponse(0, quest.id, UnitID, lastHexID, processedPath));
 		}		
     }
 }

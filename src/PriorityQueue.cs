@@ -15,22 +15,22 @@ public class PriorityQueue {
 		}
 	}
 
-	private SortedList Q;
+	private SortedList entries;
 	/// <summary>
 	/// Holds the queued values as a set, so a value can be queued only once and Contains runs
 	/// without a scan.
 	/// </summary>
-	private Hashtable S;
+	private Hashtable queuedValues;
 	
 	public PriorityQueue(int initialCapacity=11) {
-		this.Q = new SortedList(new SansEqualityComparer(), initialCapacity);
-		this.S = new Hashtable();
+		this.entries = new SortedList(new SansEqualityComparer(), initialCapacity);
+		this.queuedValues = new Hashtable();
 	}
 
 	public bool Enqueue(object key, object val) {
-		if (! S.ContainsKey(val)) {
-			S.Add(val, null);
-			Q.Add(key, val);
+		if (! queuedValues.ContainsKey(val)) {
+			queuedValues.Add(val, null);
+			entries.Add(key, val);
 			return true;
 		} else
 			return false;
@@ -38,33 +38,33 @@ public class PriorityQueue {
 	
 	public object Dequeue() {
 		// Takes the last entry, which holds the highest key; throws when the queue is empty.
-		object val = Q.GetByIndex(Q.Count-1);
-		Q.RemoveAt(Q.Count-1);
-		S.Remove(val);
+		object val = entries.GetByIndex(entries.Count-1);
+		entries.RemoveAt(entries.Count-1);
+		queuedValues.Remove(val);
 		return val;
 	}
 
 	public void UpdateKey(object newKey, object val) {
 		// Finds the value by linear scan; the value must already be queued.
-		Q.RemoveAt(Q.IndexOfValue(val));
-		Q.Add(newKey, val);
+		entries.RemoveAt(entries.IndexOfValue(val));
+		entries.Add(newKey, val);
 	}
 
 	public bool Contains(object val) {
-		return S.Contains(val);
+		return queuedValues.Contains(val);
 	}
 
 	public bool Remove(object val) {
-		if (S.ContainsKey(val)) {
-			S.Remove(val);
-			Q.RemoveAt(Q.IndexOfValue(val));
+		if (queuedValues.ContainsKey(val)) {
+			queuedValues.Remove(val);
+			entries.RemoveAt(entries.IndexOfValue(val));
 			return true;
 		} else
 			return false;
 	}
 
 	public int Count
-	{ get { return Q.Count; }}
+	{ get { return entries.Count; }}
 
 	public override string ToString()
 	{ return String.Format("[PriorityQueue] Count:{0}", Count); }

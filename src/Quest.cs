@@ -316,19 +316,19 @@ public sealed class Quest {
 				List<Hex> hexes = hexData.GetHexesInHexagon(targetHexID, unit.attackRange);
 
 				foreach (Hex hex in hexes) {
-					int id = hex.id;
+					int hexID = hex.id;
 
 					// The loop reuses the unit variable, so after it ends unit points at the last
 					// unit found, not the selected one.
-					unit = unitData.FindUnitByHexID(id);
+					unit = unitData.FindUnitByHexID(hexID);
 
-					if (unit != null && hexData.CheckLineOfSight(targetHexID, id, null)) {
+					if (unit != null && hexData.CheckLineOfSight(targetHexID, hexID, null)) {
 						Player player = playerData.GetPlayerByID(unit.playerID);
 
 						if (player.type != Player.Type.Human && unit.Living && !unit.hibernate) {
-							canAttackHexIDs.Add(id);
+							canAttackHexIDs.Add(hexID);
 							// An enemy hex is shown as attackable rather than triggerable.
-							canTriggerHexIDs.Remove(id);
+							canTriggerHexIDs.Remove(hexID);
 						}
 					}
 				}
@@ -430,9 +430,9 @@ public sealed class Quest {
 		List<Hex> neighbours = hexData.GetTraversableNeighbours(hexData.GetHex(hexID));
 
 		foreach (Hex neighbour in neighbours) {
-			Unit unit2 = unitData.FindUnitByHexID(neighbour.id);
+			Unit neighbourUnit = unitData.FindUnitByHexID(neighbour.id);
 
-			if (unit2 == null) {
+			if (neighbourUnit == null) {
 				return neighbour.id;
 			}
 		}
@@ -502,11 +502,11 @@ public sealed class Quest {
 				newFootprint.RemoveAll(delegate(Hex hex) {
 					return initialFootprint.Contains(hex);
 				});
-				bool isOccupied = false;
+				bool isBlocked = false;
 
 				foreach (Hex hex in newFootprint) {
 					if (hex.empty || !hex.traversable || hexData.CompareHexHeight(initialFootprint[0], hex) != 0) {
-						isOccupied = true;
+						isBlocked = true;
 						break;
 					}
 
@@ -529,12 +529,12 @@ public sealed class Quest {
 							return (i > 1);
 						}
 
-						isOccupied = true;
+						isBlocked = true;
 						break;
 					}
 				}
 
-				if (isOccupied) {
+				if (isBlocked) {
 					break;
 				}
 
@@ -814,8 +814,8 @@ public sealed class Quest {
 		foreach (Hex hex in stepSet) {
 			hexID = hex.id;
 			if (unitData.FindUnitByHexID(hexID) == null) {
-				Generator useGenerator = generatorData.GetGeneratorByHexID(hexID);
-				if (useGenerator == null || !useGenerator.Interactive) {
+				Generator generator = generatorData.GetGeneratorByHexID(hexID);
+				if (generator == null || !generator.Interactive) {
 					canMoveHexIDs.Add(hexID);
 				} else {
 					hexesToRemove.Add(hex);

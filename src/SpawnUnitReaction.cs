@@ -60,31 +60,31 @@ public sealed class SpawnUnitReaction : GeneratorReaction
 	{
 		Quest quest = evt.quest;
 		GeneratorData generatorData = quest.generatorData;
-		var hg = (HexGenerator)generatorData.GetGeneratorByID(this.generatorID);
-		int id = hg.hexID;
+		var hexGenerator = (HexGenerator)generatorData.GetGeneratorByID(this.generatorID);
+		int originHexID = hexGenerator.hexID;
 		// This is clamped to zero or more. With leftSpawns 3 and turnSpawns 2, two units spawn.
-		int num = Math.Max(0, Math.Min(leftSpawns, turnSpawns));
-		for (int i = 0; i < num; i++)
+		int spawnCount = Math.Max(0, Math.Min(leftSpawns, turnSpawns));
+		for (int i = 0; i < spawnCount; i++)
 		{
-			int num2 = quest.FindAvailableHex(id);
+			int spawnHexID = quest.FindAvailableHex(originHexID);
 			// Spawning stops at the first attempt that finds no available hex.
-			if (num2 >= 0)
+			if (spawnHexID >= 0)
 			{
 				leftSpawns--;
-				Unit unitByHexID = quest.unitData.FindUnitByHexID(hg.hexID);
-				if (unitByHexID != null)
+				Unit generatorHexUnit = quest.unitData.FindUnitByHexID(hexGenerator.hexID);
+				if (generatorHexUnit != null)
 				{
 					// Unless the unit on the generator hex has "spawn" or "hatch" in its prefab
 					// name, the response reports the new unit's hex as its origin.
-					bool flag = unitByHexID.PrefabName.IndexOf("spawn", StringComparison.OrdinalIgnoreCase) < 0;
-					flag &= unitByHexID.PrefabName.IndexOf("hatch", StringComparison.OrdinalIgnoreCase) < 0;
-					if (flag)
+					bool reportsSpawnHex = generatorHexUnit.PrefabName.IndexOf("spawn", StringComparison.OrdinalIgnoreCase) < 0;
+					reportsSpawnHex &= generatorHexUnit.PrefabName.IndexOf("hatch", StringComparison.OrdinalIgnoreCase) < 0;
+					if (reportsSpawnHex)
 					{
-						id = num2;
+						originHexID = spawnHexID;
 					}
 				}
 
-				Unit unit = quest.CreateUnit(num2, template);
+				Unit unit = quest.CreateUnit(spawnHexID, template);
 				if (unitGenerator != null)
 				{
 					// Each spawned unit gets its own generator copy, bound to its id.
@@ -93,8 +93,8 @@ public sealed class SpawnUnitReaction : GeneratorReaction
 					generatorData.AddGenerator(clonedUnitGenerator, true);
 				}
 
-				EventManager.Instance.SendEvent(new SpawnUnitResponse(0, quest.id, num2, id, template, false, true, false));
-				generatorData.TriggerOnHex(num2, new UnitSpawnTriggerEvent(quest, unit), null);
+				EventManager.Instance.SendEvent(new SpawnUnitResponse(0, quest.id, spawnHexID, originHexID, template, false, true, false));
+				generatorData.TriggerOnHex(spawnHexID, new UnitSpawnTriggerEvent(quest, unit), null);
 				generatorData.TriggerOnUnit(unit.id, new UnitSpawnTriggerEvent(quest, unit), null);
 			}
 			else

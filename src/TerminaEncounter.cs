@@ -289,37 +289,37 @@ public sealed class TerminaEncounter : Encounter
 	{
 		EventManager eventManager = EventManager.Instance;
 		System.Random rng = new System.Random();
-		List<Hex> allHex = quest.hexData.GetHexesInHexagon(unit.hexID, unit.visibleRange);
+		List<Hex> candidateHexes = quest.hexData.GetHexesInHexagon(unit.hexID, unit.visibleRange);
 		List<Unit> humanUnits = quest.FindUnitsByType(Player.Type.Human);
 		Hex bestHex = null;
 		Hex possibleHex = null;
-		while(allHex.Count > 0)
+		while(candidateHexes.Count > 0)
 		{
 			// Random.Next excludes the upper bound.
-			int index = rng.Next(0, allHex.Count);
-			Hex interestingHex = allHex[index];
-			allHex.RemoveAt(index);
+			int index = rng.Next(0, candidateHexes.Count);
+			Hex candidate = candidateHexes[index];
+			candidateHexes.RemoveAt(index);
 			
-			bool validHeight = quest.hexData.GetHexHeight(interestingHex).AlmostEqual(0);
-			bool checkEmpty = quest.unitData.FindUnitByHexID(interestingHex.id) == null;
-			int distanceFromTermina = quest.hexData.GetDistance(unit.hexID, interestingHex.id);
+			bool validHeight = quest.hexData.GetHexHeight(candidate).AlmostEqual(0);
+			bool isUnoccupied = quest.unitData.FindUnitByHexID(candidate.id) == null;
+			int distanceFromTermina = quest.hexData.GetDistance(unit.hexID, candidate.id);
 			bool validDistance = distanceFromTermina > 1 && distanceFromTermina < 6;
 			// Candidates must be flat, unoccupied, traversable and not flagged empty.
-			if (!(validHeight && checkEmpty && interestingHex.traversable && !interestingHex.empty))
+			if (!(validHeight && isUnoccupied && candidate.traversable && !candidate.empty))
 			{
 				continue;
 			}
 			
 			foreach (Unit u in humanUnits)
 			{
-				if (quest.hexData.CheckLineOfSight(interestingHex.id, u.hexID, null))
+				if (quest.hexData.CheckLineOfSight(candidate.id, u.hexID, null))
 				{
 					if (validDistance)
 					{
-						bestHex = interestingHex;
+						bestHex = candidate;
 						break;
 					}
-					possibleHex = interestingHex;
+					possibleHex = candidate;
 				}
 			}
 		}

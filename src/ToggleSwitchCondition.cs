@@ -32,11 +32,11 @@ public sealed class ToggleSwitchCondition : GeneratorCondition
 
 	public override void Trigger(TriggerEvent evt)
 	{
-		var ts = (ToggleSwitchTriggerEvent)evt;
+		var toggleEvent = (ToggleSwitchTriggerEvent)evt;
 		// The event carries the toggled state. With autoResetState the stored state goes back to
 		// false, so every trigger reports true.
 		state = !state;
-		ts.state = state;
+		toggleEvent.state = state;
 		if (autoResetState)
 		{
 			state = false;

@@ -21,10 +21,10 @@ public sealed class TraverseReaction : GeneratorReaction
 	/// </summary>
 	public override void TriggerLevelStart(LevelStartTriggerEvent evt)
 	{
-		var hg = evt.quest.generatorData.GetGeneratorByID(generatorID) as HexGenerator;
-		if (hg != null)
+		var hexGenerator = evt.quest.generatorData.GetGeneratorByID(generatorID) as HexGenerator;
+		if (hexGenerator != null)
 		{
-			int hexID = hg.hexID;
+			int hexID = hexGenerator.hexID;
 			Hex hex = evt.quest.hexData.GetHex(hexID);
 			hex.traversable = traversable;
 			EventManager.Instance.SendEvent(new TraverseResponse(0, evt.quest.id, hexID, hex.traversable));
@@ -34,10 +34,10 @@ public sealed class TraverseReaction : GeneratorReaction
 	protected override void Trigger(TriggerEvent evt)
 	{
 		Quest quest = evt.quest;
-		var hg = quest.generatorData.GetGeneratorByID(generatorID) as HexGenerator;
-		if (hg != null)
+		var hexGenerator = quest.generatorData.GetGeneratorByID(generatorID) as HexGenerator;
+		if (hexGenerator != null)
 		{
-			int hexID = hg.hexID;
+			int hexID = hexGenerator.hexID;
 			Hex hex = quest.hexData.GetHex(hexID);
 			hex.traversable = !hex.traversable;
 			EventManager.Instance.SendEvent(new TraverseResponse(0, evt.quest.id, hexID, hex.traversable));

@@ -24,8 +24,8 @@ public sealed class UnitFinishAnimationCondition : GeneratorCondition
 
 	public override bool CanTrigger(TriggerEvent evt)
 	{
-		var uat = evt as UnitFinishAnimationTriggerEvent;
+		var animationEvent = evt as UnitFinishAnimationTriggerEvent;
 		// The animation name must match exactly and is case-sensitive. Any other event type fails.
-		return uat != null && uat.anim == anim && base.CanTrigger(evt);
+		return animationEvent != null && animationEvent.anim == anim && base.CanTrigger(evt);
 	}
 }

@@ -25,8 +25,8 @@ public sealed class WaitReaction : GeneratorReaction
 		thread.Join();
 	}
 
-	static void Wait(int waitFor)
+	static void Wait(int seconds)
 	{
-		Thread.Sleep(waitFor * 1000);
+		Thread.Sleep(seconds * 1000);
 	}
 }

@@ -21,10 +21,10 @@ public sealed class WakeupReaction : GeneratorReaction
 	{
 		// At level start the unit is always put into hibernation, and temporaryHibernate is copied
 		// from this reaction.
-		var ug = evt.quest.generatorData.GetGeneratorByID(generatorID) as UnitGenerator;
-		if (ug != null)
+		var unitGenerator = evt.quest.generatorData.GetGeneratorByID(generatorID) as UnitGenerator;
+		if (unitGenerator != null)
 		{
-			int unitID = ug.unitID;
+			int unitID = unitGenerator.unitID;
 			Unit unit = evt.quest.unitData.GetUnitByID(unitID);
 			if (unit != null)
 			{
@@ -38,10 +38,10 @@ public sealed class WakeupReaction : GeneratorReaction
 	protected override void Trigger(TriggerEvent evt)
 	{
 		Quest quest = evt.quest;
-		var ug = evt.quest.generatorData.GetGeneratorByID(generatorID) as UnitGenerator;
-		if (ug != null)
+		var unitGenerator = evt.quest.generatorData.GetGeneratorByID(generatorID) as UnitGenerator;
+		if (unitGenerator != null)
 		{
-			int unitID = ug.unitID;
+			int unitID = unitGenerator.unitID;
 			Unit unit = quest.unitData.GetUnitByID(unitID);
 			// A trigger never changes a mech unit. Other units hibernate unless awake is set.
 			if (unit != null && unit.isAMech)

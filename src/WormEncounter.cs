@@ -134,7 +134,7 @@ public sealed class WormEncounter : Encounter
 	/// </summary>
 	private void FindMeleeTarget()
 	{
-		List<Unit> adjacentUnits = new List<Unit>();
+		List<Unit> unitsInReach = new List<Unit>();
 		foreach(Hex h in hexData.GetHexesInHexagon(worm.hexID, worm.attackRange))
 		{
 			Unit u = unitData.FindUnitByHexID(h.id);
@@ -143,15 +143,15 @@ public sealed class WormEncounter : Encounter
 				Player p = playerData.GetPlayerByID(u.playerID);
 				if(p.type == Player.Type.Human)
 				{
-					adjacentUnits.Add(u);
+					unitsInReach.Add(u);
 				}
 			}
 		}
 
-		target = adjacentUnits.Find(u => u.isAMech);
+		target = unitsInReach.Find(u => u.isAMech);
 		// If no mech was found (or no units were found at all), just pick from one of the
 		//   units we found
-		target = target ?? System.Linq.Enumerable.FirstOrDefault(adjacentUnits);
+		target = target ?? System.Linq.Enumerable.FirstOrDefault(unitsInReach);
 
 		if (target == null)
 		{
