@@ -65,7 +65,7 @@ public class LoadOutAvailableUnits : MonoBehaviour
         slotTable.GetComponent<UIGrid>().repositionNow = true;
     }
 
-    //must be recreated after purchases for bug 466
+    // Rebuilt after purchases so bought units unlock
     private void SetUpPortraits()
     {
         var count = 0;
@@ -107,8 +107,8 @@ public class LoadOutAvailableUnits : MonoBehaviour
         // Five portraits per row: 1-5 units give oneRowHeight, 6-10 add one extraRow, and so on.
         heightScale = oneRowHeight + extraRow * ((count - 1) / 5);
 
-        var  storeScale = selectPanelBackground.localScale;
-        storeScale.y = heightScale;
-        selectPanelBackground.localScale = storeScale;
+        var  panelScale = selectPanelBackground.localScale;
+        panelScale.y = heightScale;
+        selectPanelBackground.localScale = panelScale;
     }
 }

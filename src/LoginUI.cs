@@ -96,7 +96,7 @@ public sealed class LoginUI : MonoBehaviour
 						}
 						// A status of -2 gets a fixed connection message instead of the server
 						// text.
-						if (error.status == -2) {
+						if (error.status == DataService.ERROR_NO_CONN) {
 							ShowMessageBox("Unable to connect to server. Please check your internet connection.");
 						} else {
 							ShowMessageBox(error.message);

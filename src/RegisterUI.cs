@@ -51,15 +51,15 @@ public sealed class RegisterUI : MonoBehaviour
 		if (TelneRenState.Instance.PromoId != 1)
 		{
 			// overwrite the openModal code with a html5 version
-			var tou = (ExternalCall)termsOfUse.AddComponent(typeof(ExternalCall));
-			tou.functionName = "openModal";
-			tou.parameters.Add("http://play.game-portal.example/proxy.php?dest=tou");
+			var termsOfUseCall = (ExternalCall)termsOfUse.AddComponent(typeof(ExternalCall));
+			termsOfUseCall.functionName = "openModal";
+			termsOfUseCall.parameters.Add("http://play.game-portal.example/proxy.php?dest=tou");
 			termsOfUse.GetComponent<LinkToWebpage>().Destroy();
 			
 			// overwrite the openModal code with a html5 version
-			var pp = (ExternalCall)privacyPolicy.AddComponent(typeof(ExternalCall));
-			pp.functionName = "openModal";
-			pp.parameters.Add("http://play.game-portal.example/proxy.php?dest=pp");
+			var privacyPolicyCall = (ExternalCall)privacyPolicy.AddComponent(typeof(ExternalCall));
+			privacyPolicyCall.functionName = "openModal";
+			privacyPolicyCall.parameters.Add("http://play.game-portal.example/proxy.php?dest=pp");
 			privacyPolicy.GetComponent<LinkToWebpage>().Destroy();
 		}
 		usernameDetailsLabel = usernameDetails.GetComponent<UILabel>();
@@ -111,15 +111,15 @@ public sealed class RegisterUI : MonoBehaviour
 				} else {
 					// Only the first error key and its first message are used; an error with no
 					// keys would throw here.
-					var firstChildKeyResponse = error.errors[error.errors.Keys.First()][0];
-					if (firstChildKeyResponse != String.Empty) {					
+					var firstErrorMessage = error.errors[error.errors.Keys.First()][0];
+					if (firstErrorMessage != String.Empty) {					
 						if (error.errors.Keys.First().ToLower() == "username") {
 #warning Design event {register, message:username:taken, LoginScreen, 0}
 							GA.API.Design.NewEvent("register:message:username:taken");
 						} else {
 							GA.API.Design.NewEvent("register:message:" + error.errors.Keys.First().ToLower());
 						}
-						ShowMessageBox(firstChildKeyResponse);
+						ShowMessageBox(firstErrorMessage);
 					}
 					
 					var errorKey = error.errors.Keys.First().ToLower();
@@ -236,9 +236,7 @@ public sealed class RegisterUI : MonoBehaviour
 	}
 
 	public void ShowMessageBox(string message) {
-		GameObject thisGameObject = gameObject;
-		
-		GameObject messageBoxPopup = NGUITools.AddChild(thisGameObject, messageBoxPrefab);
+		GameObject messageBoxPopup = NGUITools.AddChild(gameObject, messageBoxPrefab);
 		// Uses a fixed position instead of an offset from this panel's own z.
 		messageBoxPopup.transform.localPosition = new Vector3(0, 120, -200);
 		messageBoxPopup.GetComponent<MessageBoxUI>().Configure(gameObject, "OnCloseMessageBox" , message, string.Empty, "ok", "cancel", MessageBoxUI.MessageBoxType.notification);

@@ -85,14 +85,14 @@ public sealed class TelneRenState
 	
 	public bool LoadCachedState()
 	{
-		string json_account = PlayerPrefs.GetString("account");
-		string json_squad = PlayerPrefs.GetString("squad");
-		if(!string.IsNullOrEmpty(json_account) && !string.IsNullOrEmpty(json_squad))
+		string accountJson = PlayerPrefs.GetString("account");
+		string squadJson = PlayerPrefs.GetString("squad");
+		if(!string.IsNullOrEmpty(accountJson) && !string.IsNullOrEmpty(squadJson))
 		{
 			try
 			{
-				account = LitJson.JsonMapper.ToObject<Account>(json_account);
-				squad = LitJson.JsonMapper.ToObject<Squad>(json_squad);
+				account = LitJson.JsonMapper.ToObject<Account>(accountJson);
+				squad = LitJson.JsonMapper.ToObject<Squad>(squadJson);
 				return true;
 			}
 			catch(System.Exception e)
@@ -114,10 +114,10 @@ public sealed class TelneRenState
 		{
 			try
 			{
-				string json_account = LitJson.JsonMapper.ToJson(account);
-				string json_squad = LitJson.JsonMapper.ToJson(squad);
-				PlayerPrefs.SetString("account", json_account);
-				PlayerPrefs.SetString("squad", json_squad);
+				string accountJson = LitJson.JsonMapper.ToJson(account);
+				string squadJson = LitJson.JsonMapper.ToJson(squad);
+				PlayerPrefs.SetString("account", accountJson);
+				PlayerPrefs.SetString("squad", squadJson);
 				return true;
 			}
 			catch(System.Exception e)

@@ -162,8 +162,8 @@ namespace TelneRen.Backend {
 			MakeRequest(new RequestInfo("POST", GetRoute(ROUTE_ACCOUNT), json), callback);
 		}
 
-		public void RegisterSquad(RegisterSquad creds, Action<FormError, Squad> callback) {
-			var json = JsonMapper.ToJson(creds);
+		public void RegisterSquad(RegisterSquad request, Action<FormError, Squad> callback) {
+			var json = JsonMapper.ToJson(request);
 			MakeRequest(new RequestInfo("POST", GetRoute(ROUTE_SQUADS), json), callback);	
 		}
 
@@ -235,8 +235,8 @@ namespace TelneRen.Backend {
 			};
 		}
 
-		public void ChangeUsername(ChangeUsername creds, Action<FormError, EmptyResponse> callback) {
-			var json = JsonMapper.ToJson(creds);
+		public void ChangeUsername(ChangeUsername request, Action<FormError, EmptyResponse> callback) {
+			var json = JsonMapper.ToJson(request);
 			MakeRequest(new RequestInfo("POST", GetRoute(ROUTE_USERNAME), json), callback);
 		}
 

@@ -18,9 +18,7 @@ namespace TelneRen.Store
                 if (_tiers == null)
                 {
                     _tiers = new Dictionary<int, Tier>();
-                    var priceTier = TelneRenCache.Load<TextAsset>("Json/price_tier");
-                    var tierObj = priceTier.text;
-                    List<Tier> tierList = JsonMapper.ToObject<List<Tier>>(tierObj);
+                    List<Tier> tierList = JsonMapper.ToObject<List<Tier>>(TelneRenCache.Load<TextAsset>("Json/price_tier").text);
                     foreach (Tier tier in tierList)
                     {
                         // Duplicate tier ids in the JSON throw here.

@@ -84,9 +84,7 @@ namespace TelneRen.Store
             loginLabel.text = string.Format(loginLabel.text, state.account.username);
 
             //Load catalog
-            var catalogAsset = TelneRenCache.Load<TextAsset>("Json/catalog");
-            var catalogObj = catalogAsset.text;
-            this.catalog = JsonMapper.ToObject<Catalog>(catalogObj);
+            this.catalog = JsonMapper.ToObject<Catalog>(TelneRenCache.Load<TextAsset>("Json/catalog").text);
 
             panels.Add("Store Button", new PanelConfig(heading: "TelneRen Shop",
                                                 panel: mainMenuPanel,
@@ -172,8 +170,8 @@ namespace TelneRen.Store
         private void UpdateCatalogItemAvailability(System.Action callback)
         {
             StartCoroutine(ActivateProgressWindow(true));
-            // The lambda's catalog parameter is the backend reply, distinct from this.catalog.
-            DataService.Instance.GetCatalog((error, catalog) =>
+            // The lambda's catalogsAvailable parameter is the backend reply, distinct from this.catalog.
+            DataService.Instance.GetCatalog((error, catalogsAvailable) =>
             {
                 if (error != null)
                 {
@@ -186,21 +184,21 @@ namespace TelneRen.Store
                     return;
                 }
 
-                availableItems = catalog.available;
-                UpdatePriceTier(catalog.catalogs, this.catalog.chapters.OfType<ItemConfig>());
-                UpdatePriceTier(catalog.catalogs, this.catalog.units.OfType<ItemConfig>());
-                UpdatePriceTier(catalog.catalogs, this.catalog.packages.OfType<ItemConfig>());
+                availableItems = catalogsAvailable.available;
+                UpdatePriceTier(catalogsAvailable.catalogs, this.catalog.chapters.OfType<ItemConfig>());
+                UpdatePriceTier(catalogsAvailable.catalogs, this.catalog.units.OfType<ItemConfig>());
+                UpdatePriceTier(catalogsAvailable.catalogs, this.catalog.packages.OfType<ItemConfig>());
                 StartCoroutine(ActivateProgressWindow(false));
                 callback();
             });
         }
 
-        private void UpdatePriceTier(List<Backend.VO.Catalog> catalog, IEnumerable<ItemConfig> itemList)
+        private void UpdatePriceTier(List<Backend.VO.Catalog> catalogs, IEnumerable<ItemConfig> itemList)
         {
             foreach (ItemConfig item in itemList)
             {
                 // Items the backend does not list keep their local JSON tier.
-                var returnedItem = catalog.FirstOrDefault(c => c.catalogID == item.id);
+                var returnedItem = catalogs.FirstOrDefault(c => c.catalogID == item.id);
                 if (returnedItem != null)
                 {
                     item.priceTier = returnedItem.tierID;
@@ -249,9 +247,9 @@ namespace TelneRen.Store
             currentPanelConfig = config;
         }
 
-        private void UpdateHeading(string headingText, bool showBuyButton)
+        private void UpdateHeading(string headingText, bool showStoreButton)
         {
-            storeButton.SetActive(showBuyButton);
+            storeButton.SetActive(showStoreButton);
             headingLabel.text = headingText;
         }
 

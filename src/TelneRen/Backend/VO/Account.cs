@@ -9,7 +9,7 @@ namespace TelneRen.Backend.VO
 	{
 		public GenericError()
 		{
-			status = -1;
+			status = DataService.ERROR_UNKNOWN;
 			message = "Unknown error";
 		}
 
@@ -43,7 +43,7 @@ namespace TelneRen.Backend.VO
 		
 		public FormError()
 		{
-			status = -1;
+			status = DataService.ERROR_UNKNOWN;
 			message = "Unknown error";
 			errors = new Dictionary<string, string[]>();
 		}
