@@ -16,15 +16,15 @@ public class AddUnitHUD : MonoBehaviour
          UICamera cam = UICamera.FindCameraForLayer( prefab.layer );
          if (cam != null)
          {
-            GameObject go = cam.gameObject;
-            UIAnchor a = go.GetComponent<UIAnchor>();
-            if (a != null) go = a.gameObject;
+            GameObject parent = cam.gameObject;
+            UIAnchor anchor = parent.GetComponent<UIAnchor>();
+            if (anchor != null) parent = anchor.gameObject;
 
             GameObject inst = Instantiate( prefab ) as GameObject;
             Transform t = inst.transform;
             // Local position, rotation and scale are reset after reparenting so that the instance
             // sits at the anchor with unit scale.
-            t.parent = go.transform;
+            t.parent = parent.transform;
             t.localPosition = Vector3.zero;
             t.localRotation = Quaternion.identity;
             t.localScale = Vector3.one;

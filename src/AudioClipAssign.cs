@@ -7,15 +7,15 @@ using UnityEngine;
 public class AudioClipAssign : MonoBehaviour
 {
 	public AudioClip clip;
-	AudioSource	ac;
+	AudioSource	audioSource;
 	public bool	isLooping = true;
 	public bool	playOnAwake = true;
 
 	void Awake()
 	{
-		ac = GetComponent<AudioSource>();
-		ac.clip = clip;
-		ac.loop = isLooping;
+		audioSource = GetComponent<AudioSource>();
+		audioSource.clip = clip;
+		audioSource.loop = isLooping;
 	}
 
 	// Use this for initialization
@@ -23,17 +23,17 @@ public class AudioClipAssign : MonoBehaviour
 	{
 		if (playOnAwake)
 		{
-			ac.Play();
+			audioSource.Play();
 		}
 	}
 	
 	void PlaySound()
 	{
-		ac.Play();
+		audioSource.Play();
 	}
 
 	void	StopSound()
 	{
-		ac.Stop();
+		audioSource.Stop();
 	}
 }

@@ -67,8 +67,7 @@ public sealed class BlasterAttack : Attack
         if (hexEffectPrefab)
         {
             ParticleSystem hexEffect = (ParticleSystem)Instantiate(hexEffectPrefab);
-            Vector3 pos = targets[0].gameObject.transform.position;
-            hexEffect.transform.position = pos;
+            hexEffect.transform.position = targets[0].gameObject.transform.position;
         }
     }
 
@@ -79,7 +78,7 @@ public sealed class BlasterAttack : Attack
             GameObject charge = (GameObject)Instantiate(chargePrefab);
 
             // Parented to the muzzle so the charge effect follows the weapon while it charges.
-            charge.transform.parent = muzzleAnchor.transform;
+            charge.transform.parent = muzzleAnchor;
             charge.transform.localPosition = Vector3.zero;
             charge.transform.rotation = muzzleAnchor.rotation;
         }

@@ -39,21 +39,21 @@ public sealed class BlasterMotor : Motor
                 
                 transform.position = Vector3.MoveTowards(transform.position, pos, speed * Time.deltaTime);
 
-                float diff = System.Math.Abs(Vector3.Distance(transform.position, pos));
+                float distanceToTarget = Vector3.Distance(transform.position, pos);
                 // Arrival is within DELTA of the anchor rather than exact equality.
-                if (diff <= DELTA)
+                if (distanceToTarget <= DELTA)
                 {
                     if (splatterPrefab && Random.value <= splatterEffectChance)
                     {
-                    	Quaternion Rot;
+                    	Quaternion splatterRotation;
                     	if (RandomToggle) {
-                    		Rot = Random.rotation;
+                    		splatterRotation = Random.rotation;
                     	}
                     	else
                     	{
-                    		Rot = Quaternion.LookRotation(Vector3.up, transform.position - lastPos);
+                    		splatterRotation = Quaternion.LookRotation(Vector3.up, transform.position - lastPos);
                     	}
-                        Instantiate(splatterPrefab, transform.position, Rot);
+                        Instantiate(splatterPrefab, transform.position, splatterRotation);
                     }
 
                     if (trailEffects.Count > 0)

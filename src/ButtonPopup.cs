@@ -12,10 +12,10 @@ public class ButtonPopup : MonoBehaviour {
 	void OnClick(){
 		GameObject anchor = GameObject.Find(anchorName);
 		
-		GameObject add = NGUITools.AddChild(anchor, popupPrefab);
+		GameObject popup = NGUITools.AddChild(anchor, popupPrefab);
 		
-		Vector3 pos = add.transform.position;
+		Vector3 pos = popup.transform.position;
 		pos.z = -50;
-		add.transform.position = pos;
+		popup.transform.position = pos;
 	}
 }

@@ -53,7 +53,7 @@ public sealed class DoomSpinAttack : Attack
     IEnumerator Shoot(int bulletNum)
     {
         List<Motor> motors = new List<Motor>();
-        List<Target> targets = new List<Target>();
+        List<Target> hitTargets = new List<Target>();
         Vector3 shotDirection = Vector3.zero;
         UnitEntity unitEnt = GetComponent<UnitEntity>();
         int layerMask = 1 << LayerMask.NameToLayer("Unit");
@@ -86,18 +86,18 @@ public sealed class DoomSpinAttack : Attack
 
 				if (shotTarget)
 				{
-					targets.Add (shotTarget);
+					hitTargets.Add (shotTarget);
 				}
 			}
 		}
 
         Target target = null;
 
-        if (targets.Count > 0)
+        if (hitTargets.Count > 0)
         {
             // Only the first target hit in this volley's rays is used for every bullet of the
             // shot.
-            target = targets[0];
+            target = hitTargets[0];
         }
 
         // Magic bullet attack! It punishes the player who hides behind other units (Which are not allies)
@@ -151,10 +151,10 @@ public sealed class DoomSpinAttack : Attack
     /// </summary>
     private bool IsFriendly(Target target, int playerID)
     {
-        UnitEntity targetObject = target.GetComponentInChildren<UnitEntity>();
-        if (targetObject)
+        UnitEntity targetEntity = target.GetComponentInChildren<UnitEntity>();
+        if (targetEntity)
         {
-            return targetObject.Unit.playerID == playerID;
+            return targetEntity.Unit.playerID == playerID;
         }
 
         return false;

@@ -20,8 +20,8 @@ public abstract class ExplosionBaseEffect : MonoBehaviour {
     /// </summary>
     void Start()
     {
-        UnitEntity unit = this.GetComponent<UnitEntity>();
-        if(unit != null && unit.Unit.Living)
+        UnitEntity unitEntity = this.GetComponent<UnitEntity>();
+        if(unitEntity != null && unitEntity.Unit.Living)
         {
             audioSource = this.gameObject.AddComponent<AudioSource>();
             AudioDefaults.SetAudioSourceDefault(audioSource, AudioDefaults.SoundEffectDefault.GameExplosion);

@@ -85,7 +85,7 @@ public class FakeUnitLibraryUI : MonoBehaviour {
 		ctrl.SetName(name);
 		ctrl.SetUnitType(type);
 		
-		ctrl.IsLocked(locked);
+		ctrl.SetLocked(locked);
 		
 		// The overlay appears only when a message is given. Locked units also get a red "Locked."
 		// line.

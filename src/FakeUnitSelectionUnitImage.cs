@@ -15,7 +15,7 @@ public class FakeUnitSelectionUnitImage : MonoBehaviour
 	public UISprite unitTypeIcon;
 	
 	private Color32 lockedTintColor = new Color32(165,228,249,255);
-	private Color32 textlockedTintColor = new Color32(33,136,201,255);
+	private Color32 textLockedTintColor = new Color32(33,136,201,255);
 	
 	void Start ()
 	{
@@ -30,13 +30,13 @@ public class FakeUnitSelectionUnitImage : MonoBehaviour
 	/// <summary>
 	/// Locked cards get the blue tint and show the lock icon; unlocked cards go back to white.
 	/// </summary>
-	public void IsLocked (bool locked)
+	public void SetLocked (bool locked)
 	{
 		if(locked)
 		{
 			lockedIcon.SetActive(true);
 			BG.color = lockedTintColor;
-			unitName.color = textlockedTintColor;
+			unitName.color = textLockedTintColor;
 			unitTypeIcon.color = lockedTintColor;
 			unitProfilePic.color = lockedTintColor;
 		}

@@ -14,13 +14,13 @@ public class FetchStream : MonoBehaviour
 		/// Prefetch policy
 		UnityEngine.Security.PrefetchSocketPolicy("www.streamhost.example", 843);
 		
-		var r = new HTTP.Request("GET", url);
-		r.Send();
+		var request = new HTTP.Request("GET", url);
+		request.Send();
 		
 		// This polls once per frame and stops only when the request records an exception.
 		while (true)
 			{
-			if (r.exception != null)
+			if (request.exception != null)
 				break;
 			yield return new WaitForEndOfFrame();
 			}

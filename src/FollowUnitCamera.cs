@@ -91,8 +91,8 @@ public class FollowUnitCamera : MonoBehaviour
 		mainCam.depth = -1;
 		mainCam.fieldOfView = 49f;
 			
-		AudioListener aL = mainCam.GetComponent<AudioListener>();
-		aL.enabled = false;
+		AudioListener audioListener = mainCam.GetComponent<AudioListener>();
+		audioListener.enabled = false;
 
 		// This object is static, so it is created once and shared by every instance. It outlives
 		// any single camera.
@@ -178,12 +178,12 @@ public class FollowUnitCamera : MonoBehaviour
             if (flyMove != Vector3.zero)
             {
                 // fly cam movement
-                Quaternion r = mainCam.transform.rotation;
+                Quaternion heading = mainCam.transform.rotation;
                 // Zeroing x and z drops pitch and roll from the rotation, so fly movement follows
                 // the camera's heading across the ground.
-                r.x = r.z = 0;
+                heading.x = heading.z = 0;
 
-                cameraTranslateObject.transform.rotation = r;
+                cameraTranslateObject.transform.rotation = heading;
                 cameraTargetObject.transform.Translate(flyMove, cameraTranslateObject.transform);
                 // Fly input is used once, so movement only happens on frames where EditorFlyCamera
                 // was called.
@@ -191,13 +191,13 @@ public class FollowUnitCamera : MonoBehaviour
             }
             else if (followUnit != null && shouldCameraDriftBack)
             {
-                Vector3 d = followUnit.transform.position + screenOffset - cameraTargetObject.transform.position;
+                Vector3 toTarget = followUnit.transform.position + screenOffset - cameraTargetObject.transform.position;
                 // If distance between target and camera angle is nearly 0, just snap target to be the same.
-                if (Vector3.Distance(d, Vector3.zero) >= 0.05f)
+                if (Vector3.Distance(toTarget, Vector3.zero) >= 0.05f)
                 {
                     // Each frame the target moves 10% of the remaining gap. A gap of 10 becomes 9,
                     // then 8.1, and so on until it is under 0.05 and snaps.
-                    cameraTargetObject.transform.position += d * speed;
+                    cameraTargetObject.transform.position += toTarget * speed;
                     inTransition = true;
                 }
                 else
@@ -229,8 +229,8 @@ public class FollowUnitCamera : MonoBehaviour
 
 	private void OnSelectUnit(SelectUnitEvent evt)
 	{
-		GameUnitRenderer gur = transform.parent.GetComponent<GameUnitRenderer>();
-		UnitEntity gameUnitToFollow = gur.FindUnitEntityByID(evt.unitID);
+		GameUnitRenderer unitRenderer = transform.parent.GetComponent<GameUnitRenderer>();
+		UnitEntity gameUnitToFollow = unitRenderer.FindUnitEntityByID(evt.unitID);
 		
 		// Only human-owned units are followed. Selecting an AI unit leaves the camera where it is.
 		if(gameUnitToFollow && playerData.GetPlayerByID(gameUnitToFollow.Unit.playerID).type == Player.Type.Human)
@@ -276,8 +276,8 @@ public class FollowUnitCamera : MonoBehaviour
 	// Basically the same as selecting but without the check to see if camera could possibly start target empty
 	private void OnActionStart(ActionStartEvent evt)
 	{
-		GameUnitRenderer gur = transform.parent.GetComponent<GameUnitRenderer>();
-		UnitEntity gameUnitToFollow = gur.FindUnitEntityByID(evt.unitID);
+		GameUnitRenderer unitRenderer = transform.parent.GetComponent<GameUnitRenderer>();
+		UnitEntity gameUnitToFollow = unitRenderer.FindUnitEntityByID(evt.unitID);
 		
 		if(gameUnitToFollow && playerData.GetPlayerByID(gameUnitToFollow.Unit.playerID).type == Player.Type.Human)
 		{
@@ -298,8 +298,8 @@ public class FollowUnitCamera : MonoBehaviour
 	// Switch camera to the attacked unit (if it belongs to a human player)
 	private void OnUnitAttack (UnitAttackEvent evt)
 	{
-		GameUnitRenderer gur = transform.parent.GetComponent<GameUnitRenderer>();
-		UnitEntity target = gur.FindUnitEntityByID(evt.targetID);
+		GameUnitRenderer unitRenderer = transform.parent.GetComponent<GameUnitRenderer>();
+		UnitEntity target = unitRenderer.FindUnitEntityByID(evt.targetID);
 
 
 		if (target && playerData.GetPlayerByID(target.Unit.playerID).type == Player.Type.Human) {
@@ -315,12 +315,12 @@ public class FollowUnitCamera : MonoBehaviour
 	private void OnUnitMove(UnitMoveEvent evt)
 	{
 		// If the moving unit is not a human's, follow the closest human unit
-		GameUnitRenderer gur = transform.parent.GetComponent<GameUnitRenderer>();
-		UnitEntity actionUnit = gur.FindUnitEntityByID(evt.unitID);	
+		GameUnitRenderer unitRenderer = transform.parent.GetComponent<GameUnitRenderer>();
+		UnitEntity actionUnit = unitRenderer.FindUnitEntityByID(evt.unitID);	
 
 		if (actionUnit && playerData.GetPlayerByID(actionUnit.Unit.playerID).type != Player.Type.Human) {
 			// When an AI unit moves, the camera follows the human unit nearest to it.
-			UnitEntity closestUnit = gur.FindClosestUnitEntity(actionUnit.gameObject.transform.position, Player.Type.Human); 
+			UnitEntity closestUnit = unitRenderer.FindClosestUnitEntity(actionUnit.gameObject.transform.position, Player.Type.Human); 
 			if(closestUnit)
 			{
 				if(inOverride)
@@ -333,16 +333,16 @@ public class FollowUnitCamera : MonoBehaviour
 	
 	private void OnCameraTarget(CameraTargetEvent evt)
 	{
-        GameUnitRenderer gur = transform.parent.GetComponent<GameUnitRenderer>();
-        UnitEntity unitEnt = gur.FindUnitEntityByID(evt.unitID);
+        GameUnitRenderer unitRenderer = transform.parent.GetComponent<GameUnitRenderer>();
+        UnitEntity unitEnt = unitRenderer.FindUnitEntityByID(evt.unitID);
 		EventManager evtMgr = EventManager.Instance;
 		// Engine updates stay blocked until the camera has reached the target and the end delay
 		// has passed.
 		evtMgr.SendEvent(new BlockEngineUpdateEvent());
 
-		BatchAction ba = new BatchAction();
-		ba.Append(Action.WaitSeconds(evt.startDelay));
-		ba.Append(new Action.ActionFunction( () =>
+		BatchAction actions = new BatchAction();
+		actions.Append(Action.WaitSeconds(evt.startDelay));
+		actions.Append(new Action.ActionFunction( () =>
 		{
 			// prevUnit is saved only on the first override. Nested targets therefore still resume
 			// to the unit followed before any override.
@@ -354,13 +354,13 @@ public class FollowUnitCamera : MonoBehaviour
 			followUnit = unitEnt;
 		}));
 		// This waits until the drift toward the new unit has settled.
-		ba.Append(WaitForTransition());
-		ba.Append(Action.WaitSeconds(evt.endDelay));
-		ba.Append(new Action.ActionFunction( () =>
+		actions.Append(WaitForTransition());
+		actions.Append(Action.WaitSeconds(evt.endDelay));
+		actions.Append(new Action.ActionFunction( () =>
 		{
 			evtMgr.SendEvent(new UnblockEngineUpdateEvent());
 		}));
-		StartCoroutine(ba);
+		StartCoroutine(actions);
 	}
 
 	private void OnCameraResume(CameraResumeEvent evt)
@@ -368,9 +368,9 @@ public class FollowUnitCamera : MonoBehaviour
 		EventManager evtMgr = EventManager.Instance;
 		evtMgr.SendEvent(new BlockEngineUpdateEvent());
 
-		BatchAction ba = new BatchAction();
-		ba.Append(Action.WaitSeconds(evt.startDelay));
-		ba.Append(new Action.ActionFunction( () =>
+		BatchAction actions = new BatchAction();
+		actions.Append(Action.WaitSeconds(evt.startDelay));
+		actions.Append(new Action.ActionFunction( () =>
 		{
 			// Resuming restores the unit saved when the override began, or no unit if none was
 			// saved.
@@ -378,13 +378,13 @@ public class FollowUnitCamera : MonoBehaviour
 			prevUnit = null;
 			inOverride = false;
 		}));
-		ba.Append(WaitForTransition());
-		ba.Append(Action.WaitSeconds(evt.endDelay));
-		ba.Append(new Action.ActionFunction( () =>
+		actions.Append(WaitForTransition());
+		actions.Append(Action.WaitSeconds(evt.endDelay));
+		actions.Append(new Action.ActionFunction( () =>
 		{
 			evtMgr.SendEvent(new UnblockEngineUpdateEvent());
 		}));
-		StartCoroutine(ba);
+		StartCoroutine(actions);
 	}
 
     private void OnCreateQuest(CreateQuestEvent evt)
@@ -515,9 +515,9 @@ public class FollowUnitCamera : MonoBehaviour
 			xMaxLimit = 360;
 			yMinLimit = 10;
 		}
-		InputManager im = FindObjectOfType(typeof(InputManager)) as InputManager;
-		if (im != null) {
-						im.SetMovieMode ();
+		InputManager inputManager = FindObjectOfType(typeof(InputManager)) as InputManager;
+		if (inputManager != null) {
+						inputManager.SetMovieMode ();
 				}
 	}
 	
@@ -560,9 +560,9 @@ public class FollowUnitCamera : MonoBehaviour
         if (evt.waitFinish)
             evtMgr.SendEvent(new BlockEngineUpdateEvent());
 
-        BatchAction ba = new BatchAction();
-        ba.Append(Action.WaitSeconds(evt.startDelay));
-        ba.Append(new Action.ActionFunction(() =>
+        BatchAction actions = new BatchAction();
+        actions.Append(Action.WaitSeconds(evt.startDelay));
+        actions.Append(new Action.ActionFunction(() =>
         {
             // Without waitFinish, a shake that starts during another shake is dropped. With
             // waitFinish it always starts.
@@ -575,16 +575,16 @@ public class FollowUnitCamera : MonoBehaviour
                                 evt.duration, "oncomplete", "OnCompleteShakeCamera"));
             }
         }));
-        ba.Append(Action.WaitSeconds(evt.endDelay));
+        actions.Append(Action.WaitSeconds(evt.endDelay));
         // The unblock is queued only when this shake blocked the engine.
         if (evt.waitFinish)
         {
-            ba.Append(new Action.ActionFunction(() =>
+            actions.Append(new Action.ActionFunction(() =>
             {
                 evtMgr.SendEvent(new UnblockEngineUpdateEvent());
             }));
         }
-        StartCoroutine(ba);
+        StartCoroutine(actions);
     }
 
     private bool isShaking;

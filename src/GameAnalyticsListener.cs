@@ -96,7 +96,7 @@ public sealed class GameAnalyticsListener : MonoBehaviour
    /// </summary>
    private void OnUnitAttack( UnitAttackEvent evt )
    {
-      Unit blockUnit = this.unitData.GetUnitByID( evt.unitID );
+      Unit attackerUnit = this.unitData.GetUnitByID( evt.unitID );
       Unit targetUnit = this.unitData.GetUnitByID( evt.targetID );
 
       if (targetUnit != null)
@@ -104,9 +104,9 @@ public sealed class GameAnalyticsListener : MonoBehaviour
          this.SendUnitEvent( "damage", targetUnit.id, targetUnit.hexID, targetUnit.health );
       }
 
-      if (blockUnit != null)
+      if (attackerUnit != null)
       {
-         this.SendUnitEvent( "attack", blockUnit.id, blockUnit.hexID );
+         this.SendUnitEvent( "attack", attackerUnit.id, attackerUnit.hexID );
       }
    }
 

@@ -220,7 +220,7 @@ public class GameEngine
         int hexID = evt.hexID;
         Unit unit = quest.unitData.FindUnitByHexID(hexID);
         // When no unit stands on the hex, the hex ID itself is passed as the ability target.
-        int unitID = (unit == null) ? hexID : unit.id;
+        int abilityTargetID = (unit == null) ? hexID : unit.id;
 
         // A click on the active unit's own hex can only fire a trigger there, through the last
         // branch.
@@ -241,7 +241,7 @@ public class GameEngine
                 // against slot 0 of the clicked unit.
                 if (activeSpecialAbility >= 0 && !IsStealthOnAndLocked(unit, 0))
                 {
-                    evtMgr.SendEvent(new SpecialAbilityRequest(userID, quest.id, activeUnit.id, unitID, activeSpecialAbility));
+                    evtMgr.SendEvent(new SpecialAbilityRequest(userID, quest.id, activeUnit.id, abilityTargetID, activeSpecialAbility));
                     activeSpecialAbility = -1;
                 }
                 else
@@ -253,7 +253,7 @@ public class GameEngine
             {
                 if (activeSpecialAbility >= 0 && !IsStealthOnAndLocked(unit, 0))
                 {
-                    evtMgr.SendEvent(new SpecialAbilityRequest(userID, quest.id, activeUnit.id, unitID, activeSpecialAbility));
+                    evtMgr.SendEvent(new SpecialAbilityRequest(userID, quest.id, activeUnit.id, abilityTargetID, activeSpecialAbility));
                     activeSpecialAbility = -1;
                 }
                 else
@@ -905,8 +905,7 @@ public class GameEngine
             {
                 activeUnit = quest.FindNextUnit(activePlayer.id);
                 if (activeUnit != null) {
-                    int actionPoints = activeUnit.actionPoints;
-                    quest.UpdateHexIndicators(activeUnit.id, actionPoints);
+                    quest.UpdateHexIndicators(activeUnit.id, activeUnit.actionPoints);
                     evtMgr.SendEvent(new SelectUnitEvent(activeUnit.id));
                 }
                 else {
@@ -945,11 +944,11 @@ public class GameEngine
     /// <summary>
     /// XP is recorded and shown as soon as the reply arrives, without waiting for the queue.
     /// </summary>
-    private void OnRewardXPResponse(RewardXPResponse req)
+    private void OnRewardXPResponse(RewardXPResponse resp)
     {
-        LevelStatistics.DefeatEnemy(req.xp);
+        LevelStatistics.DefeatEnemy(resp.xp);
         EventManager evtMgr = EventManager.Instance;
-        evtMgr.SendEvent(new ShowExperienceEvent(req.xp));
+        evtMgr.SendEvent(new ShowExperienceEvent(resp.xp));
     }
 
     private void OnScreenShakeResponse(ScreenShakeResponse resp)

@@ -274,11 +274,11 @@ public class GameUnitRenderer : MonoBehaviour
 			// destination. Units that cannot move just stay where AddUnit placed them.
 			if (evt.unit.hexID != evt.originHexID && evt.unit.CanMove)
 			{
-				GameHexRenderer hexMdl = this.gameObject.GetComponent<GameHexRenderer>();
+				GameHexRenderer hexRenderer = this.gameObject.GetComponent<GameHexRenderer>();
 
 				List<HexEntity> path = new List<HexEntity>(2);
-				path.Add(hexMdl.FindHexByID(evt.originHexID));
-				path.Add(hexMdl.FindHexByID(evt.unit.hexID));
+				path.Add(hexRenderer.FindHexByID(evt.originHexID));
+				path.Add(hexRenderer.FindHexByID(evt.unit.hexID));
 
 				action.Append(new MoveAction(unitEnt, path, null, null));
 			}
@@ -286,8 +286,8 @@ public class GameUnitRenderer : MonoBehaviour
 			action.Append(delegate()
 			{
 				unitEnt.isSpawning = false;
-				Collider[] colliders2 = unitEnt.GetComponentsInChildren<Collider>();
-				foreach (Collider collider in colliders2)
+				Collider[] spawnColliders = unitEnt.GetComponentsInChildren<Collider>();
+				foreach (Collider collider in spawnColliders)
 				{
 					collider.enabled = true;
 				}
@@ -900,14 +900,14 @@ public class GameUnitRenderer : MonoBehaviour
 			}
 			// Reads the state after the model has toggled it. If the stance is now active the "in"
 			// clip plays, otherwise the "out" clip plays.
-			bool versionIn = unitEnt.Unit.IsSpecialAbilityActive(SpecialAbility.Type.DefensiveStance);
+			bool stanceActive = unitEnt.Unit.IsSpecialAbilityActive(SpecialAbility.Type.DefensiveStance);
 			
 			EventManager evtMgr = EventManager.Instance;
 			evtMgr.SendEvent(new BlockEngineUpdateEvent());
 			
 			BatchAction action = new BatchAction();
 			action.Append(Action.WaitSpawn(unitEnt));
-			if (versionIn)
+			if (stanceActive)
 			{
 				action.Append(new Action(unitEnt.animation, "AttackSpecialIn", false, false, true));
 				action.Append(new Action(unitEnt.animation, "AttackSpecialIdle", false, true, false));
@@ -1079,11 +1079,11 @@ public class GameUnitRenderer : MonoBehaviour
 	}
 
 	//----------------------------------------
-	private void HideUnit(Transform unit, bool show)
+	private void SetChildrenActive(Transform unit, bool active)
 	{
 		for (int i = 0; i < unit.childCount; i++)
 		{
-			unit.GetChild(i).gameObject.SetActive(show);
+			unit.GetChild(i).gameObject.SetActive(active);
 		}
 	}
 

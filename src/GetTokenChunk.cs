@@ -13,10 +13,10 @@ public class GetTokenChunk : MonoBehaviour {
 	/// Run by animation with the chunk count as text. Text that does not parse adds nothing, but
 	/// the display is still removed after 0.8 seconds.
 	/// </summary>
-	IEnumerator AddTokenChunk(string t){
-		int tokenChunks;
-		if( int.TryParse(t, out tokenChunks) ){
-			hud.AddTokenChunk(tokenChunks);
+	IEnumerator AddTokenChunk(string countText){
+		int totalChunks;
+		if( int.TryParse(countText, out totalChunks) ){
+			hud.AddTokenChunk(totalChunks);
 		}
 
 		yield return new WaitForSeconds(0.8f);

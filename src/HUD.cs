@@ -586,12 +586,12 @@ public sealed class HUD : MonoBehaviour
    #region Support Methods
 
    /// <summary>
-   /// t is the total shown in the label. The count only ever rises and is never reset here.
+   /// totalChunks is the total shown in the label. The count only ever rises and is never reset here.
    /// </summary>
-   public void AddTokenChunk( int t )
+   public void AddTokenChunk( int totalChunks )
    {
       this.tokenChunksFound++;
-      this.tokenChunks.text = this.tokenChunksFound + " of " + t;
+      this.tokenChunks.text = this.tokenChunksFound + " of " + totalChunks;
 
       this.tokenChunks.alpha = 1.0f;
 

@@ -150,15 +150,15 @@ public sealed class HUDDialogPanel : MonoBehaviour
 			DialogNode curr = sequence[sequenceIndex];
 			nameLabel.text = curr.name;
 
-			string name = TelneRenState.Instance.account.username;
+			string playerName = TelneRenState.Instance.account.username;
 			// Only the first letter is capitalised, so "mouse" becomes "Mouse". An empty username
 			// makes Substring throw.
-			name = string.Format("{0}{1}", name.Substring(0, 1).ToUpper(), name.Substring(1));
+			playerName = string.Format("{0}{1}", playerName.Substring(0, 1).ToUpper(), playerName.Substring(1));
 
 			// Must run before the general replace. Otherwise "Commander [player]" would read
 			// "Commander Mouse" rather than plain "Commander".
 			dialogLabel.text = curr.dialog.Replace("Commander [player]", "Commander");
-			dialogLabel.text = dialogLabel.text.Replace("[player]", name);
+			dialogLabel.text = dialogLabel.text.Replace("[player]", playerName);
 			
 			// provide the face for the character
 			Unit unit = quest.unitData.GetUnitByID(curr.unitID);
@@ -191,9 +191,9 @@ public sealed class HUDDialogPanel : MonoBehaviour
 		}
 	}
 
-	private void SetIconTexture(string name)
+	private void SetIconTexture(string texturePath)
 	{
-		Texture tex = TelneRenCache.Load<Texture>(name);
+		Texture tex = TelneRenCache.Load<Texture>(texturePath);
 		if (tex != null)
 		{
 			iconTexture.mainTexture = tex;

@@ -350,7 +350,7 @@ public class HUDPortrait : MonoBehaviour
 			}
 
 			// The charge display below reads the unit's ability at the same index.
-			SpecialAbility mech = this.Unit.GetSpecialAbility(specialNum);
+			SpecialAbility ability = this.Unit.GetSpecialAbility(specialNum);
 
 			// Update the special ability to reflect the charges
 			if (inactive && !active)
@@ -360,13 +360,13 @@ public class HUDPortrait : MonoBehaviour
 				
 				// Zero charges fade the button to half alpha and hide the count. TweenAlpha with
 				// duration 0 applies at once.
-				if (mech.charges == 0)
+				if (ability.charges == 0)
 				{
 					TweenAlpha.Begin(inactive, 0.0f, 0.5f);
 					TweenAlpha.Begin(quantityText, 0.0f, 0.0f);
 					TweenAlpha.Begin(quantityBG, 0.0f, 0.0f);
 				}
-				else if (mech.charges < 0)
+				else if (ability.charges < 0)
 				{
 					quantityBG.SetActive(false);
 					quantityText.SetActive(false);
@@ -376,7 +376,7 @@ public class HUDPortrait : MonoBehaviour
 				{
 					quantityBG.SetActive(true);
 					quantityText.SetActive(true);
-					quantityText.GetComponent<UILabel>().text = mech.charges.ToString();
+					quantityText.GetComponent<UILabel>().text = ability.charges.ToString();
 					TweenAlpha.Begin(inactive, 0.0f, 1);
 					TweenAlpha.Begin(quantityText, 0.0f, 1);
 					TweenAlpha.Begin(quantityBG, 0.0f, 1);

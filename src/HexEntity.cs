@@ -43,33 +43,33 @@ public sealed class HexEntity : MonoBehaviour{
 
         //COLLIDER //BOX COLLIDER
         //NE-SW
-        Transform collider = new GameObject("Collider1").transform;
-        collider.gameObject.tag = "Hex";
-        collider.gameObject.layer = gameObject.layer;
-        collider.parent = transform;
+        Transform colliderTransform = new GameObject("Collider1").transform;
+        colliderTransform.gameObject.tag = "Hex";
+        colliderTransform.gameObject.layer = gameObject.layer;
+        colliderTransform.parent = transform;
         // Sunk 0.2 below the top face.
-        collider.localPosition = new Vector3 (0,-0.2f,0);
-        collider.localRotation = Quaternion.Euler (new Vector3(0,30,0));
-        collider.localScale = new Vector3 (3.48f,0.5f,2);
-        collider.gameObject.AddComponent<BoxCollider>();
+        colliderTransform.localPosition = new Vector3 (0,-0.2f,0);
+        colliderTransform.localRotation = Quaternion.Euler (new Vector3(0,30,0));
+        colliderTransform.localScale = new Vector3 (3.48f,0.5f,2);
+        colliderTransform.gameObject.AddComponent<BoxCollider>();
         //E-W
-        collider = new GameObject("Collider2").transform;
-        collider.gameObject.tag = "Hex";
-        collider.gameObject.layer = gameObject.layer;
-        collider.parent = transform;
-        collider.localPosition = new Vector3 (0,-0.2f,0);
-        collider.localRotation = Quaternion.Euler (new Vector3(0,90,0));
-        collider.localScale = new Vector3 (3.48f,0.5f,2);
-        collider.gameObject.AddComponent<BoxCollider>();
+        colliderTransform = new GameObject("Collider2").transform;
+        colliderTransform.gameObject.tag = "Hex";
+        colliderTransform.gameObject.layer = gameObject.layer;
+        colliderTransform.parent = transform;
+        colliderTransform.localPosition = new Vector3 (0,-0.2f,0);
+        colliderTransform.localRotation = Quaternion.Euler (new Vector3(0,90,0));
+        colliderTransform.localScale = new Vector3 (3.48f,0.5f,2);
+        colliderTransform.gameObject.AddComponent<BoxCollider>();
         //SE-NW
-        collider = new GameObject("Collider3").transform;
-        collider.gameObject.tag = "Hex";
-        collider.gameObject.layer = gameObject.layer;
-        collider.parent = transform;
-        collider.localPosition = new Vector3 (0,-0.2f,0);
-        collider.localRotation = Quaternion.Euler (new Vector3(0,150,0));
-        collider.localScale = new Vector3 (3.48f,0.5f,2);
-        collider.gameObject.AddComponent<BoxCollider>();
+        colliderTransform = new GameObject("Collider3").transform;
+        colliderTransform.gameObject.tag = "Hex";
+        colliderTransform.gameObject.layer = gameObject.layer;
+        colliderTransform.parent = transform;
+        colliderTransform.localPosition = new Vector3 (0,-0.2f,0);
+        colliderTransform.localRotation = Quaternion.Euler (new Vector3(0,150,0));
+        colliderTransform.localScale = new Vector3 (3.48f,0.5f,2);
+        colliderTransform.gameObject.AddComponent<BoxCollider>();
     }
 
     /// <summary>
@@ -101,20 +101,20 @@ public sealed class HexEntity : MonoBehaviour{
 
         // Any previous indicator found by the child name "Indicator" is removed first, so only one
         // is kept per tile.
-        Transform t = transform.FindChild("Indicator");
-        if (t != null)
+        Transform oldIndicator = transform.FindChild("Indicator");
+        if (oldIndicator != null)
         {
-            t.parent = null;
-            UnityEngine.Object.Destroy(t.gameObject);
+            oldIndicator.parent = null;
+            UnityEngine.Object.Destroy(oldIndicator.gameObject);
         }
 
-        GameObject iObj = (GameObject)UnityEngine.Object.Instantiate(TelneRenCache.Load<GameObject>(prefabName), Vector3.zero, Quaternion.identity);
-        iObj.name = "Indicator";
-        iObj.transform.parent = transform;
+        GameObject indicatorObj = (GameObject)UnityEngine.Object.Instantiate(TelneRenCache.Load<GameObject>(prefabName), Vector3.zero, Quaternion.identity);
+        indicatorObj.name = "Indicator";
+        indicatorObj.transform.parent = transform;
         // Lifted 0.1 above the top face so the cursor draws over the tile.
-        iObj.transform.localPosition = new Vector3(0, 0.1f, 0);
+        indicatorObj.transform.localPosition = new Vector3(0, 0.1f, 0);
         // Kept so IndicatorType and ResetIndicator can reach it without a lookup.
-        indicator = iObj.GetComponent<HexIndicator>();
+        indicator = indicatorObj.GetComponent<HexIndicator>();
     }
 
     public void ResetIndicator()

@@ -18,7 +18,7 @@ public class InputManager : MonoBehaviour
     /// Counts actions started but not yet finished. It is raised by ActionStartEvent and lowered by
     /// ActionFinishEvent.
     /// </summary>
-    private int numBlocks;
+    private int runningActionCount;
     private float scrollTimeout;
     private float currentScroll;
     private Vector3 clickAnchor;
@@ -111,7 +111,7 @@ public class InputManager : MonoBehaviour
 
         // A release selects only when no action is running, the pointer is not over UI, and the
         // cursor stayed within clickAnchorThreshold of the press point.
-        if (numBlocks <= 0 && UICamera.hoveredObject == null && Input.GetMouseButtonUp(0) && Vector3.Distance(clickAnchor, Input.mousePosition) < clickAnchorThreshold)
+        if (runningActionCount <= 0 && UICamera.hoveredObject == null && Input.GetMouseButtonUp(0) && Vector3.Distance(clickAnchor, Input.mousePosition) < clickAnchorThreshold)
         {
             var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             RaycastHit hit;
@@ -129,18 +129,18 @@ public class InputManager : MonoBehaviour
                 }
                 else
                 {
-                    var urEntity = hit.transform.GetComponent<UnitEntity>();
-                    if (urEntity != null)
+                    var unitEntity = hit.transform.GetComponent<UnitEntity>();
+                    if (unitEntity != null)
                     {
                         // Clicking a unit selects the hex it stands on.
-                        eventManager.SendEvent(new MouseInputEvent(urEntity.Unit.hexID));
+                        eventManager.SendEvent(new MouseInputEvent(unitEntity.Unit.hexID));
                     }
                 }
             }
         }
 
         // Drag camera
-        if (numBlocks == 0 && UICamera.hoveredObject == null)
+        if (runningActionCount == 0 && UICamera.hoveredObject == null)
         {            
             if (Input.GetMouseButton(0) && Vector3.Distance(clickAnchor, Input.mousePosition) >= clickAnchorThreshold)
             {
@@ -286,7 +286,7 @@ public class InputManager : MonoBehaviour
             hudObject.SetActive(!hudObject.activeSelf);
 
             // Toggled independently of the HUD, so both are flipped together.
-            UnitHealthBar.hideallHealthBars = !UnitHealthBar.hideallHealthBars;
+            UnitHealthBar.hideAllHealthBars = !UnitHealthBar.hideAllHealthBars;
         }
 
         if (Input.GetKeyDown(KeyCode.L))
@@ -369,12 +369,12 @@ public class InputManager : MonoBehaviour
 
     private void OnActionStart(ActionStartEvent evt)
     {
-        numBlocks++;
+        runningActionCount++;
     }
 
     private void OnActionFinish(ActionFinishEvent evt)
     {
-        numBlocks--;
+        runningActionCount--;
     }
 
     private void OnCreateQuest(CreateQuestEvent evt)

@@ -41,7 +41,7 @@ public sealed class LandingScreenUI : MonoBehaviour
     TelneRenState state;
 
     enum LandingScreenState { Normal, EnterCode, ChooseUsername };
-    LandingScreenState lss;
+    LandingScreenState screenState;
 
     void Awake()
     {
@@ -54,7 +54,7 @@ public sealed class LandingScreenUI : MonoBehaviour
             LoadAccount();
         }
         else {
-            lss = LandingScreenState.Normal;
+            screenState = LandingScreenState.Normal;
             UpdateScreen(); 
         }
         

@@ -70,7 +70,7 @@ public sealed class LevelEndUI : MonoBehaviour
     /// </summary>
     private int squadNumber = 5;
     private List<GameObject> portraits = new List<GameObject>();
-    private MusicPlayer mp;
+    private MusicPlayer musicPlayer;
 
     void Awake()
     {
@@ -82,7 +82,7 @@ public sealed class LevelEndUI : MonoBehaviour
             HUD.Instance.gameObject.SetActive(false);
         }
 
-        mp = GameObject.FindObjectOfType(typeof(MusicPlayer)) as MusicPlayer;
+        musicPlayer = GameObject.FindObjectOfType(typeof(MusicPlayer)) as MusicPlayer;
 
         // On a win, NextLevel moves CurrentLevel forward, so after this line currentLevel keeps
         // the level just played and CurrentLevel is the next one, or null when the chapter is
@@ -92,9 +92,9 @@ public sealed class LevelEndUI : MonoBehaviour
             TelneRenMain.lastLevel = TelneRenMain.CurrentLevel;
             TelneRenMain.NextLevel();
 
-            if (mp != null)
+            if (musicPlayer != null)
             {
-                mp.SwitchMusic((int)MusicPlayer.MusicIndex.victoryLoop);
+                musicPlayer.SwitchMusic((int)MusicPlayer.MusicIndex.victoryLoop);
             }
             
             if (TelneRenMain.CurrentLevel == null)
@@ -297,9 +297,9 @@ public sealed class LevelEndUI : MonoBehaviour
     private void BackToMap()
     {
         //Reset the music
-        if (mp != null)
+        if (musicPlayer != null)
         { 
-            mp.SwitchMusic((int)MusicPlayer.MusicIndex.mapScreenLoop);
+            musicPlayer.SwitchMusic((int)MusicPlayer.MusicIndex.mapScreenLoop);
         }
 
         TelneRenMain.ResetProgress();
@@ -542,16 +542,16 @@ public sealed class LevelEndUI : MonoBehaviour
             yield return new WaitForSeconds(tokenRevealTime);
         }
 
-        // Unlike in Awake and BackToMap, mp is not checked for null here.
-        mp.SwitchMusic((int)MusicPlayer.MusicIndex.mapScreenLoop);
+        // Unlike in Awake and BackToMap, musicPlayer is not checked for null here.
+        musicPlayer.SwitchMusic((int)MusicPlayer.MusicIndex.mapScreenLoop);
         
     }
 
-    private void RotateGears(float t)
+    private void RotateGears(float duration)
     {
         PlaySound(dynamoSpin, audioSourceSlamAndSpin);
-        iTween.RotateBy(gear1, iTween.Hash("amount", new Vector3(0f, 0f, 3f), "easetype", iTween.EaseType.easeInOutQuart, "time", t));
-        iTween.RotateBy(gear2, iTween.Hash("amount", new Vector3(0f, 0f, -3f), "easetype", iTween.EaseType.easeInOutQuart, "time", t));
+        iTween.RotateBy(gear1, iTween.Hash("amount", new Vector3(0f, 0f, 3f), "easetype", iTween.EaseType.easeInOutQuart, "time", duration));
+        iTween.RotateBy(gear2, iTween.Hash("amount", new Vector3(0f, 0f, -3f), "easetype", iTween.EaseType.easeInOutQuart, "time", duration));
     }
 
     private void ShakePosition()
@@ -559,10 +559,10 @@ public sealed class LevelEndUI : MonoBehaviour
         iTween.ShakePosition(endUI, new Vector3(.024f, .024f, 0), 0.4f);
     }
 
-    private void PlaySound(AudioClip a, AudioSource s)
+    private void PlaySound(AudioClip clip, AudioSource source)
     {
-        s.clip = a;
-        s.Play();
+        source.clip = clip;
+        source.Play();
     }
 
     public void OnDestroy()
@@ -583,7 +583,7 @@ public sealed class LevelEndUI : MonoBehaviour
         Application.LoadLevel(sceneName);
     }
 
-    private void XPEarnedFloatup(Transform t, int xp)
+    private void XPEarnedFloatup(Transform anchor, int xp)
     {
         GameObject xpFloatUp = Instantiate(grubPrefab, Vector3.zero, Quaternion.identity) as GameObject;
         XPFloatUpUI xpUI = xpFloatUp.GetComponent<XPFloatUpUI>();
@@ -591,16 +591,16 @@ public sealed class LevelEndUI : MonoBehaviour
 
         // Parented beside the target and placed at its world position, so the float-up starts at
         // the token or portrait.
-        xpFloatUp.transform.parent = t.parent;
-        xpFloatUp.transform.position = t.position;
+        xpFloatUp.transform.parent = anchor.parent;
+        xpFloatUp.transform.position = anchor.position;
         xpFloatUp.transform.localScale = Vector3.one;
 
     }
 
-    private void Sparks(Vector3 v)
+    private void Sparks(Vector3 localPosition)
     {
-        GameObject s = Instantiate(slideSparks) as GameObject;
-        s.transform.parent = slide1.transform;
-        s.transform.localPosition = v;
+        GameObject sparks = Instantiate(slideSparks) as GameObject;
+        sparks.transform.parent = slide1.transform;
+        sparks.transform.localPosition = localPosition;
     }
 }

@@ -78,8 +78,7 @@ public sealed class LevelSelectButtonUI : MonoBehaviour
 
         // The object name must contain "Level Banner "; the text after it becomes the level
         // number, and any other name throws.
-        string number = this.name.Split(new string[] { "Level Banner " }, System.StringSplitOptions.None)[1];
-        levelNumber.text = number;
+        levelNumber.text = this.name.Split(new string[] { "Level Banner " }, System.StringSplitOptions.None)[1];
     }
 
     public override string ToString()

@@ -45,10 +45,10 @@ public sealed class LightningMotor : Motor
 
         while (!Finished)
         {
-            float diff = System.Math.Abs(Vector3.Distance(transform.position, targetPos));
+            float remainingDistance = System.Math.Abs(Vector3.Distance(transform.position, targetPos));
             // Progress runs from 0 at the source to 1 at the target; with total 10 and 4 remaining
             // it is 0.6.
-            percentTravelled = (totalDistance - diff) / totalDistance;
+            percentTravelled = (totalDistance - remainingDistance) / totalDistance;
 
             // The target position is refreshed each step, so the bolt follows a moving anchor.
             targetPos = target.anchorConstant.position;
@@ -66,7 +66,7 @@ public sealed class LightningMotor : Motor
                 }
             }
 
-            if (diff <= DELTA)
+            if (remainingDistance <= DELTA)
             {
                 if (splatterPrefab != null)
                 {

@@ -66,8 +66,8 @@ public class ModeSelectUI : MonoBehaviour {
 
 		
 		// The lookup always uses Story mode; a non-null entry unlocks the adventure button.
-		var adventureEntry = TelneRenState.Instance.squad.GetLevel(chapterId, levelId, GameMode.Story);
-		if (adventureEntry != null) //testing out if user has played the level before
+		var storyLevel = TelneRenState.Instance.squad.GetLevel(chapterId, levelId, GameMode.Story);
+		if (storyLevel != null) //testing out if user has played the level before
 		{
 			SetAdventureButtonState(true);
 

@@ -27,8 +27,8 @@ public class MoveAction : BatchAction
 	IEnumerator Move(bool isDashAndSmash)
 	{
 		if (isDashAndSmash) {
-			GameObject prtcl = Object.Instantiate(TelneRenCache.Load<GameObject>(dashSmashParticle), unitEnt.transform.position, Quaternion.identity) as GameObject;
-			prtcl.transform.parent = unitEnt.transform;
+			GameObject dashParticle = Object.Instantiate(TelneRenCache.Load<GameObject>(dashSmashParticle), unitEnt.transform.position, Quaternion.identity) as GameObject;
+			dashParticle.transform.parent = unitEnt.transform;
 		}
 
 		GameObject asset = TelneRenCache.Load<GameObject>("Particles/Desert_MiceDust");
@@ -60,9 +60,9 @@ public class MoveAction : BatchAction
 			// When both ends of a step are hidden the unit jumps straight there, so unseen moves
 			// take no time.
 			if (!hexEnt.IsVisible() && !path[i - 1].IsVisible()) {
-				Vector3 rot = hexEnt.transform.position - unitEnt.transform.position;
-				if (rot != Vector3.zero) {
-					unitEnt.transform.rotation = Quaternion.LookRotation(rot);
+				Vector3 direction = hexEnt.transform.position - unitEnt.transform.position;
+				if (direction != Vector3.zero) {
+					unitEnt.transform.rotation = Quaternion.LookRotation(direction);
 				}
 				unitEnt.transform.position = hexEnt.transform.position;
 			}
@@ -87,9 +87,9 @@ public class MoveAction : BatchAction
 					unitEnt.animation.CrossFade(moveAnim);
 				}
 
-				Vector3 lookRot = pos - xform.position;
-				if (lookRot != Vector3.zero) {
-					Quaternion rot = Quaternion.LookRotation(lookRot);
+				Vector3 lookDirection = pos - xform.position;
+				if (lookDirection != Vector3.zero) {
+					Quaternion rot = Quaternion.LookRotation(lookDirection);
 					xform.rotation = Quaternion.RotateTowards(xform.rotation, rot, Time.deltaTime * rotationSpeed);
 				}
 				

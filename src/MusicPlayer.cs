@@ -21,7 +21,7 @@ public class MusicPlayer : MonoBehaviour
   public AudioSource audio1;
   public AudioSource audio2;
   private List<MusicObject> musicList = new List<MusicObject>();
-  private int currentSource = 1;
+  private int nextSourceNumber = 1;
   private float loopPoint;
   private int currentSongID;
   private int previousSongID;
@@ -128,7 +128,7 @@ public class MusicPlayer : MonoBehaviour
             loopPoint = -1;
         }
 
-        if (currentSource == 1) {
+        if (nextSourceNumber == 1) {
             newSource = audio1;
             oldSource = audio2;
         }
@@ -150,9 +150,9 @@ public class MusicPlayer : MonoBehaviour
             newSource.clip = null;
         }
         StartCoroutine(FadeOut(oldSource, musicList[previousSongID].transitionSpeed));
-        // currentSource names the source that will take the next song; GetCurrentSource returns
+        // nextSourceNumber names the source that will take the next song; GetCurrentSource returns
         // the other one, which is the one now playing.
-        currentSource = (currentSource == 1) ? 2 : 1;
+        nextSourceNumber = (nextSourceNumber == 1) ? 2 : 1;
     }
 
     IEnumerator FadeIn(AudioSource s, float transitionSpeed) {
@@ -182,6 +182,6 @@ public class MusicPlayer : MonoBehaviour
     }
 
     public AudioSource GetCurrentSource() {
-        return (currentSource == 2) ? audio1 : audio2;
+        return (nextSourceNumber == 2) ? audio1 : audio2;
     }
 }

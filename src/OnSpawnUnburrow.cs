@@ -66,20 +66,20 @@ public sealed class OnSpawnUnburrow : MonoBehaviour {
 
     float startTime = Time.time;
     while (true) {
-      // dt runs from 0 to 1 over duration seconds; Lerp clamps, so values past 1 hold the end
+      // progress runs from 0 to 1 over duration seconds; Lerp clamps, so values past 1 hold the end
       // pose.
-      float dt = (Time.time - startTime) / duration;
-      Vector3 nextPos = Vector3.Lerp(fromPos, toPos, dt);
+      float progress = (Time.time - startTime) / duration;
+      Vector3 nextPos = Vector3.Lerp(fromPos, toPos, progress);
       // Only every wiggleWeight-th frame is jittered and never the last one, so the unit settles
       // exactly on toPos; wiggleCount is never incremented, so as written this test holds on every
       // frame.
-      if ((wiggleCount % wiggleWeight) == 0 && dt < 1.0f) {
+      if ((wiggleCount % wiggleWeight) == 0 && progress < 1.0f) {
         nextPos.x += Random.Range(-xWiggle, xWiggle);
       }      
       transform.position = nextPos;
-      transform.rotation = Quaternion.Lerp(fromRot, toRot, dt);
+      transform.rotation = Quaternion.Lerp(fromRot, toRot, progress);
 
-      if (dt >= 1.0f) { break; }
+      if (progress >= 1.0f) { break; }
       yield return null;
     }
     transform.position = toPos;

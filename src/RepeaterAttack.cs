@@ -38,8 +38,8 @@ public sealed class RepeaterAttack : Attack
 
         // Counts down shots in the current group; after concurrentShots bullets the loop pauses
         // for delayBetweenBullets.
-        int bulletNum = concurrentShots;
-        int targetNum = -1;
+        int shotsLeftInVolley = concurrentShots;
+        int targetIndex = -1;
 
         for (int i = 1; i <= numberOfBullets; ++i)
         {
@@ -55,8 +55,8 @@ public sealed class RepeaterAttack : Attack
             Motor motor = bulletObject.GetComponent<Motor>();
 
             // Targets rotate in order; with 3 targets, bullets 1 to 4 go to targets 0, 1, 2, 0.
-            targetNum = ++targetNum % targets.Count;
-            motor.target = targets[targetNum];
+            targetIndex = ++targetIndex % targets.Count;
+            motor.target = targets[targetIndex];
 
             if (muzzleFlashes.Count > 0)
             {
@@ -78,10 +78,10 @@ public sealed class RepeaterAttack : Attack
             {
                 StartCoroutine(motor.Run());
 
-                --bulletNum;
-                if (bulletNum == 0)
+                --shotsLeftInVolley;
+                if (shotsLeftInVolley == 0)
                 {
-                    bulletNum = concurrentShots;
+                    shotsLeftInVolley = concurrentShots;
                     yield return new WaitForSeconds(delayBetweenBullets);
                 }
             }

@@ -5,9 +5,9 @@ using UnityEngine;
 /// </summary>
 public class RestoreFullScreenOnUnpause : MonoBehaviour {
 
-    void OnApplicationFocus(bool paused)
+    void OnApplicationFocus(bool hasFocus)
     {
-        if (paused)
+        if (hasFocus)
         {
             TelneRenSettings.ToggleFullScreen(true);
             Destroy(this);

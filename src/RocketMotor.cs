@@ -16,10 +16,10 @@ public sealed class RocketMotor : Motor
         float dist = Vector3.Distance(anchorPoint1, anchorPoint2);
         // Picks a random side; the two control points are pushed to opposite sides, giving an
         // S-shaped flight.
-        float directionVector = (Random.value > 0.5f) ? -1f : 1f;
+        float sideSign = (Random.value > 0.5f) ? -1f : 1f;
 
-        Vector3 startOffset = rightVector * Random.Range(5f,15f) * directionVector;
-        Vector3 targetOffset = rightVector * Random.Range(5f, 15f) * -directionVector;
+        Vector3 startOffset = rightVector * Random.Range(5f,15f) * sideSign;
+        Vector3 targetOffset = rightVector * Random.Range(5f, 15f) * -sideSign;
 
         // Height is half the distance clamped to 3 to 8, so a 20 unit shot rises 8 plus up to 2
         // either way.
@@ -61,16 +61,16 @@ public sealed class RocketMotor : Motor
     /// </summary>
     private Vector3 CalculatePoint(float timeCurve, Vector3 anchor1, Vector3 control1, Vector3 control2, Vector3 anchor2)
     {
-        float a = 1 - timeCurve;
-        float b = timeCurve * timeCurve;
-        float c = a * a;
-        float d = c * a;
-        float e = b * timeCurve;
+        float oneMinusT = 1 - timeCurve;
+        float tSquared = timeCurve * timeCurve;
+        float oneMinusTSquared = oneMinusT * oneMinusT;
+        float oneMinusTCubed = oneMinusTSquared * oneMinusT;
+        float tCubed = tSquared * timeCurve;
 
-        Vector3 point = d * anchor1;
-        point += 3 * c * timeCurve * control1;
-        point += 3 * a * b * control2;
-        point += e * anchor2;
+        Vector3 point = oneMinusTCubed * anchor1;
+        point += 3 * oneMinusTSquared * timeCurve * control1;
+        point += 3 * oneMinusT * tSquared * control2;
+        point += tCubed * anchor2;
 
         return point;
     }

@@ -188,7 +188,7 @@ GA.API.Design.NewEvent("esc_fullscreen");
 		// back to campaign screen
 #warning Design event {settings, button:settings:quit, Level|UberChallenge_esc_cancel, 0}
 		GA.API.Design.NewEvent("button:settings:quit");
-		TelneRenMain.MusicPlayer.SwitchMusic(2);
+		TelneRenMain.MusicPlayer.SwitchMusic((int)MusicPlayer.MusicIndex.mapScreenLoop);
 		// With no squad loaded the session is treated as an uber run: stats are saved and the uber
 		// end scene loads.
 		if (TelneRenState.Instance.IsSquadLoaded)

@@ -11,8 +11,8 @@ public class ShowArrowIndicator : MonoBehaviour {
 	/// <summary>
 	/// The text argument is passed straight to the HUD to pick the portrait.
 	/// </summary>
-	void ShowArrow(string t){
-		hud.ShowPortraitIndicator(t);
+	void ShowArrow(string specialType){
+		hud.ShowPortraitIndicator(specialType);
 	}
 	
 	/// <summary>

@@ -12,20 +12,20 @@ public class SplatterEffect : MonoBehaviour
 
     void Start()
     {
-        Vector3 vectorForce = new Vector3();
-        vectorForce.x = Random.Range(-velocity, velocity);
+        Vector3 scatterVelocity = new Vector3();
+        scatterVelocity.x = Random.Range(-velocity, velocity);
         // Only horizontal scatter is given; vertical motion comes from physics.
-        vectorForce.y = 0f;
-        vectorForce.z = Random.Range(-velocity, velocity);
+        scatterVelocity.y = 0f;
+        scatterVelocity.z = Random.Range(-velocity, velocity);
 
-        rigidbody.velocity = vectorForce;
+        rigidbody.velocity = scatterVelocity;
 
         Destroy(gameObject, timeout);
     }
 
     void OnCollisionEnter(Collision collision)
     {
-        Quaternion rand = Quaternion.Euler(new Vector3(0, Random.Range(0, 360), 0));
+        Quaternion randomYaw = Quaternion.Euler(new Vector3(0, Random.Range(0, 360), 0));
 
         Vector3 position = transform.position;
         // Decals sit 0.1 above the hit object's origin, which assumes that origin is at the
@@ -36,7 +36,7 @@ public class SplatterEffect : MonoBehaviour
         int chosenDecal = Random.Range(0, decalObjects.Count);
 
         // instantiate
-        Instantiate(decalObjects[chosenDecal], position, rand);
+        Instantiate(decalObjects[chosenDecal], position, randomYaw);
 
         // destorys
         Destroy(gameObject);

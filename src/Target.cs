@@ -13,7 +13,7 @@ public sealed class Target : MonoBehaviour
 	public AudioClip reactionSoundEffect;
 	private bool isTintedRed;
 	
-	private int constantAnchor = -1;
+	private int constantAnchorIndex = -1;
 	private List<Transform> anchors = new List<Transform>();	//List of anchors, or child objects of the object tagged "target", that effects can use to anchor themselves to.
 	
 	private AudioSource[] audioSources;
@@ -56,22 +56,21 @@ public sealed class Target : MonoBehaviour
 		// source, if any, is added after them and sits at index hitSoundEffects.Count.
 		for (int i = 0; i < hitSoundEffects.Count; i++)
 		{
-			AudioSource temp_source = gameObject.AddComponent<AudioSource>();
-			AudioDefaults.SetAudioSourceDefault(temp_source, AudioDefaults.SoundEffectDefault.Game);
+			AudioSource audioSource = gameObject.AddComponent<AudioSource>();
+			AudioDefaults.SetAudioSourceDefault(audioSource, AudioDefaults.SoundEffectDefault.Game);
 		}
 		
 		if(reactionSoundEffect != null)
 		{
-			AudioSource temp_source = gameObject.AddComponent<AudioSource>();
-			AudioDefaults.SetAudioSourceDefault(temp_source, AudioDefaults.SoundEffectDefault.Game);
+			AudioSource audioSource = gameObject.AddComponent<AudioSource>();
+			AudioDefaults.SetAudioSourceDefault(audioSource, AudioDefaults.SoundEffectDefault.Game);
 		}
 		
 		// This also picks up any AudioSource already on the object. Those come first and shift the
 		// indices that WasHit relies on.
 		audioSources = GetComponents<AudioSource>();
-		var allRenderersLocal = gameObject.GetComponentsInChildren<Renderer>();
 		
-		foreach(var r in allRenderersLocal)
+		foreach(var r in gameObject.GetComponentsInChildren<Renderer>())
 		{
 			// Renderers are matched by their ToString text. Particle renderers, shadow blobs and
 			// collision grids keep their color when the unit is hit.
@@ -99,18 +98,18 @@ public sealed class Target : MonoBehaviour
 	{
 		get
 		{		
-			if(constantAnchor == -1) //First time initialization
+			if(constantAnchorIndex == -1) //First time initialization
 			{
-				constantAnchor = UnityEngine.Random.Range(0, anchors.Count);
+				constantAnchorIndex = UnityEngine.Random.Range(0, anchors.Count);
 			}
 			// Keeps returning the same anchor until anchorConstantReset is called.
-			return anchors[constantAnchor];
+			return anchors[constantAnchorIndex];
 		}
 	}
 	
 	public void anchorConstantReset()
 	{
-		constantAnchor = -1;
+		constantAnchorIndex = -1;
 	}
 	
 	public void OnPreDamage()

@@ -30,13 +30,13 @@ public class TelneRenGame : MonoBehaviour
 	public void Awake()
 	{
 		// mark the main scene camera as editor only and remove its audio listener
-		GameObject go = GameObject.Find("Main Camera");
-		if(go != null)
+		GameObject mainCamera = GameObject.Find("Main Camera");
+		if(mainCamera != null)
 		{
 			// Tagging it EditorOnly and dropping its listener leaves a single active AudioListener
 			// once the game creates its own camera.
-			go.tag = "EditorOnly";
-			AudioListener mainAudioListener = go.GetComponent<AudioListener>();
+			mainCamera.tag = "EditorOnly";
+			AudioListener mainAudioListener = mainCamera.GetComponent<AudioListener>();
 			if (mainAudioListener != null)
 			{
 				Destroy(mainAudioListener);

@@ -97,11 +97,11 @@ public class TelneRenSettings : MonoBehaviour {
 	private static void SetFullscreen()
 	{
 		Resolution[] resolutions = Screen.resolutions;
-		Resolution toSet = new Resolution();
+		Resolution bestResolution = new Resolution();
 		// Picks the resolution closest to 1024x768: first by aspect ratio, then by width plus
 		// height. Example: 1280x960 has the same 4:3 ratio and sums to 2240, 448 off from 1792.
-		float approximationFactor = 9999;
-		int similarityFactor = 9999;
+		float bestAspectRatioDiff = 9999;
+		int bestSumDiff = 9999;
 		int desiredWidth = 1024;
 		int desiredHeight = 768;
 		float desiredAspectRatio = (float)desiredWidth / desiredHeight;
@@ -113,19 +113,19 @@ public class TelneRenSettings : MonoBehaviour {
 			float aspectRatioDiff = Mathf.Abs(desiredAspectRatio - ratio);
 			// Because of <=, a later resolution with the same aspect ratio still replaces the pick
 			// when its size is closer.
-			if(aspectRatioDiff <= approximationFactor)
+			if(aspectRatioDiff <= bestAspectRatioDiff)
 			{
 				int sumDiff = Mathf.Abs(desiredSum - (res.width + res.height));
-				if(sumDiff < similarityFactor)
+				if(sumDiff < bestSumDiff)
 				{
-					toSet = res;
-					similarityFactor = sumDiff;
-					approximationFactor = aspectRatioDiff;
+					bestResolution = res;
+					bestSumDiff = sumDiff;
+					bestAspectRatioDiff = aspectRatioDiff;
 				}
 			}
 		}
 		
-		// With no resolutions listed, toSet keeps its default width and height.
-		Screen.SetResolution(toSet.width, toSet.height, true);
+		// With no resolutions listed, bestResolution keeps its default width and height.
+		Screen.SetResolution(bestResolution.width, bestResolution.height, true);
 	}
 }

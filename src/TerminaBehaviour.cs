@@ -156,11 +156,11 @@ public sealed class TerminaBehaviour : MonoBehaviour
 	/// </summary>
 	private IEnumerator JumpLandSound(string waitTime)
 	{
-		float result;
+		float delaySeconds;
 		
-		if (float.TryParse(waitTime, out result))
+		if (float.TryParse(waitTime, out delaySeconds))
 		{
-			yield return new WaitForSeconds(result);
+			yield return new WaitForSeconds(delaySeconds);
 			
 			audioSource.clip = landingSFX;
 			audioSource.Play();

@@ -19,7 +19,7 @@ public class TrailAttackAddOn : MonoBehaviour
 	private bool playing = false;
 	private float wait = 0;
 	private float delayTimer = 0;
-	private float t = 0.33f;
+	private float frameStep = 0.33f;
 	private float animationIncrement = 0.003f;
 	
 	void Start ()
@@ -31,7 +31,7 @@ public class TrailAttackAddOn : MonoBehaviour
 	void LateUpdate()
 	{
 		// The step is capped at 0.066 s so a long frame does not add a huge run of trail points.
-		t = Mathf.Clamp(Time.deltaTime * Time.timeScale, 0, 0.066f);
+		frameStep = Mathf.Clamp(Time.deltaTime * Time.timeScale, 0, 0.066f);
 		
 		//Check if playWith animation is starting
 		if (this.animation.IsPlaying(playWith.name) && !playing)
@@ -56,24 +56,24 @@ public class TrailAttackAddOn : MonoBehaviour
 		}
 		
 		//Skip if dt is 0
-		if (playing && t > 0)
+		if (playing && frameStep > 0)
 		{ 
 			//Itterate trail through interjected points
-			while (wait < t)
+			while (wait < frameStep)
 			{
 				wait += animationIncrement;
 				
 				//If WeaponTrail is still going, itterate to give point location data
 				if (weaponTrail.time > 0)
-					weaponTrail.Itterate(Time.time - t + wait);
+					weaponTrail.Itterate(Time.time - frameStep + wait);
 			}
 			
 			//Reset wait timer
-			wait -= t;
+			wait -= frameStep;
 			
 			//While weapon trail still has an emitter, update it
 			if (weaponTrail.time > 0)
-				weaponTrail.UpdateTrail(Time.time, t);
+				weaponTrail.UpdateTrail(Time.time, frameStep);
 			else
 				weaponTrail.ClearTrail();
 		}

@@ -108,7 +108,7 @@ public class UITextboxMagic : MonoBehaviour
         // Converts the label's world position to screen space; GUI coordinates grow downward,
         // hence Screen.height - v.y.
         Vector3 v = UICamera.mainCamera.WorldToScreenPoint(placeholderLabel.transform.position);
-        mRect = new Rect(v.x, Screen.height - v.y, (int)placeholderLabel.lineWidth / (magicWidth ? 2 : 1), placeholderLabel.transform.localScale.y);
+        mRect = new Rect(v.x, Screen.height - v.y, placeholderLabel.lineWidth / (magicWidth ? 2 : 1), placeholderLabel.transform.localScale.y);
         // A max length of zero means no limit, replaced here by a large cap.
         mMaxCharacterLength = (maxCharacterLength == 0) ? 100000 : maxCharacterLength;
 

@@ -73,7 +73,7 @@ public class UITextboxMagic_Old : MonoBehaviour
 			Vector3 v = UICamera.mainCamera.WorldToScreenPoint(placeholderLabel.transform.position);
             // In screen space y points up, while GUI space points down, so y is flipped;
             // magicWidth halves the width.
-            mRect = new Rect(v.x, Screen.height - v.y, (int)placeholderLabel.lineWidth / (magicWidth ? 2 : 1), placeholderLabel.transform.localScale.y);
+            mRect = new Rect(v.x, Screen.height - v.y, placeholderLabel.lineWidth / (magicWidth ? 2 : 1), placeholderLabel.transform.localScale.y);
 			// Zero means no limit, so a large cap stands in for it.
 			mMaxCharacterLength = (maxCharacterLength == 0) ? 100000 : maxCharacterLength;
 			

@@ -84,22 +84,22 @@ public class UIValueEffect : MonoBehaviour
 		if(!inTransition) return;
 
         float elapsed = Time.realtimeSinceStartup - startTime;
-		// delta is normalized time from 0 to 1; e.g. 0.5 s into a 1 s transition gives 0.5.
-		float delta = elapsed / TransitionTime;
+		// progress is normalized time from 0 to 1; e.g. 0.5 s into a 1 s transition gives 0.5.
+		float progress = elapsed / TransitionTime;
 		
 		// current value
-		currentValue = startValue + ValueOverTime.Evaluate(delta) * valueDelta;
+		currentValue = startValue + ValueOverTime.Evaluate(progress) * valueDelta;
 
 		// color
-		float c = ColorOverTime.Evaluate(delta);
+		float colorBlend = ColorOverTime.Evaluate(progress);
 		// Blends from the original color toward the increase or decrease color by the curve value
-		// c.
-		Color orig = originalColor * (1 - c);
-		Color tween = ((valueDelta > 0)?IncreaseColor:DecreaseColor) * c;
+		// colorBlend.
+		Color orig = originalColor * (1 - colorBlend);
+		Color tween = ((valueDelta > 0)?IncreaseColor:DecreaseColor) * colorBlend;
 		SetWidgetColor(orig + tween);
 
 		// scale
-		this.transform.localScale = originalScale * ScaleOverTime.Evaluate(delta);
+		this.transform.localScale = originalScale * ScaleOverTime.Evaluate(progress);
 
 		// end tween
 		if(elapsed > TransitionTime)

@@ -68,22 +68,22 @@ public class UberEndUI : MonoBehaviour
 	{
 		UIValueEffect bugsDestroyed = bugsDestroyedLabel.GetComponent<UIValueEffect>();
         UIValueEffect turnsTaken = turnsTakenLabel.GetComponent<UIValueEffect>();
-        UIValueEffect xpEarned = xpLabel.GetComponent<UIValueEffect>();
+        UIValueEffect xpEffect = xpLabel.GetComponent<UIValueEffect>();
 
         // setting to 0
         bugsDestroyed.CurrentValue = 0f;
         turnsTaken.CurrentValue = 0f;
-        xpEarned.CurrentValue = 0f;
+        xpEffect.CurrentValue = 0f;
 
         // token section
-        yield return StartCoroutine(DisplayMetals());
+        yield return StartCoroutine(DisplayMedals());
         yield return new WaitForSeconds(0.5f);
 
         bugsDestroyed.TargetValue = LevelStatistics.EnemiesDefeated;
         turnsTaken.TargetValue = LevelStatistics.TurnsTaken;
         yield return new WaitForSeconds(0.9f);
 
-		xpEarned.TargetValue = LevelStatistics.EarnedXP;
+		xpEffect.TargetValue = LevelStatistics.EarnedXP;
 
 		StartCoroutine(ShowPopup());
 	}
@@ -93,7 +93,7 @@ public class UberEndUI : MonoBehaviour
 		yield return new WaitForSeconds(2f);
 	}
 
-	private IEnumerator DisplayMetals()
+	private IEnumerator DisplayMedals()
 	{
 		// The extra pause happens only when at least one medal will be shown.
 		if(LevelStatistics.Medals > 0)

@@ -8,7 +8,7 @@ public class UnitHealthBar : MonoBehaviour
     private Unit unit;
     private bool hasHadDamage;
 		
-	public static bool hideallHealthBars = false;
+	public static bool hideAllHealthBars = false;
 	private bool showing = true;
 	
     private void Awake()
@@ -29,7 +29,7 @@ public class UnitHealthBar : MonoBehaviour
 
     private void Start()
     {
-		if (hideallHealthBars == true)
+		if (hideAllHealthBars == true)
 		{
 			showing = false;
 			// Only the first child is hidden, so this object stays active and LateUpdate can show
@@ -52,14 +52,14 @@ public class UnitHealthBar : MonoBehaviour
     private void LateUpdate()
     {
 		
-		if(showing == true && hideallHealthBars == true)
+		if(showing == true && hideAllHealthBars == true)
 		{
 			showing = false;
 			transform.GetChild(0).gameObject.SetActive(false);
 			return;
 		}
 		
-		if(hideallHealthBars == false && showing == false)
+		if(hideAllHealthBars == false && showing == false)
 		{
 			showing = true;
 			transform.GetChild(0).gameObject.SetActive(true);

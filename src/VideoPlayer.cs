@@ -218,11 +218,11 @@ public class VideoPlayer : MonoBehaviour
 	{
 		// Keeps the last path segment and swaps ".ogg" for ".mp4", e.g. "a/b/CH2Trailer.ogg" gives
 		// "CH2Trailer.mp4".
-		string[] arr = streamedURL.Split(new string[] { "/" }, StringSplitOptions.None);
-		string str = arr[arr.Length - 1];
-		string mp4String = str.Split(new string[] { ".ogg" }, StringSplitOptions.None)[0];
-		mp4String += ".mp4";
-		return mp4String;
+		string[] pathParts = streamedURL.Split(new string[] { "/" }, StringSplitOptions.None);
+		string fileName = pathParts[pathParts.Length - 1];
+		string mp4FileName = fileName.Split(new string[] { ".ogg" }, StringSplitOptions.None)[0];
+		mp4FileName += ".mp4";
+		return mp4FileName;
 	}
 	
 	private void OnDestroy()

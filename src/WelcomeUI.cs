@@ -185,13 +185,13 @@ public class WelcomeUI : MonoBehaviour
 	{
 		if(isCrossfading == true)
 		{
-			// delta runs from 0 to past 1 over uberCrossfadeTime, fading one panel out while the
+			// fadeProgress runs from 0 to past 1 over uberCrossfadeTime, fading one panel out while the
 			// other fades in.
-			float delta = (Time.time - startCrossfadeTime) / uberCrossfadeTime;
-			initialBackground.alpha = 1.0f - delta;
-			uberLoadingBackground.alpha = delta;
+			float fadeProgress = (Time.time - startCrossfadeTime) / uberCrossfadeTime;
+			initialBackground.alpha = 1.0f - fadeProgress;
+			uberLoadingBackground.alpha = fadeProgress;
 			
-			if(delta > 1.0f)
+			if(fadeProgress > 1.0f)
 			{
 				isCrossfading = false;
 				initialBackground.gameObject.SetActive(false);
@@ -244,8 +244,8 @@ public class WelcomeUI : MonoBehaviour
 	{
 		// Keeps only the text before the first underscore, so repeated calls do not stack
 		// suffixes: "1.2_WEB" becomes "1.2_WEB" again.
-		string[] banks = GA.SettingsGA.Build.Split('_');
-		string buildBase = banks[0];
+		string[] buildParts = GA.SettingsGA.Build.Split('_');
+		string buildBase = buildParts[0];
 		
 		GA.SettingsGA.Build = buildBase + "_WEB";
 		GA.SettingsGA.Build += appendStr;

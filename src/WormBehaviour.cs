@@ -15,8 +15,8 @@ public sealed class WormBehaviour : MonoBehaviour
 	public AudioClip bugEmergeSound;
 	
 	private UnitEntity unitEnt;
-	private GameUnitRenderer gur;
-	private GameHexRenderer ghr;
+	private GameUnitRenderer unitRenderer;
+	private GameHexRenderer hexRenderer;
 	private AudioSource audioSource;
 	private AudioSource bugEmergeAudioSource;
 
@@ -41,8 +41,8 @@ public sealed class WormBehaviour : MonoBehaviour
 		unitEnt = GetComponent<UnitEntity>();
 		// These renderers are looked up once. SpawnAdd depends on them to resolve unit and hex
 		// IDs.
-		gur = (GameUnitRenderer) GameObject.FindObjectOfType(typeof(GameUnitRenderer));
-		ghr = (GameHexRenderer) GameObject.FindObjectOfType(typeof(GameHexRenderer));
+		unitRenderer = (GameUnitRenderer) GameObject.FindObjectOfType(typeof(GameUnitRenderer));
+		hexRenderer = (GameHexRenderer) GameObject.FindObjectOfType(typeof(GameHexRenderer));
 	}
 
 	private IEnumerator StartSpawnAdds (Vector3 pos)
@@ -104,8 +104,8 @@ public sealed class WormBehaviour : MonoBehaviour
 		bugEmergeAudioSource.clip = bugEmergeSound;
 		bugEmergeAudioSource.Play();
 		
-		var unitEnt = gur.FindUnitEntityByID(args[0]);
-		var hexPath = new List<HexEntity>{ghr.FindHexByID(args[1]), ghr.FindHexByID(args[2])};
+		var spawnedEntity = unitRenderer.FindUnitEntityByID(args[0]);
+		var hexPath = new List<HexEntity>{hexRenderer.FindHexByID(args[1]), hexRenderer.FindHexByID(args[2])};
 		
 		Instantiate(bellyEffectPrefab, bellyAnchor.position, bellyAnchor.rotation);
 		// Makes a three-point arc from the belly to the first hex, with its midpoint raised 3
@@ -116,21 +116,21 @@ public sealed class WormBehaviour : MonoBehaviour
 		path[1] = middle;
 		var percent = 0f;
 		
-		while (unitEnt.isSpawning) yield return null;
-		iTween.PutOnPath(unitEnt.gameObject, path, percent);
+		while (spawnedEntity.isSpawning) yield return null;
+		iTween.PutOnPath(spawnedEntity.gameObject, path, percent);
 		yield return null;
-		unitEnt.SetVisible(true);
+		spawnedEntity.SetVisible(true);
 		
 		// The arc takes 20 frames at 0.05 per frame, whatever the frame rate. The last position
 		// drawn is 0.95, and the move action then finishes the path.
 		while (percent < 1f)
 		{
-			iTween.PutOnPath(unitEnt.gameObject, path, percent);
+			iTween.PutOnPath(spawnedEntity.gameObject, path, percent);
 			percent += 0.05f;
 			yield return null;
 		}
 		
-		var action = new MoveAction(unitEnt, hexPath, null, null);
+		var action = new MoveAction(spawnedEntity, hexPath, null, null);
 		yield return StartCoroutine(action);
 	}
 }
