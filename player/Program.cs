@@ -54,15 +54,15 @@ static class Program
 
 	static void Run(string line)
 	{
-		string[] a = Split(line);
-		switch (a[0])
+		string[] words = Split(line);
+		switch (words[0])
 		{
 		case "frames":
-			EngineHost.Frames(int.Parse(a[1]));
+			EngineHost.Frames(int.Parse(words[1]));
 			break;
 		case "hex":
 			// A left click whose raycast lands on the hex entity with that id.
-			int hexID = int.Parse(a[1]);
+			int hexID = int.Parse(words[1]);
 			HexEntity target = null;
 			foreach (HexEntity ent in UnityEngine.Object.FindObjectsOfType(typeof(HexEntity)))
 				if (ent.Hex != null && ent.Hex.id == hexID)
@@ -76,14 +76,14 @@ static class Program
 			EngineHost.RaycastTarget = null;
 			break;
 		case "click":
-			GameObject go = GameObject.Find(a[1]);
+			GameObject go = GameObject.Find(words[1]);
 			if (go == null)
-				throw new ArgumentException("no object " + a[1]);
+				throw new ArgumentException("no object " + words[1]);
 			UICamera.Notify(go, "OnClick", null);
 			EngineHost.Frame();
 			break;
 		case "key":
-			EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), a[1], true));
+			EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
 			EngineHost.Frames(2);
 			break;
 		case "tree":
@@ -91,35 +91,35 @@ static class Program
 				Print(root.transform, 0);
 			break;
 		case "new-map":
-			main.CreateMap(F(a[1]), F(a[2]), int.Parse(a[3]), int.Parse(a[4]));
+			main.CreateMap(ParseFloat(words[1]), ParseFloat(words[2]), int.Parse(words[3]), int.Parse(words[4]));
 			break;
 		case "edit-map":
-			main.EditMap(a[1]);
+			main.EditMap(words[1]);
 			break;
 		case "new-scenario":
-			main.CreateScenario(a[1]);
+			main.CreateScenario(words[1]);
 			break;
 		case "edit-scenario":
-			main.EditScenario(a[1], a[2]);
+			main.EditScenario(words[1], words[2]);
 			break;
 		case "save-map":
 			// An optional name is what the inspector would set on the map before saving.
-			if (a.Length > 1)
-				main.map.name = a[1];
+			if (words.Length > 1)
+				main.map.name = words[1];
 			TelneRenAsset.SaveMap(main.Map);
 			break;
 		case "save-scenario":
 			// The inspector names the scenario and its metadata, which is saved under its own names.
-			if (a.Length > 1)
+			if (words.Length > 1)
 			{
-				main.scenario.name = a[1];
+				main.scenario.name = words[1];
 				main.scenario.metadata.mapName = main.scenario.mapName;
-				main.scenario.metadata.scenarioName = a[1];
+				main.scenario.metadata.scenarioName = words[1];
 			}
 			TelneRenAsset.SaveScenario(main.Scenario);
 			break;
 		default:
-			throw new ArgumentException("unknown command " + a[0]);
+			throw new ArgumentException("unknown command " + words[0]);
 		}
 	}
 
@@ -136,7 +136,7 @@ static class Program
 			Print(child, depth + 1);
 	}
 
-	static float F(string s)
+	static float ParseFloat(string s)
 	{
 		return float.Parse(s, CultureInfo.InvariantCulture);
 	}
@@ -145,16 +145,16 @@ static class Program
 	static string[] Split(string line)
 	{
 		var parts = new System.Collections.Generic.List<string>();
-		StringBuilder cur = new StringBuilder();
-		bool quoted = false, any = false;
+		StringBuilder word = new StringBuilder();
+		bool quoted = false, inWord = false;
 		foreach (char c in line)
 		{
-			if (c == '"') { quoted = !quoted; any = true; }
-			else if (c == ' ' && !quoted) { if (any) parts.Add(cur.ToString()); cur.Clear(); any = false; }
-			else { cur.Append(c); any = true; }
+			if (c == '"') { quoted = !quoted; inWord = true; }
+			else if (c == ' ' && !quoted) { if (inWord) parts.Add(word.ToString()); word.Clear(); inWord = false; }
+			else { word.Append(c); inWord = true; }
 		}
-		if (any)
-			parts.Add(cur.ToString());
+		if (inWord)
+			parts.Add(word.ToString());
 		return parts.ToArray();
 	}
 }

@@ -253,12 +253,12 @@ namespace BackendStandIn
 			return value;
 		}
 
-		Account Find(string username)
+		Account FindAccount(string username)
 		{
 			return accounts.FirstOrDefault(a => string.Equals(a.username, username, StringComparison.OrdinalIgnoreCase));
 		}
 
-		string Issue(Account account)
+		string IssueToken(Account account)
 		{
 			string token = Convert.ToHexString(RandomNumberGenerator.GetBytes(16)).ToLowerInvariant();
 			tokens[token] = account;
@@ -272,7 +272,7 @@ namespace BackendStandIn
 				return "Username is required";
 			if (!NamePattern.IsMatch(username))
 				return "Username must be 4 to 20 letters, digits or underscores";
-			var owner = Find(username);
+			var owner = FindAccount(username);
 			return owner != null && owner != self ? "Username is already taken" : null;
 		}
 
@@ -281,12 +281,12 @@ namespace BackendStandIn
 			string username = Str(c.body, "username"), password = Str(c.body, "password");
 			if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(password))
 				throw new Refusal(400, "username", "Username and password are required");
-			var account = Find(username);
+			var account = FindAccount(username);
 			if (account == null)
 				throw new Refusal(401, "username", "Unknown username");
 			if (account.password != password)
 				throw new Refusal(401, "password", "Incorrect password");
-			c.newToken = Issue(account);
+			c.newToken = IssueToken(account);
 			return null;
 		}
 
@@ -307,14 +307,14 @@ namespace BackendStandIn
 
 			var account = new Account { id = accounts.Count + 1, username = username, password = password, color = color, promoId = Int(c.body, "promo_id") };
 			accounts.Add(account);
-			c.newToken = Issue(account);
+			c.newToken = IssueToken(account);
 			return null;
 		}
 
 		JsonNode ResetPassword(Call c)
 		{
 			string username = Require(c.body, "username", "Username");
-			if (Find(username) == null)
+			if (FindAccount(username) == null)
 				throw new Refusal(404, "username", "No account with that username");
 			Console.WriteLine("password reset requested for {0} (no mail is sent by the stand-in)", username);
 			return null;

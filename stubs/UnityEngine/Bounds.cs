@@ -30,13 +30,13 @@ namespace UnityEngine
 		/// <summary>The world box around this local box carried through an affine matrix.</summary>
 		internal Bounds Transformed(Matrix4x4 m)
 		{
-			Vector3 x = extents;
+			Vector3 e = extents;
 			return new Bounds
 			{
 				center = m.MultiplyPoint3x4(center),
-				extents = new Vector3(Math.Abs(m.m00) * x.x + Math.Abs(m.m01) * x.y + Math.Abs(m.m02) * x.z,
-					Math.Abs(m.m10) * x.x + Math.Abs(m.m11) * x.y + Math.Abs(m.m12) * x.z,
-					Math.Abs(m.m20) * x.x + Math.Abs(m.m21) * x.y + Math.Abs(m.m22) * x.z)
+				extents = new Vector3(Math.Abs(m.m00) * e.x + Math.Abs(m.m01) * e.y + Math.Abs(m.m02) * e.z,
+					Math.Abs(m.m10) * e.x + Math.Abs(m.m11) * e.y + Math.Abs(m.m12) * e.z,
+					Math.Abs(m.m20) * e.x + Math.Abs(m.m21) * e.y + Math.Abs(m.m22) * e.z)
 			};
 		}
 

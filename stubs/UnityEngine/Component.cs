@@ -113,7 +113,7 @@ namespace UnityEngine
 		/// <summary>Awake (once) and OnEnable, when the object is active in the scene.</summary>
 		internal void Wake()
 		{
-			if (!awoken && EngineHost.Gets(this))
+			if (!awoken && EngineHost.GetsCallbacks(this))
 			{
 				awoken = true;
 				EngineHost.Callback(this, "Awake");

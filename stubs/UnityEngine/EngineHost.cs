@@ -70,7 +70,7 @@ namespace UnityEngine
 				if (inv.due > time + 1e-6 || !invokes.Contains(inv))
 					continue;
 				invokes.Remove(inv);
-				if (!inv.target.destroyed && !TryCall(inv.target, inv.method, null, false, out object r))
+				if (!inv.target.destroyed && !TryCall(inv.target, inv.method, null, false, out _))
 					Debug.LogError("Trying to Invoke method: " + inv.target.GetType().Name + "." + inv.method + " couldn't be called.");
 			}
 			foreach (MonoBehaviour mb in Behaviours())
@@ -123,14 +123,14 @@ namespace UnityEngine
 
 		/// <summary>Whether the behaviour gets callbacks: always in play mode, in edit mode only
 		/// with [ExecuteInEditMode].</summary>
-		internal static bool Gets(Object target)
+		internal static bool GetsCallbacks(Object target)
 		{
 			return IsPlaying || !(target is MonoBehaviour) || target.GetType().IsDefined(typeof(ExecuteInEditMode), false);
 		}
 
 		internal static void Callback(Object target, string method)
 		{
-			if (Gets(target) && TryCall(target, method, null, false, out object r) && r is IEnumerator e && target is MonoBehaviour mb)
+			if (GetsCallbacks(target) && TryCall(target, method, null, false, out object r) && r is IEnumerator e && target is MonoBehaviour mb)
 				mb.StartCoroutine(e);
 		}
 
@@ -147,13 +147,13 @@ namespace UnityEngine
 			for (Type t = type; best == null && t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					int n = m.Name == name && !m.IsGenericMethodDefinition ? m.GetParameters().Length : 9;
-					if (n == (hasArg ? 1 : 0))
+					int paramCount = m.Name == name && !m.IsGenericMethodDefinition ? m.GetParameters().Length : 9;
+					if (paramCount == (hasArg ? 1 : 0))
 					{
 						best = m;
 						break;
 					}
-					if (n <= 1 && best == null)
+					if (paramCount <= 1 && best == null)
 						best = m;
 				}
 			methods[key] = best;

@@ -65,11 +65,11 @@ namespace UnityEngine
 		{
 			if (value == activeFlag)
 				return;
-			bool was = Live;
+			bool wasLive = Live;
 			activeFlag = value;
-			if (Live && !was)
+			if (Live && !wasLive)
 				Activate();
-			else if (was && !Live)
+			else if (wasLive && !Live)
 				Deactivate();
 		}
 

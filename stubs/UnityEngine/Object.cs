@@ -156,26 +156,26 @@ namespace UnityEngine
 
 		static Transform CloneTree(Transform src, Dictionary<Object, Object> map)
 		{
-			GameObject s = src.gameObject;
-			GameObject d = new GameObject(s.name, false);
-			d.tag = s.tag;
-			d.layer = s.layer;
-			d.activeFlag = s.activeFlag;
-			d.hideFlags = s.hideFlags;
-			Transform t = d.transform;
+			GameObject srcGo = src.gameObject;
+			GameObject copyGo = new GameObject(srcGo.name, false);
+			copyGo.tag = srcGo.tag;
+			copyGo.layer = srcGo.layer;
+			copyGo.activeFlag = srcGo.activeFlag;
+			copyGo.hideFlags = srcGo.hideFlags;
+			Transform t = copyGo.transform;
 			t.localPosition = src.localPosition;
 			t.localRotation = src.localRotation;
 			t.localScale = src.localScale;
-			map[s] = d;
+			map[srcGo] = copyGo;
 			map[src] = t;
-			foreach (Component c in s.components)
+			foreach (Component c in srcGo.components)
 			{
 				if (c is Transform)
 					continue;
-				Component n = d.Attach(c.GetType());
-				map[c] = n;
+				Component copyComp = copyGo.Attach(c.GetType());
+				map[c] = copyComp;
 				if (c is Behaviour b)
-					((Behaviour)n).enabledFlag = b.enabledFlag;
+					((Behaviour)copyComp).enabledFlag = b.enabledFlag;
 			}
 			foreach (Transform child in src.children)
 				CloneTree(child, map).SetParentRaw(t);

@@ -46,23 +46,23 @@ namespace UnityEngine
 		/// <summary>Concatenates the meshes, each carried by its transform, into this one (one submesh).</summary>
 		public void CombineMeshes(CombineInstance[] combine)
 		{
-			List<Vector3> v = new List<Vector3>();
+			List<Vector3> verts = new List<Vector3>();
 			List<Vector2> uvs = new List<Vector2>();
-			List<int> t = new List<int>();
+			List<int> tris = new List<int>();
 			foreach (CombineInstance ci in combine)
 			{
 				if (ci.mesh == null)
 					continue;
-				int offset = v.Count;
+				int offset = verts.Count;
 				foreach (Vector3 p in ci.mesh.m_Vertices)
-					v.Add(ci.transform.MultiplyPoint3x4(p));
+					verts.Add(ci.transform.MultiplyPoint3x4(p));
 				uvs.AddRange(ci.mesh.m_Uv);
 				foreach (int i in ci.mesh.m_Triangles)
-					t.Add(i + offset);
+					tris.Add(i + offset);
 			}
-			m_Vertices = v.ToArray();
-			m_Uv = uvs.Count == v.Count ? uvs.ToArray() : new Vector2[0];
-			triangles = t.ToArray();
+			m_Vertices = verts.ToArray();
+			m_Uv = uvs.Count == verts.Count ? uvs.ToArray() : new Vector2[0];
+			triangles = tris.ToArray();
 		}
 	}
 

@@ -9,35 +9,35 @@ namespace UnityEngine
 	public class Transform : Component, IEnumerable
 	{
 		internal readonly List<Transform> children = new List<Transform>();
-		Transform parentT;
-		Vector3 lp = Vector3.zero, ls = Vector3.one;
-		Quaternion lr = Quaternion.identity;
+		Transform parentTransform;
+		Vector3 localPos = Vector3.zero, localScl = Vector3.one;
+		Quaternion localRot = Quaternion.identity;
 
 		internal Transform() { }
 
-		public Vector3 localPosition { get { return lp; } set { lp = value; } }
-		public Quaternion localRotation { get { return lr; } set { lr = value; } }
-		public Vector3 localScale { get { return ls; } set { ls = value; } }
+		public Vector3 localPosition { get { return localPos; } set { localPos = value; } }
+		public Quaternion localRotation { get { return localRot; } set { localRot = value; } }
+		public Vector3 localScale { get { return localScl; } set { localScl = value; } }
 
 		internal Matrix4x4 LocalToWorld
 		{
 			get
 			{
-				Matrix4x4 m = Matrix4x4.TRS(lp, lr, ls);
-				return parentT == null ? m : parentT.LocalToWorld * m;
+				Matrix4x4 m = Matrix4x4.TRS(localPos, localRot, localScl);
+				return parentTransform == null ? m : parentTransform.LocalToWorld * m;
 			}
 		}
 
 		public Vector3 position
 		{
-			get { return parentT == null ? lp : parentT.LocalToWorld.MultiplyPoint3x4(lp); }
-			set { lp = parentT == null ? value : parentT.InverseTransformPoint(value); }
+			get { return parentTransform == null ? localPos : parentTransform.LocalToWorld.MultiplyPoint3x4(localPos); }
+			set { localPos = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
 		}
 
 		public Quaternion rotation
 		{
-			get { return parentT == null ? lr : parentT.rotation * lr; }
-			set { lr = parentT == null ? value : Quaternion.Inverse(parentT.rotation) * value; }
+			get { return parentTransform == null ? localRot : parentTransform.rotation * localRot; }
+			set { localRot = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
 		public Vector3 eulerAngles
@@ -46,7 +46,7 @@ namespace UnityEngine
 			set { rotation = Quaternion.Euler(value); }
 		}
 
-		internal Vector3 LossyScale { get { return parentT == null ? ls : Vector3.Scale(parentT.LossyScale, ls); } }
+		internal Vector3 LossyScale { get { return parentTransform == null ? localScl : Vector3.Scale(parentTransform.LossyScale, localScl); } }
 
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
@@ -54,9 +54,9 @@ namespace UnityEngine
 
 		internal Vector3 InverseTransformPoint(Vector3 world)
 		{
-			Vector3 p = parentT == null ? world : parentT.InverseTransformPoint(world);
-			Vector3 v = Quaternion.Inverse(lr) * (p - lp);
-			return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
+			Vector3 p = parentTransform == null ? world : parentTransform.InverseTransformPoint(world);
+			Vector3 v = Quaternion.Inverse(localRot) * (p - localPos);
+			return new Vector3(Div(v.x, localScl.x), Div(v.y, localScl.y), Div(v.z, localScl.z));
 		}
 
 		static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
@@ -66,36 +66,36 @@ namespace UnityEngine
 		/// <summary>Setting the parent keeps the world position, rotation and (as far as it can) scale.</summary>
 		public Transform parent
 		{
-			get { return parentT; }
+			get { return parentTransform; }
 			set
 			{
-				if (ReferenceEquals(value, parentT))
+				if (ReferenceEquals(value, parentTransform))
 					return;
 				Vector3 pos = position, scale = LossyScale;
 				Quaternion rot = rotation;
-				bool was = go.Live;
+				bool wasLive = go.Live;
 				SetParentRaw(value);
 				position = pos;
 				rotation = rot;
 				if (value != null)
 				{
 					Vector3 ps = value.LossyScale;
-					ls = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+					localScl = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
 				}
 				else
-					ls = scale;
-				if (go.Live && !was)
+					localScl = scale;
+				if (go.Live && !wasLive)
 					go.Activate();
-				else if (was && !go.Live)
+				else if (wasLive && !go.Live)
 					go.Deactivate();
 			}
 		}
 
 		internal void SetParentRaw(Transform p)
 		{
-			if ((object)parentT != null)
-				parentT.children.Remove(this);
-			parentT = p;
+			if ((object)parentTransform != null)
+				parentTransform.children.Remove(this);
+			parentTransform = p;
 			if ((object)p != null)
 				p.children.Add(this);
 		}
@@ -103,8 +103,8 @@ namespace UnityEngine
 		internal Transform Root()
 		{
 			Transform t = this;
-			while (t.parentT != null)
-				t = t.parentT;
+			while (t.parentTransform != null)
+				t = t.parentTransform;
 			return t;
 		}
 
@@ -147,7 +147,7 @@ namespace UnityEngine
 				rotation = Quaternion.LookRotation(dir, worldUp);
 		}
 
-		public void Rotate(Vector3 eulerAngles) { lr = lr * Quaternion.Euler(eulerAngles); }
+		public void Rotate(Vector3 eulerAngles) { localRot = localRot * Quaternion.Euler(eulerAngles); }
 
 		public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle)); }
 

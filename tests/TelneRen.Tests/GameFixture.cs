@@ -62,7 +62,7 @@ namespace TelneRen.Tests
 		{
 			TelneRenMain.gameMode = mode;
 			TelneRenMain.SetNextLevel(map, scenario);
-			TelneRenMain main = TelneRenMain.Instance;
+			_ = TelneRenMain.Instance;
 			EngineHost.Frames(5);
 		}
 
@@ -82,7 +82,7 @@ namespace TelneRen.Tests
 			return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 		}
 
-		static object Game(string name)
+		static object GameField(string name)
 		{
 			return Field(GameObject.Find("TelneRenGame").GetComponent<TelneRenGame>(), name);
 		}
@@ -92,7 +92,7 @@ namespace TelneRen.Tests
 		{
 			get
 			{
-				foreach (Quest q in ((Dictionary<int, Quest>)Field(Game("localServer"), "activeQuests")).Values)
+				foreach (Quest q in ((Dictionary<int, Quest>)Field(GameField("localServer"), "activeQuests")).Values)
 					return q;
 				return null;
 			}
@@ -101,14 +101,14 @@ namespace TelneRen.Tests
 		/// <summary>The FSM state the server's FSMManager keeps for an AI unit.</summary>
 		public FSMState AIState(int unitID)
 		{
-			foreach (FSMManager fsm in ((Dictionary<int, FSMManager>)Field(Game("localServer"), "questFSMManagers")).Values)
+			foreach (FSMManager fsm in ((Dictionary<int, FSMManager>)Field(GameField("localServer"), "questFSMManagers")).Values)
 				return ((Dictionary<int, FSMState>)Field(fsm, "unitStates"))[unitID];
 			return null;
 		}
 
-		public Quest ClientQuest { get { return (Quest)Field(Game("gameEngine"), "quest"); } }
-		public Player ActivePlayer { get { return (Player)Field(Game("gameEngine"), "activePlayer"); } }
-		public Unit ActiveUnit { get { return (Unit)Field(Game("gameEngine"), "activeUnit"); } }
+		public Quest ClientQuest { get { return (Quest)Field(GameField("gameEngine"), "quest"); } }
+		public Player ActivePlayer { get { return (Player)Field(GameField("gameEngine"), "activePlayer"); } }
+		public Unit ActiveUnit { get { return (Unit)Field(GameField("gameEngine"), "activeUnit"); } }
 
 		/// <summary>A unit as server and client hold it (null when gone on both).</summary>
 		public Unit Server(int unitID) { return ServerQuest.unitData.GetUnitByID(unitID); }

@@ -40,17 +40,17 @@ namespace TelneRen.Tests
 		{
 			Scenario scn = TelneRenAsset.LoadScenario("Level 1-1", "Story Mode");
 			scn.name = scn.metadata.scenarioName = "Scripted";
-			HexGenerator done = scn.CreateHexGenerator(36);
-			Cond(done, FinishDialogueCondition.Create(), "introDone").sequenceName = "intro";
-			Add(done, MedalReaction.Create(), "introDone").medalID = 2;
+			HexGenerator introDoneGenerator = scn.CreateHexGenerator(36);
+			Cond(introDoneGenerator, FinishDialogueCondition.Create(), "introDone").sequenceName = "intro";
+			Add(introDoneGenerator, MedalReaction.Create(), "introDone").medalID = 2;
 
 			HexGenerator turns = scn.CreateHexGenerator(7);
 			TurnStartCondition every = Cond(turns, TurnStartCondition.Create(), "turn");
 			every.interval = 1;
 			every.times = 2;
-			RewardXPReaction xp = Add(turns, RewardXPReaction.Create(), "turn");
-			xp.xp = 5;
-			xp.autoReset = true;
+			RewardXPReaction reward = Add(turns, RewardXPReaction.Create(), "turn");
+			reward.xp = 5;
+			reward.autoReset = true;
 
 			FrenzyEncounter boss = (FrenzyEncounter)Encounter.Create("frenzy", Encounter.Type.Frenzy);
 			boss.frenziedHexID = 54;

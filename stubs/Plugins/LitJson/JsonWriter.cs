@@ -30,17 +30,17 @@ namespace LitJson
 		void BeforeValue()
 		{
 			if (afterName) { afterName = false; return; }
-			int d = counts.Count - 1;
-			if (d < 0) return;
-			if (isObject[d]) throw new JsonException("A value in an object needs a property name first");
-			if (counts[d]++ > 0) writer.Write(',');
+			int top = counts.Count - 1;
+			if (top < 0) return;
+			if (isObject[top]) throw new JsonException("A value in an object needs a property name first");
+			if (counts[top]++ > 0) writer.Write(',');
 		}
 
 		public void WritePropertyName(string name)
 		{
-			int d = counts.Count - 1;
-			if (d < 0 || !isObject[d] || afterName) throw new JsonException("A property name can only be written inside an object");
-			if (counts[d]++ > 0) writer.Write(',');
+			int top = counts.Count - 1;
+			if (top < 0 || !isObject[top] || afterName) throw new JsonException("A property name can only be written inside an object");
+			if (counts[top]++ > 0) writer.Write(',');
 			WriteString(name);
 			writer.Write(':');
 			afterName = true;
@@ -61,10 +61,10 @@ namespace LitJson
 
 		void Close(char c, bool obj)
 		{
-			int d = counts.Count - 1;
-			if (d < 0 || isObject[d] != obj || afterName) throw new JsonException("No open " + (obj ? "object" : "array") + " to close");
-			counts.RemoveAt(d);
-			isObject.RemoveAt(d);
+			int top = counts.Count - 1;
+			if (top < 0 || isObject[top] != obj || afterName) throw new JsonException("No open " + (obj ? "object" : "array") + " to close");
+			counts.RemoveAt(top);
+			isObject.RemoveAt(top);
 			writer.Write(c);
 		}
 

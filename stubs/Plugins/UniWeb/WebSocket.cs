@@ -63,18 +63,18 @@ namespace HTTP
 				await socket.ConnectAsync(uri, CancellationToken.None);
 				_ = SendLoop();
 				var buf = new byte[8192];
-				var text = new MemoryStream();
+				var message = new MemoryStream();
 				while (socket.State == WebSocketState.Open)
 				{
 					var r = await socket.ReceiveAsync(new ArraySegment<byte>(buf), CancellationToken.None);
 					if (r.MessageType == WebSocketMessageType.Close)
 						break;
-					text.Write(buf, 0, r.Count);
+					message.Write(buf, 0, r.Count);
 					if (!r.EndOfMessage)
 						continue;
 					if (r.MessageType == WebSocketMessageType.Text)
-						incoming.Enqueue(Encoding.UTF8.GetString(text.ToArray()));
-					text.SetLength(0);
+						incoming.Enqueue(Encoding.UTF8.GetString(message.ToArray()));
+					message.SetLength(0);
 				}
 			}
 			catch (Exception e)

@@ -14,7 +14,7 @@ public class iTween : MonoBehaviour
 
 	Kind kind;
 	Hashtable args;
-	float time = 1f, delay, elapsed, done;
+	float time = 1f, delay, elapsed, appliedEase;
 	bool local, begun;
 	EaseType ease = EaseType.easeOutExpo;
 	Vector3 start, end;
@@ -149,9 +149,9 @@ public class iTween : MonoBehaviour
 		switch (kind)
 		{
 			case Kind.MoveTo: Position = p >= 1f ? end : start + (end - start) * e; break;
-			case Kind.MoveAdd: transform.position += transform.rotation * (end * (e - done)); break;
-			case Kind.RotateBy: transform.localRotation = transform.localRotation * Quaternion.Euler(end * (e - done)); break;
-			case Kind.ScaleAdd: transform.localScale += end * (e - done); break;
+			case Kind.MoveAdd: transform.position += transform.rotation * (end * (e - appliedEase)); break;
+			case Kind.RotateBy: transform.localRotation = transform.localRotation * Quaternion.Euler(end * (e - appliedEase)); break;
+			case Kind.ScaleAdd: transform.localScale += end * (e - appliedEase); break;
 			case Kind.ShakePosition: Position = start + Jitter(1f - p); break;
 			case Kind.ShakeRotation: transform.localRotation = startRotation * Quaternion.Euler(Jitter(1f - p)); break;
 			case Kind.FadeTo:
@@ -163,7 +163,7 @@ public class iTween : MonoBehaviour
 				}
 				break;
 		}
-		done = e;
+		appliedEase = e;
 	}
 
 	/// <summary>A random offset within the shake amount, scaled by what is left of the shake.</summary>
@@ -181,7 +181,7 @@ public class iTween : MonoBehaviour
 			case EaseType.easeInCubic: return t * t * t;
 			case EaseType.easeInQuint: return t * t * t * t * t;
 			case EaseType.easeOutQuint: return 1f - Mathf.Pow(1f - t, 5f);
-			case EaseType.easeOutSine: return Mathf.Sin(t * (float)Math.PI * 0.5f);
+			case EaseType.easeOutSine: return Mathf.Sin(t * Mathf.PI * 0.5f);
 			case EaseType.easeInOutQuart: return t < 0.5f ? 8f * t * t * t * t : 1f - 8f * Mathf.Pow(1f - t, 4f);
 			case EaseType.easeOutExpo: return t >= 1f ? 1f : 1f - Mathf.Pow(2f, -10f * t);
 			default: return t;

@@ -23,16 +23,16 @@ namespace TelneRen.Tests
 	{
 		public static int Port;
 		static BackendServer server;
-		static string serving;
+		static string servedCatalog;
 
 #pragma warning disable CA2255
 		[ModuleInitializer]
 		internal static void Init()
 		{
-			var l = new TcpListener(IPAddress.Loopback, 0);
-			l.Start();
-			Port = ((IPEndPoint)l.LocalEndpoint).Port;
-			l.Stop();
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
 			Environment.SetEnvironmentVariable("TELNEREN_BACKEND", "127.0.0.1:" + Port);
 		}
 #pragma warning restore CA2255
@@ -40,13 +40,13 @@ namespace TelneRen.Tests
 		/// <summary>Serving the catalog file given (the repo's Json/catalog by default); a restart forgets accounts.</summary>
 		public static void Up(string catalog = null)
 		{
-			catalog = catalog ?? BackendServer.FindCatalog(Root());
-			if (server != null && serving == catalog)
+			catalog = catalog ?? BackendServer.FindCatalog(RepoRoot());
+			if (server != null && servedCatalog == catalog)
 				return;
 			Down();
 			server = new BackendServer(Port, catalog);
 			server.Start();
-			serving = catalog;
+			servedCatalog = catalog;
 		}
 
 		public static void Down()
@@ -56,7 +56,7 @@ namespace TelneRen.Tests
 			server = null;
 		}
 
-		static string Root([CallerFilePath] string file = "")
+		static string RepoRoot([CallerFilePath] string file = "")
 		{
 			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(file), "..", ".."));
 		}
@@ -66,13 +66,13 @@ namespace TelneRen.Tests
 	/// DataService and the screens that call it, against the backend stand-in.
 	/// The screens' prefabs are missing: each test builds the screen's objects and widgets as the prefab
 	/// would (what the script's fields reference), then drives it through its own handlers and frames.</summary>
-	public class BackendJobTests : IDisposable
+	public class BackendTests : IDisposable
 	{
 		readonly GameFixture game = new GameFixture();
 		readonly string oldPrefs = EngineHost.PlayerPrefsFile;
 		readonly GameObject prefabs = new GameObject("Prefabs");
 
-		public BackendJobTests()
+		public BackendTests()
 		{
 			EngineHost.PlayerPrefsFile = Path.GetFullPath("prefs.json");
 			prefabs.SetActive(false);	// templates are assets: not live in the scene
