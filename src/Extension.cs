@@ -18,12 +18,12 @@ public static class Extension
             return true;
         }
         if ((Math.Abs(f0 - f1) <= absErr)) {
-            // Both limits must hold: the values are within absErr and their bit patterns are at
-            // most maxUlps steps apart. For example, 1.0f and the next float above it differ by 1.
-            Int64 intDiff = Math.Abs((Int64)BitConverter.ToInt32(BitConverter.GetBytes(f0), 0) - (Int64)BitConverter.ToInt32(BitConverter.GetBytes(f1), 0));
-            return intDiff <= maxUlps;
+            return true;
         }
-        return false;
+        // Either limit is enough: beyond absErr the values still match when their bit patterns are
+        // at most maxUlps steps apart. For example, 1.0f and the next float above it differ by 1.
+        Int64 intDiff = Math.Abs((Int64)BitConverter.ToInt32(BitConverter.GetBytes(f0), 0) - (Int64)BitConverter.ToInt32(BitConverter.GetBytes(f1), 0));
+        return intDiff <= maxUlps;
     }
 
     // Look for "specific" value in sorted list
