@@ -94,7 +94,10 @@ public class UnitData {
                 hexID = y * width + x;
                 unit.hexID = hexID;
 
-                newHexIDUnits.Add( hexID, unit );
+                // Every hex of the footprint, on hexData already resized with the map.
+                foreach( Hex hex in hexData.GetHexesInHexagon( hexID, unit.footprintSize ) ) {
+                    newHexIDUnits[ hex.id ] = unit;
+                }
             }
             this.hexIDUnits = newHexIDUnits;
         }
