@@ -398,10 +398,10 @@ public class GameHexRenderer : MonoBehaviour, IEnumerable<HexEntity>
                     }
                 }
             }
-            else
+            else if (newStrength > 0)
             {
-                // A hex with no effect object always gets one, even for strength 0, because
-                // AddCloud raises the strength to at least 1.
+                // A hex with no effect object gets one unless the strength says there is no cloud;
+                // AddCloud clamps the strength into the prefab range.
                 AddCloud(hexID, newStrength, evt.type);
             }
         }
