@@ -58,11 +58,11 @@ public class UITextboxMagicController : MonoBehaviour
             initialized = true;
         }
 
-        // Enter fires submit once per press; processingKeyCode stays set until an event with
-        // another key code arrives.
+        // Enter fires submit once per press, on its key-down; processingKeyCode stays set until an
+        // event with another key code arrives.
         if (Event.current.keyCode == KeyCode.Return)
         {
-            if (!processingKeyCode && eventReceiver != null)
+            if (!processingKeyCode && eventReceiver != null && Event.current.type == EventType.KeyDown)
             {
                 processingKeyCode = true;
                 eventReceiver.SendMessage(functionName, SendMessageOptions.DontRequireReceiver);

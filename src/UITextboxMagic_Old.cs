@@ -84,9 +84,9 @@ public class UITextboxMagic_Old : MonoBehaviour
 
 		if (Event.current.keyCode == KeyCode.Return)
 		{
-			// Submit goes out only from the focused box, and the current text is passed as the
-			// message argument.
-			if (eventReceiver != null && GUI.GetNameOfFocusedControl().Equals(this.name))
+			// Submit goes out only from the focused box, once per press on its key-down, and the
+			// current text is passed as the message argument.
+			if (eventReceiver != null && Event.current.type == EventType.KeyDown && GUI.GetNameOfFocusedControl().Equals(this.name))
 			{
 				eventReceiver.SendMessage(functionName, text, SendMessageOptions.DontRequireReceiver);
 			}

@@ -1,6 +1,6 @@
-// Stand-in for the Unity engine (UnityEngine): Input, KeyCode and Event. Input answers what the
-// player fed through EngineHost.PressKey/ClickMouse: down (and held) on the next frame, up on the
-// frame after. There are no axes, so GetAxis answers 0.
+// Stand-in for the Unity engine (UnityEngine): Input, KeyCode, Event and EventType. Input answers
+// what the player fed through EngineHost.PressKey/ClickMouse: down (and held) on the next frame, up
+// on the frame after. There are no axes, so GetAxis answers 0.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -50,7 +50,10 @@ namespace UnityEngine
 	{
 		public static Event current { get { return null; } }
 		public KeyCode keyCode { get; }
+		public EventType type { get; }
 	}
+
+	public enum EventType { KeyDown = 4 }
 
 	public enum KeyCode
 	{
