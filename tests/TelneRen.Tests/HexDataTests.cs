@@ -5,8 +5,8 @@ using Xunit;
 
 namespace TelneRen.Tests
 {
-	/// <summary>The map's hex grid, the units' footprints on it, layers and the level statistics the end
-	/// screens read.</summary>
+	/// <summary>The map's hex grid, the units' footprints on it, layers, the level statistics the end
+	/// screens read and the float comparison that hex heights and distances go through.</summary>
 	public class HexDataTests
 	{
 		// Top corners as HexMeshBuilder lays them out for hexScale 1; wall i runs from corner i to i+1.
@@ -126,10 +126,13 @@ namespace TelneRen.Tests
 		}
 
 		[Fact]
-		public void ResizeKeepsHexesAndLayersAtTheirShiftedIds()
+		public void ResizeKeepsHexesLayersAndUnitFootprintsAtTheirShiftedIds()
 		{
 			HexData data = new HexData(1f, 1f, 3, 3);
 			LayerData layers = new LayerData(9);
+			UnitData units = new UnitData { hexData = data };
+			Unit boss = new Unit { hexID = 0, footprintSize = 1 };
+			Assert.True(units.AddUnit(boss));
 			foreach (Hex hex in data)
 			{
 				hex.height = hex.id;
@@ -138,6 +141,10 @@ namespace TelneRen.Tests
 			// one column more on the left, one less on the right, one row more at the bottom
 			Assert.True(data.Resize(3, 3, 1, 0, -1, 1));
 			Assert.True(layers.Resize(3, 3, 1, 0, -1, 1));
+			Assert.Empty(units.Resize(3, 3, 1, 0, -1, 1));
+			Assert.Equal(4, boss.hexID);
+			foreach (Hex hex in data.GetHexesInHexagon(4, 1))
+				Assert.Same(boss, units.FindUnitByHexID(hex.id));
 			Assert.Equal(3, data.mapWidth);
 			Assert.Equal(4, data.mapHeight);
 			for (int id = 0; id < 12; ++id)
@@ -169,6 +176,17 @@ namespace TelneRen.Tests
 			Assert.True(layers.IsFrozenHex(1));
 			Assert.False(layers.IsFrozenHex(3));
 			Assert.False(layers.IsFrozenHex(0));
+		}
+
+		[Fact]
+		public void FloatsWithinTheToleranceOrTenStepsApartAreAlmostEqual()
+		{
+			// a hex height a little off level, as TerminaEncounter reads it, and across zero
+			Assert.True(0.005f.AlmostEqual(0f));
+			Assert.True((-0.004f).AlmostEqual(0.004f));
+			// one float step apart, beyond the tolerance
+			Assert.True(1e6f.AlmostEqual(1e6f + 0.0625f));
+			Assert.False(0.5f.AlmostEqual(0.52f));
 		}
 
 		[Fact]

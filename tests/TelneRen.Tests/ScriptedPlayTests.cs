@@ -103,7 +103,6 @@ namespace TelneRen.Tests
 		/// unit prefabs with their UnitDefault stats, which AssetUnit.properties reads.</summary>
 		static void LoadUnitPrefabs(params Unit[] units)
 		{
-			TelneRenCache cache = new GameObject("TelneRenCache").AddComponent<TelneRenCache>();
 			List<string> paths = new List<string>();
 			List<UnityEngine.Object> prefabs = new List<UnityEngine.Object>();
 			foreach (Unit u in units)
@@ -114,6 +113,12 @@ namespace TelneRen.Tests
 				paths.Add(u.resourcePath);
 				prefabs.Add(prefab);
 			}
+			LoadCache(paths, prefabs);
+		}
+
+		static void LoadCache(List<string> paths, List<UnityEngine.Object> prefabs)
+		{
+			TelneRenCache cache = new GameObject("TelneRenCache").AddComponent<TelneRenCache>();
 			typeof(TelneRenCache).GetField("paths", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cache, paths);
 			typeof(TelneRenCache).GetField("cache", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(cache, prefabs);
 		}
@@ -376,6 +381,29 @@ namespace TelneRen.Tests
 			EndTurn();
 			EndTurn();
 			Assert.Equal(10, LevelStatistics.XpFromEnemies);
+		}
+
+		[Fact]
+		public void ACloudReportedAtStrengthZeroOnAClearHexIsNotDrawn()
+		{
+			// the poison cloud prefabs, as the "Cache" scene gives them (strength 1 loads suffix 3)
+			List<string> paths = new List<string>();
+			List<UnityEngine.Object> prefabs = new List<UnityEngine.Object>();
+			for (int suffix = 1; suffix <= 3; ++suffix)
+			{
+				paths.Add("Particles/Enemy/BossMiniA/Particle_GasCloud0" + suffix);
+				prefabs.Add(new GameObject("GasCloud").AddComponent<ParticleSystem>());
+			}
+			LoadCache(paths, prefabs);
+			game.Start();
+			// a cloud reaction re-sends a hex whose cloud has faded to 0 beside a fresh one
+			EventManager.Instance.SendEvent(new CloudResponse(0, game.ClientQuest.id, CloudType.Poison, new Dictionary<int, int> { { 20, 1 }, { 21, 0 } }));
+			EngineHost.Frames(10);
+			List<string> clouds = new List<string>();
+			foreach (ParticleSystem p in UnityEngine.Object.FindObjectsOfType(typeof(ParticleSystem)))
+				if (p.name.StartsWith("PoisonCloud"))
+					clouds.Add(p.name);
+			Assert.Equal(new[] { "PoisonCloud_4_2" }, clouds);
 		}
 
 		/// <summary>The portrait's first ability button, then a click on the target.</summary>
